@@ -1,0 +1,95 @@
+// Stand-in for Unity's AnimationCurve and Keyframe (engine not on these machines): keys with in/out
+// tangents, evaluated as cubic Hermite between neighbouring keys and held at the end values outside.
+using System;
+
+namespace UnityEngine
+{
+    [Serializable]
+    public struct Keyframe
+    {
+        public float time;
+        public float value;
+        public float inTangent;
+        public float outTangent;
+
+        public Keyframe(float time, float value)
+        {
+            this.time = time;
+            this.value = value;
+            inTangent = 0f;
+            outTangent = 0f;
+        }
+
+        public Keyframe(float time, float value, float inTangent, float outTangent)
+        {
+            this.time = time;
+            this.value = value;
+            this.inTangent = inTangent;
+            this.outTangent = outTangent;
+        }
+    }
+
+    [Serializable]
+    public class AnimationCurve
+    {
+        // The keys, sorted by time (serialized, so Instantiate copies them).
+        public Keyframe[] keys;
+
+        public AnimationCurve(params Keyframe[] keys)
+        {
+            this.keys = keys == null ? new Keyframe[0] : (Keyframe[])keys.Clone();
+            Array.Sort(this.keys, (a, b) => a.time.CompareTo(b.time));
+        }
+
+        public AnimationCurve()
+        {
+            keys = new Keyframe[0];
+        }
+
+        public int length { get { return keys.Length; } }
+
+        public float Evaluate(float time)
+        {
+            int n = keys.Length;
+            if (n == 0)
+                return 0f;
+            if (time <= keys[0].time)
+                return keys[0].value;
+            if (time >= keys[n - 1].time)
+                return keys[n - 1].value;
+            int i = 0;
+            while (i < n - 2 && time >= keys[i + 1].time)
+                i++;
+            Keyframe k0 = keys[i];
+            Keyframe k1 = keys[i + 1];
+            float dt = k1.time - k0.time;
+            if (dt <= 0f)
+                return k0.value;
+            if (float.IsInfinity(k0.outTangent) || float.IsInfinity(k1.inTangent))
+                return k0.value;
+            float t = (time - k0.time) / dt;
+            float t2 = t * t;
+            float t3 = t2 * t;
+            float h00 = 2f * t3 - 3f * t2 + 1f;
+            float h10 = t3 - 2f * t2 + t;
+            float h01 = -2f * t3 + 3f * t2;
+            float h11 = t3 - t2;
+            return h00 * k0.value + h10 * dt * k0.outTangent + h01 * k1.value + h11 * dt * k1.inTangent;
+        }
+
+        public static AnimationCurve Linear(float timeStart, float valueStart, float timeEnd, float valueEnd)
+        {
+            if (timeStart == timeEnd)
+                return new AnimationCurve(new Keyframe(timeStart, valueStart));
+            float tangent = (valueEnd - valueStart) / (timeEnd - timeStart);
+            return new AnimationCurve(new Keyframe(timeStart, valueStart, 0f, tangent), new Keyframe(timeEnd, valueEnd, tangent, 0f));
+        }
+
+        public static AnimationCurve EaseInOut(float timeStart, float valueStart, float timeEnd, float valueEnd)
+        {
+            if (timeStart == timeEnd)
+                return new AnimationCurve(new Keyframe(timeStart, valueStart));
+            return new AnimationCurve(new Keyframe(timeStart, valueStart, 0f, 0f), new Keyframe(timeEnd, valueEnd, 0f, 0f));
+        }
+    }
+}

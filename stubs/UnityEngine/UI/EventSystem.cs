@@ -1,0 +1,88 @@
+// Stand-in for Unity's UIBehaviour, EventSystem, event data and pointer handler interfaces (engine
+// not on these machines). There is no UI hit-testing: the host sends pointer events to UI objects
+// through PointerInput, and its touches go to the 3D view, so nothing is ever under the pointer.
+namespace UnityEngine.EventSystems
+{
+    public interface IEventSystemHandler { }
+
+    public interface IPointerDownHandler : IEventSystemHandler
+    {
+        void OnPointerDown(PointerEventData eventData);
+    }
+
+    public interface IPointerUpHandler : IEventSystemHandler
+    {
+        void OnPointerUp(PointerEventData eventData);
+    }
+
+    public interface IPointerClickHandler : IEventSystemHandler
+    {
+        void OnPointerClick(PointerEventData eventData);
+    }
+
+    public interface IDragHandler : IEventSystemHandler
+    {
+        void OnDrag(PointerEventData eventData);
+    }
+
+    public class BaseEventData
+    {
+        public BaseEventData(EventSystem eventSystem) { }
+    }
+
+    public class PointerEventData : BaseEventData
+    {
+        public PointerEventData(EventSystem eventSystem) : base(eventSystem) { }
+
+        /// <summary>Screen position of the pointer, in pixels.</summary>
+        public Vector2 position { get; set; }
+
+        /// <summary>Movement since the last event, in pixels.</summary>
+        public Vector2 delta { get; set; }
+    }
+
+    /// <summary>Base of the UI components; the engine messages they need are virtual here.</summary>
+    public class UIBehaviour : MonoBehaviour
+    {
+        protected virtual void OnEnable() { }
+
+        protected virtual void OnDisable() { }
+
+        public virtual bool IsActive() { return isActiveAndEnabled; }
+    }
+
+    public class EventSystem : UIBehaviour
+    {
+        static EventSystem current_;
+        GameObject selected;
+
+        /// <summary>The EventSystem last enabled; null when it is disabled.</summary>
+        public static EventSystem current { get { return current_; } set { current_ = value; } }
+
+        public GameObject currentSelectedGameObject { get { return selected; } }
+
+        protected override void OnEnable() { current_ = this; }
+
+        protected override void OnDisable()
+        {
+            if (current_ == this) current_ = null;
+        }
+
+        /// <summary>Selects an object; an input field that loses the selection ends its edit.</summary>
+        public void SetSelectedGameObject(GameObject obj)
+        {
+            if (obj == selected) return;
+            GameObject old = selected;
+            selected = obj;
+            if (old != null)
+            {
+                UI.InputField field = old.GetComponent<UI.InputField>();
+                if (field != null && field.isFocused) field.DeactivateInputField();
+            }
+        }
+
+        public bool IsPointerOverGameObject() { return false; }
+
+        public bool IsPointerOverGameObject(int pointerId) { return false; }
+    }
+}
