@@ -1,7 +1,7 @@
 /*
  * Each frame after updates, draws the screen-space outline of the current sculpt object's world
  * bounding box, or hides the line when no object is set. setBoundTo projects the eight corners of
- * the renderer's axis-aligned bounds through the main camera. It then feeds them to the UIline as
+ * the renderer's axis-aligned bounds through the main camera. It then feeds them to the UILineRenderer as
  * one polyline.
  */
 using UnityEngine;
@@ -9,7 +9,7 @@ using UnityEngine;
 public class BoundBox : MonoBehaviour
 {
 
-    public UIline lr0;
+    public UnityEngine.UI.UILineRenderer lr0;
     public ObjectsManager ObjectsManager;
     void Start()
     {   

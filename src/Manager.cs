@@ -261,6 +261,7 @@ public class Manager : MonoBehaviour {
     }
     public void showGuide()
     {
+        showGuideNow(true);
 
     }
 
@@ -456,7 +457,7 @@ public static class SetButton
 	/// the normal color, so hovering changes nothing. ColorBlock is a struct, so it has to be
 	/// assigned back to the button.
 	/// </summary>
-	public static void State(Button btn,bool on,bool totaly = false){
+	public static void State(this Button btn,bool on,bool totaly = false){
 		ColorBlock cb = btn.colors;
 		cb.normalColor = new Color(1, 1, 1, 0.4f/(!on && totaly?2:1) + (on?0.6f:0));
 		cb.highlightedColor = cb.normalColor;
@@ -481,6 +482,29 @@ public static class ObjectsMethodes
     public static float Map(float x, float in_min, float in_max, float out_min, float out_max)
     {
         return (x - in_min) * (out_max - out_min) / (in_max - in_min) + out_min;
+    }
+    /// <summary>
+    /// Reads "x,y,z" (or "x y z" with ' ') as Save_Load writes positions and vertices.
+    /// </summary>
+    public static Vector3 StringToVector3(this string s, char separator)
+    {
+        string[] p = s.Split(separator);
+        return new Vector3(float.Parse(p[0]), float.Parse(p[1]), float.Parse(p[2]));
+    }
+    /// <summary>
+    /// Reads "r,g,b,a" as Save_Load writes colours; a missing alpha gives 1.
+    /// </summary>
+    public static Color StringToColor(this string s, char separator)
+    {
+        string[] p = s.Split(separator);
+        return new Color(float.Parse(p[0]), float.Parse(p[1]), float.Parse(p[2]), p.Length > 3 ? float.Parse(p[3]) : 1f);
+    }
+    /// <summary>
+    /// Moves the transform's local position by v.
+    /// </summary>
+    public static void addVector(this Transform t, Vector3 v)
+    {
+        t.localPosition += v;
     }
 }
 public static class uiMeth{

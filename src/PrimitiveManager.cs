@@ -143,6 +143,7 @@ public class PrimitiveManager : MonoBehaviour
             creatingPanel.SetActive(false);
         isDraggingNow = false;
         isDrag = false;
+        firstObj = null;
     }
     Vector3 hitPos, mouseHitPos;
     GameObject hitObject, newObject;
@@ -192,8 +193,8 @@ public class PrimitiveManager : MonoBehaviour
         {
             for (int i = 0; i < v2.Length; i++)
             {
-                v2[i] = o2.go.transform.TransformPoint(v2[i]);
-                n2[i] = o2.go.transform.TransformVector(n2[i]);
+                v2[i] = o1.go.transform.InverseTransformPoint(o2.go.transform.TransformPoint(v2[i]));
+                n2[i] = o1.go.transform.InverseTransformVector(o2.go.transform.TransformVector(n2[i]));
             }
         }
 
@@ -274,9 +275,9 @@ public class PrimitiveManager : MonoBehaviour
                     newObjectObject.newMeshData();
                     isDraggingNow = false;
 
-                    if (mergeTog)
+                    if (mergeTog.isOn)
                     {
-
+                        if (firstObj != newObjectObject) mergeObject(firstObj, newObjectObject);
                     }
 
                     if (!continuousTog.isOn)

@@ -493,7 +493,7 @@ public class Sculpter : MonoBehaviour
             Quaternion[] reversed = new Quaternion[current.hitsCount];
             for (int i = 0; i < reversed.Length; i++) reversed[i] = Quaternion.Inverse(current.brushRotation[i]);
 
-            if (current.first && !smoothing && !moving && Mode.CurrentMode == Mode.modes.sculpt && !isMasking)
+            if (current.first && !smoothing && !moving && Mode.CurrentMode == Mode.modes.sculptmode && !isMasking)
             {
                 if (sculptToolsSelection.selectedToolIndex == 3 || sculptToolsSelection.selectedToolIndex == 4 || sculptToolsSelection.selectedToolIndex == 9)
                 {
