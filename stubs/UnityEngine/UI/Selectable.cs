@@ -206,7 +206,11 @@ namespace UnityEngine.UI
         [SerializeField] string m_Text = "";
         [SerializeField] OnChangeEvent m_OnValueChanged = new OnChangeEvent();
         [SerializeField] SubmitEvent m_OnEndEdit = new SubmitEvent();
+        [SerializeField] Text m_TextComponent;
         bool focused;
+
+        /// <summary>The Text that shows the field's text; it follows every change.</summary>
+        public Text textComponent { get { return m_TextComponent; } set { m_TextComponent = value; } }
 
         public OnChangeEvent onValueChanged { get { return m_OnValueChanged; } set { m_OnValueChanged = value; } }
 
@@ -220,6 +224,7 @@ namespace UnityEngine.UI
                 if (value == null) value = "";
                 if (m_Text == value) return;
                 m_Text = value;
+                if (m_TextComponent != null) m_TextComponent.text = value;
                 m_OnValueChanged.Invoke(value);
             }
         }

@@ -1,0 +1,78 @@
+// Test helper: starts the app as the player does (a fresh start: the scripts' static fields back to
+// their first values, scene Loader, then Main) with its own data root, and runs player commands.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.IO;
+using System.Reflection;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+public sealed class App : IDisposable
+{
+    static readonly TextWriter console = Console.Out;
+    static Dictionary<FieldInfo, object> firstValues;
+    public readonly StringWriter Log = new StringWriter();
+    public readonly string DataRoot;
+    public readonly Commands Player;
+
+    public App(string dataRoot = null)
+    {
+        DataRoot = dataRoot ?? Path.Combine(Path.GetTempPath(), "sculpt-tests", Guid.NewGuid().ToString("N"));
+        Directory.CreateDirectory(DataRoot);
+        Environment.SetEnvironmentVariable("SCULPT_DATA_ROOT", DataRoot);
+        Console.SetOut(Log);
+        ResetStatics();
+        Player = Commands.Start();
+    }
+
+    /// <summary>Runs player commands and returns what they printed.</summary>
+    public string Run(params string[] lines)
+    {
+        int start = Log.GetStringBuilder().Length;
+        foreach (string line in lines) Player.Run(line);
+        return Log.ToString().Substring(start);
+    }
+
+    public static T Get<T>() where T : UnityEngine.Object
+    {
+        return Resources.FindObjectsOfTypeAll<T>()[0];
+    }
+
+    /// <summary>The app's own folder (FileManager.getDefaultPath) under this data root.</summary>
+    public string Folder { get { return Path.Combine(DataRoot, "Sculpt+"); } }
+
+    public void Dispose()
+    {
+        Console.SetOut(console);
+        Assert.True(EngineHost.exceptions == 0, "exceptions were printed:\n" + Log);
+    }
+
+    /// <summary>A new start of the app: every static field of the scripts gets its first value again.</summary>
+    static void ResetStatics()
+    {
+        Assembly scripts = typeof(Manager).Assembly;
+        if (firstValues == null)
+        {
+            firstValues = new Dictionary<FieldInfo, object>();
+            foreach (Type type in scripts.GetTypes())
+            {
+                if (type.IsGenericTypeDefinition) continue;
+                foreach (FieldInfo f in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                {
+                    if (!f.IsLiteral && !f.IsInitOnly) firstValues[f] = Copy(f.GetValue(null));
+                }
+            }
+        }
+        foreach (KeyValuePair<FieldInfo, object> pair in firstValues) pair.Key.SetValue(null, Copy(pair.Value));
+    }
+
+    static object Copy(object value)
+    {
+        if (value is Array array) return array.Clone();
+        if (value is IList list && value.GetType().IsGenericType) return Activator.CreateInstance(value.GetType(), list);
+        return value;
+    }
+}
