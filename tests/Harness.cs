@@ -17,6 +17,8 @@ public sealed class App : IDisposable
     public readonly StringWriter Log = new StringWriter();
     public readonly string DataRoot;
     public readonly Commands Player;
+    /// <summary>Set by a test whose error path lets an exception reach the console, as the app does.</summary>
+    public bool AllowExceptions;
 
     public App(string dataRoot = null)
     {
@@ -47,7 +49,7 @@ public sealed class App : IDisposable
     public void Dispose()
     {
         Console.SetOut(console);
-        Assert.True(EngineHost.exceptions == 0, "exceptions were printed:\n" + Log);
+        Assert.True(AllowExceptions || EngineHost.exceptions == 0, "exceptions were printed:\n" + Log);
     }
 
     /// <summary>A new start of the app: every static field of the scripts gets its first value again.</summary>

@@ -21,9 +21,18 @@ public static class SceneKit
     {
         get
         {
-            if (blank == null) blank = Resources.Load<Texture2D>("Blank");
+            if (blank == null) blank = NewBlank();
             return blank;
         }
+    }
+
+    /// <summary>A texture of its own, for fields whose texture the scripts may destroy.</summary>
+    public static Texture2D NewBlank()
+    {
+        Texture2D t = new Texture2D(8, 8);
+        t.SetPixels32(Resources.Load<Texture2D>("Blank").GetPixels32());
+        t.Apply();
+        return t;
     }
 
     public static Sprite BlankSprite
@@ -131,7 +140,7 @@ public static class SceneKit
     {
         if (type == typeof(GameObject)) return UI(name, ui);
         if (widgets.Contains(type)) return Control(type, name, ui);
-        if (type == typeof(Texture2D) || type == typeof(Texture)) return Blank;
+        if (type == typeof(Texture2D) || type == typeof(Texture)) return NewBlank();
         if (type == typeof(Sprite)) return BlankSprite;
         if (type == typeof(Material)) return new Material(Shader.Find("Standard"));
         if (type == typeof(Shader)) return Shader.Find(name);

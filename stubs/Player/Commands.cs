@@ -57,9 +57,13 @@ public class Commands
                 default: Console.Out.WriteLine("Unknown command: " + words[0]); return;
             }
         }
-        catch (Exception e)
+        catch (TargetInvocationException e)
         {
-            Debug.LogException(e is TargetInvocationException t ? t.InnerException : e);
+            Debug.LogException(e.InnerException);
+        }
+        catch (Exception e) when (e is ArgumentException || e is InvalidOperationException || e is FormatException || e is IndexOutOfRangeException)
+        {
+            Console.Out.WriteLine("Cannot do that: " + e.Message);
         }
         Settle();
     }

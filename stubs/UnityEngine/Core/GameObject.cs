@@ -100,7 +100,16 @@ namespace UnityEngine
         internal static Component Create(Type type)
         {
             ConstructorInfo ctor = type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null);
-            Component c = ctor != null ? (Component)ctor.Invoke(null) : (Component)RuntimeHelpers.GetUninitializedObject(type);
+            Component c;
+            if (ctor != null) c = (Component)ctor.Invoke(null);
+            else
+            {
+                // No constructor of its own runs; the engine base classes still set up their fields.
+                c = (Component)RuntimeHelpers.GetUninitializedObject(type);
+                Type t = type.BaseType;
+                while (t.GetConstructor(Type.EmptyTypes) == null) t = t.BaseType;
+                t.GetConstructor(Type.EmptyTypes).Invoke(c, null);
+            }
             Cloner.FillSerializedDefaults(c);
             return c;
         }
