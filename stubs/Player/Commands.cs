@@ -65,6 +65,10 @@ public class Commands
         {
             Console.Out.WriteLine("Cannot do that: " + e.Message);
         }
+        catch (Exception e)
+        {
+            Debug.LogException(e);
+        }
         Settle();
     }
 
