@@ -481,6 +481,15 @@ public class Cam : MonoBehaviour
         Sculpter.setQuickToolDisplay(false, null);
     }
 
+    void Update()
+    {
+        QuickNavUpdate();
+        if (autoRotate)
+        {
+            transform.parent.Rotate(0, rotSpeed * Time.deltaTime, 0);
+        }
+    }
+
     private void QuickNavUpdate()
     {
         int index = Input.touchCount - 1;

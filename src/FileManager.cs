@@ -67,13 +67,12 @@ public class FileManager : MonoBehaviour
                 warningText.SetActive(true);
                 return;
             }
-
+        }
             if (t != string.Empty) {
                 warningText.transform.GetChild(0).GetComponent<Text>().text = "Invalid file name";
                 selectBtn.GetComponent<Button>().interactable = false;
                 warningText.SetActive(true);
             }
-        }
     }
     string GetDP() {
         string dp = getDefaultPath();

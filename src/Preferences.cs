@@ -74,6 +74,15 @@ public class Preferences : MonoBehaviour {
 		suffix="Prefs_";
 		LoadApplyPrefs(true);
 
+		//stay logged in: "name\npassword\ntrue", kept by user at login
+		string[] account=PlayerPrefs.GetString("user",string.Empty).Split('\n');
+		if(account.Length==3&&account[2]=="true"){
+			user.username_loginfield.text=account[0];
+			user.password_loginfield.text=account[1];
+			stayLoggedIn.isOn=true;
+			StartCoroutine(log());
+		}
+
 		RemoteSettings.Updated+=RemoteSettingsUpdated;
 
 		orientation.onValueChanged.AddListener(delegate{

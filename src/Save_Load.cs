@@ -680,7 +680,7 @@ public class Save_Load : MonoBehaviour
             showWelcome(false);
             if (clearExisting)
             {
-                ObjectsManager.clearALl();
+                ObjectsManager.clearALl(false);
             }
             string savePath = string.Empty;
             if (path == string.Empty)

@@ -926,7 +926,7 @@ public class Sculpter : MonoBehaviour
         #endregion
 
         bool stylusOnlyOn = false;
-        if (Preferences.stylusOnlyMode && Input.touchCount > 0 && Inputs.Touches[Inputs.Touches.Length - 1].type != Inputs.Touch.Type.stylus)
+        if (Preferences.stylusOnlyMode && Input.touchCount > 0 && Inputs.Touches[Input.touchCount - 1].type != Inputs.Touch.Type.stylus)
         {
             stylusOnlyOn = true;
         }

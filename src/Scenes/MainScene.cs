@@ -56,6 +56,10 @@ public static class MainScene
     public static void Build()
     {
         canvas = Scenes.Canvas().transform;
+        // Panels that hide on an outside tap (events) read Inputs' tap timer in LateUpdate before Inputs
+        // resets it for the new tap: in the script order their components come before Inputs.
+        GameObject quickGuide = UI("quickGuide", UI("Manager", canvas).transform, typeof(Image), typeof(events));
+        GameObject prefsMenu = UI("PrefsMenu", UI("Preferences", canvas).transform, typeof(events));
         GameObject background = Node("Background", null, typeof(RectTransform), typeof(Canvas));
         RawImage backgroundImage = UI("backgroundImage", background.transform, typeof(RawImage)).GetComponent<RawImage>();
 
@@ -173,6 +177,7 @@ public static class MainScene
         UI("alpha", sculpter.previewBrushTrack.transform, typeof(RawImage));
         preferences.backgroundImage = backgroundImage;
         preferences.backgrounds = new[] { Blank, Blank };
+        preferences.PrefsMenu = prefsMenu;
         Filled(preferences);
         Options(preferences.orientation, "Portrait", "Landscape left", "Landscape right");
         Options(preferences.background, "Gradient", "Dark gradient", "Color", "Custom");
@@ -193,6 +198,7 @@ public static class MainScene
         cam.rotations = new[] { Vector3.zero, new Vector3(0, 180, 0), new Vector3(0, -90, 0), new Vector3(0, 90, 0), new Vector3(90, 0, 0), new Vector3(-90, 0, 0) };
         cam.zoomSpeed = 10;
         cam.rotSpeed = navigation.rotSpeed = 10;
+        cam.lockRotationOn = true; // Start flips it: the app starts with rotation unlocked
         cam.layermask = (1 << 10) | (1 << 11);
         cam.backgroundCanvas = background.GetComponent<Canvas>();
         Transform camUI = Holder(cam);
@@ -207,12 +213,14 @@ public static class MainScene
         Filled(cam);
         cam.hueSlider.value = 0;
         cam.satSlider.value = cam.valueSlider.value = cam.ContrastSlider.value = 0.5f;
+        foreach (Slider effect in new[] { cam.hueSlider, cam.satSlider, cam.valueSlider, cam.ContrastSlider }) effect.onValueChanged.AddPersistentCall(cam, "setHue");
         cam.FieldOfViewSlider.min = 20;
         cam.FieldOfViewSlider.max = 120;
         cam.FieldOfViewSlider.value = 60;
         cam.FieldOfViewSlider.Onchange.AddPersistentCall(cam, "setFieldOfView");
         Options(cam.projectionDropDown, "Perspective", "Orthographic");
         cam.projectionDropDown.onValueChanged.AddPersistentCall(cam, "setCamMode");
+        cam.autoRotateToggle.isOn = false;
         cam.autoRotateToggle.onValueChanged.AddPersistentCall(cam, "AutoRotate");
         cam.wireframToggle.isOn = false;
         cam.wireframToggle.onValueChanged.AddPersistentCall(cam, "setWireFrame");
@@ -252,6 +260,8 @@ public static class MainScene
         Filled(sculpter);
         sculpter.stg.value = 0.5f;
         sculpter.rad.value = 0.5f;
+        sculpter.stg.onValueChanged.AddPersistentCall(sculpter, "setStrength");
+        sculpter.rad.onValueChanged.AddPersistentCall(sculpter, "setRadius", false);
         sculpter.alphaToggle.isOn = true;
         sculpter.falloffToggle.Onchange.AddPersistentCall(bezier, "UpdateMe");
         sculpter.stg.gameObject.AddComponent<SliderSwitcher>();
@@ -389,6 +399,7 @@ public static class MainScene
         files.warningText = UI("warningText", files.transform);
         UI("Text", files.warningText.transform, typeof(Text));
         files.selectBtn = ((Button)Control(typeof(Button), "selectBtn", files.transform)).gameObject;
+        files.selectBtn.GetComponent<Button>().onClick.AddPersistentCall(files, "selectFile");
         files.backButton = ((Button)Control(typeof(Button), "backButton", files.transform)).gameObject;
         files.imageDisplay = UI("imageDisplay", files.transform);
         UI("image", files.imageDisplay.transform, typeof(RawImage));
@@ -408,6 +419,11 @@ public static class MainScene
         UI("author", work.transform, typeof(Text));
         UI("text", UI("score", work.transform).transform, typeof(Text));
         community.spinner = UI("spinner", community.transform, typeof(Image), typeof(spin));
+        foreach (spin s in community.GetComponentsInChildren<spin>(true))
+        {
+            s.interval = 30; // degrees a step, a step every 0.05 s
+            s.space = 0.05f;
+        }
         Filled(community);
         community.gameObject.SetActive(false);
 
@@ -452,7 +468,7 @@ public static class MainScene
         manager.objectsToRefrech = new GameObject[0];
         manager.loading = UI("loading", managerUI);
         manager.castBlocker = UI("castBlocker", managerUI, typeof(Image), typeof(clickEvent));
-        manager.quickGuide = UI("quickGuide", managerUI, typeof(Image), typeof(events));
+        manager.quickGuide = quickGuide;
         events guide = manager.quickGuide.GetComponent<events>();
         guide.hideOnClickOutside = true;
         guide.containerRect = UI("page", manager.quickGuide.transform).GetComponent<RectTransform>();
@@ -464,6 +480,7 @@ public static class MainScene
         aboutOutside.myEvent.AddPersistentCall(manager, "showAbout");
         Hide(manager.quickGuide, manager.about, manager.donationMenu, manager.sculpttoolsMenu);
 
+        iap.donateMenu = manager.donationMenu; // one donation panel: Manager shows it, a processed donation hides it
         iap.iapsHolder = UI("iaps", Holder(iap));
         GameObject iapRow = UI("addon", iap.iapsHolder.transform, typeof(Image));
         UI("icon", iapRow.transform, typeof(Image));
@@ -477,7 +494,7 @@ public static class MainScene
         GameObject header = UI("header", toolsPanel.transform, typeof(Image), typeof(DragHeader), typeof(PointerEvents), typeof(alphaCast));
         DragHeader drag = header.GetComponent<DragHeader>();
         drag.lastSiblingObject = UI("last", canvas);
-        drag.Container = toolsPanel.GetComponent<RectTransform>();
+        drag.Container = UI("content", toolsPanel.transform).GetComponent<RectTransform>(); // the panel's body, cut at the screen's bottom
         drag.hasCloseButton = true;
         Filled(drag);
         for (int i = 0; i < 10; i++)
@@ -487,7 +504,7 @@ public static class MainScene
         }
         UI("blink", sculpter.waitingScreen.transform, typeof(Image), typeof(UIblink)).GetComponent<UIblink>().speed = 1;
         Hide(sculpter.waitingScreen, brushes.alphaMenu, sculpter.symmetryPanel);
-        events outside = preferences.PrefsMenu.AddComponent<events>();
+        events outside = prefsMenu.GetComponent<events>();
         outside.hideOnBackspace = true;
         outside.containerRect = preferences.PrefsMenu.GetComponent<RectTransform>();
 

@@ -39,7 +39,7 @@ public class Commands
             switch (words[0])
             {
                 case "call": Call(words[1], words[2..]); break;
-                case "click": Done(PointerInput.Click(Active(words[1]))); break;
+                case "click": Done(PointerInput.Click(Active(line.Substring(words[0].Length).Trim()))); break; // a name may hold spaces ("Vertex paint")
                 case "type": Done(PointerInput.Type(Active(words[1]).GetComponent<InputField>(), rest)); break;
                 case "choose": Done(PointerInput.Choose(Active(words[1]).GetComponent<Dropdown>(), int.Parse(words[2]))); break;
                 case "slide": Done(PointerInput.Slide(Active(words[1]).GetComponent<Slider>(), float.Parse(words[2], CultureInfo.InvariantCulture))); break;
@@ -77,12 +77,14 @@ public class Commands
         if (!done) Console.Out.WriteLine("(nothing happens: the control is off or disabled)");
     }
 
-    /// <summary>Runs frames until the scene settles a moment; while a request is on the wire, frames keep real time.</summary>
+    /// <summary>Runs frames until the scene settles a moment (20 frames without a request on the wire, so that
+    /// requests a coroutine makes one after another count as one wait); while a request is on the wire, frames keep real time.</summary>
     public void Settle()
     {
-        for (int i = 0; i < 20 || (NetworkActivity.pending > 0 && i < 3000); i++)
+        for (int i = 0, quiet = 0; quiet < 20 && i < 3000; i++)
         {
-            if (NetworkActivity.pending > 0) Thread.Sleep(5);
+            quiet = NetworkActivity.pending > 0 ? 0 : quiet + 1;
+            if (quiet == 0) Thread.Sleep(5);
             EngineHost.Frame();
         }
     }

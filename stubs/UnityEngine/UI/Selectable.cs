@@ -47,6 +47,7 @@ namespace UnityEngine.UI
         }
     }
 
+    [RequireComponent(typeof(RectTransform))]
     public class Selectable : UIBehaviour
     {
         [SerializeField] bool m_Interactable = true;

@@ -1,0 +1,246 @@
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using Xunit;
+
+public class ObjectsTests
+{
+    const string Dialog = "Canvas/Message(Clone)/buttons/";
+    const string Prims = "Canvas/PrimitiveManager/";
+    const string Row = "Canvas/ObjectsManager/objectsList/container/object(Clone)";
+
+    static ObjectsManager Objects { get { return App.Get<ObjectsManager>(); } }
+
+    /// <summary>Picks primitive i in the prims list (0-3 primitives, 4 the base mesh) and creates it.</summary>
+    static void Create(App app, int i)
+    {
+        app.Run("call PrimitiveManager.showPrims", "call PrimitiveManager.loadPrims " + (i < 4 ? 0 : 1));
+        Transform list = Commands.Find(Prims + "primsList/container").transform;
+        PointerInput.Click(list.GetChild(i < 4 ? i + 1 : 1).GetChild(0).gameObject);
+        app.Run("call PrimitiveManager.createNow");
+    }
+
+    static string Screen(Vector3 world)
+    {
+        Vector3 p = Camera.main.WorldToScreenPoint(world);
+        return (int)p.x + " " + (int)p.y;
+    }
+
+    static void LongPress(App app, int row, int item)
+    {
+        app.Run("touch down 40 40", "call ObjectsManager.showPopUp " + row, "wait 0.5");
+        Assert.True(Objects.popUp.activeSelf);
+        app.Run("touch up 40 40", "call ObjectsManager.popSelectedItem " + item);
+    }
+
+    static void AssertNear(Vector3 expected, Vector3 actual)
+    {
+        Assert.True(Vector3.Distance(expected, actual) < 0.01f, expected + " != " + actual);
+    }
+
+    [Fact]
+    public void NewProjectAndExitAskOnlyWhenThereAreUnsavedChanges()
+    {
+        using App app = new App();
+        GameObject first = Objects.objects[0].go;
+        app.Run("call Manager.newSession");
+        Assert.False(first);
+        Assert.Single(Objects.objects);
+        Assert.Throws<System.ArgumentException>(() => Commands.Find("Canvas/Message(Clone)"));
+
+        Create(app, 2);
+        app.Run("call Manager.newSession");
+        Assert.Contains("title \"Unsaved changes\"", app.Run("show Canvas/Message(Clone)"));
+        app.Run("click " + Dialog + "no");
+        Assert.Equal(2, Objects.objects.Count);
+        app.Run("call Manager.newSession", "click " + Dialog + "yes");
+        Assert.Equal(new[] { "Sphere" }, Objects.objects.Select(o => o.go.name));
+        Assert.True(Save_Load.saved);
+
+        app.Run("call Manager.exit", "click " + Dialog + "yes"); // the saved project's dialog: labelled "No"
+        Assert.False(EngineHost.quitRequested);
+        Create(app, 1);
+        app.Run("call Manager.exit");
+        Assert.Contains("You have unsaved changes", app.Run("show Canvas/Message(Clone)"));
+        app.Run("click " + Dialog + "yes");
+        Assert.True(EngineHost.quitRequested);
+    }
+
+    [Fact]
+    public void EachPrimitiveAndTheBaseMeshIsCreatedFromThePrimsList()
+    {
+        using App app = new App();
+        string[] names = { "Sphere", "Plane", "Cube", "Torus", "Pebble" };
+        int[] verts = { 642, 121, 602, 1152, 6 };
+        for (int i = 0; i < 5; i++)
+        {
+            Create(app, i);
+            ObjectsManager.Objects o = Objects.objects[i + 1];
+            Assert.Equal(names[i], o.go.name);
+            Assert.Equal(verts[i], o.mesh.vertexCount);
+            Assert.Equal(i + 1, Objects.currentSculpterIndex);
+            Assert.Equal(names[i], Commands.Find(Row).transform.parent.GetChild(i + 2).GetChild(0).GetComponent<UnityEngine.UI.Text>().text);
+        }
+        Assert.False(Objects.PrimitiveManager.primsPanel.activeSelf);
+    }
+
+    [Fact]
+    public void DragCreatePlacesTheNewObjectAtTheHitPointWithTheChosenMirror()
+    {
+        using App app = new App();
+        app.Run("click " + Prims + "primMirrorX", "click " + Prims + "primMirrorY", "click " + Prims + "dragCreate");
+        Assert.Equal(1, PrimitiveManager.mirrorIndex);
+        app.Run("call PrimitiveManager.createNow");
+        Assert.True(Objects.PrimitiveManager.creatingPanel.activeSelf);
+        string from = Screen(new Vector3(0.5f, 0.5f, 0));
+        app.Run("drag " + from + " " + from.Split(' ')[0] + " " + (int.Parse(from.Split(' ')[1]) + 150));
+
+        Assert.Equal(2, Objects.objects.Count);
+        ObjectsManager.Objects made = Objects.objects[1];
+        Vector3 p = made.go.transform.position;
+        Assert.InRange(p.magnitude, 0.99f, 1.01f);
+        Assert.True(p.x > 0.3f && p.y > 0.3f && p.z < 0, p.ToString());
+        AssertNear(Vector3.one * 1.5f, made.go.transform.localScale);
+        AssertNear(p, made.Position);
+        Assert.Equal(1, made.mirrorAxes);
+        AssertNear(new Vector3(p.x, -p.y, p.z), made.mirror.transform.position);
+        Assert.False(PrimitiveManager.isDrag);
+        Assert.False(Objects.PrimitiveManager.creatingPanel.activeSelf);
+
+        app.Run("click " + Prims + "primMirrorY");
+        Assert.Equal(-1, PrimitiveManager.mirrorIndex);
+    }
+
+    [Fact]
+    public void ContinuousDragCreateWithMergeJoinsEachNewObjectIntoTheFirst()
+    {
+        using App app = new App();
+        app.Run("click " + Prims + "dragCreate", "click " + Prims + "continuousTog", "click " + Prims + "mergeTog", "call PrimitiveManager.createNow");
+        foreach (float y in new[] { 0.5f, -0.5f, 0 })
+        {
+            string at = Screen(new Vector3(-0.5f, y, 0));
+            app.Run("drag " + at + " " + (int.Parse(at.Split(' ')[0]) - 50) + " " + at.Split(' ')[1]);
+        }
+        Assert.Equal(2, Objects.objects.Count);
+        Assert.Equal(3 * 642, Objects.objects[1].mesh.vertexCount);
+        Assert.True(PrimitiveManager.isDrag);
+    }
+
+    [Fact]
+    public void ObjectsListSelectsARowAndShowsOrHidesItsObject()
+    {
+        using App app = new App();
+        Create(app, 2);
+        app.Run("click " + Row);
+        Assert.Equal(0, Objects.currentSculpterIndex);
+        Assert.Equal(10, Objects.objects[0].go.layer);
+        Assert.Equal(11, Objects.objects[1].go.layer);
+        Assert.True(Commands.Find(Row + "/highlight").activeSelf);
+        app.Run("click " + Row + "/showHide");
+        Assert.False(Objects.objects[0].go.activeSelf);
+        Assert.False(Objects.objects[0].active);
+        app.Run("click " + Row + "/showHide");
+        Assert.True(Objects.objects[0].go.activeSelf);
+    }
+
+    [Fact]
+    public void LongPressMenuGoesToSubdividesRenamesAndDuplicates()
+    {
+        using App app = new App();
+        app.Run("type Canvas/MeshManager/posX 5");
+        LongPress(app, 0, 0);
+        AssertNear(new Vector3(5, 0, 0), Objects.camAxes.transform.position);
+        LongPress(app, 0, 1);
+        app.Run("wait 1");
+        Assert.Equal(642 + 1920, Objects.objects[0].mesh.vertexCount);
+        LongPress(app, 0, 2);
+        app.Run("keyboard Rock");
+        Assert.Equal("Rock", Objects.objects[0].go.name);
+        Assert.Contains("name \"Rock\"", app.Run("show Canvas/ObjectsManager"));
+        LongPress(app, 0, 7);
+        Assert.Equal(2, Objects.objects.Count);
+        ObjectsManager.Objects copy = Objects.objects[1];
+        Assert.Equal("Rock", copy.go.name);
+        Assert.Equal(2562, copy.mesh.vertexCount);
+        AssertNear(new Vector3(5, 0, 0), copy.go.transform.position);
+        Assert.NotSame(Objects.objects[0].mesh, copy.mesh);
+    }
+
+    [Fact]
+    public void LongPressMenuResetsTheTransformAndDeletesAfterTheDialog()
+    {
+        using App app = new App();
+        app.Run("type Canvas/MeshManager/posY 2", "type Canvas/MeshManager/scaleX 3", "type Canvas/MeshManager/rotZ 40");
+        Transform t = Objects.objects[0].go.transform;
+        LongPress(app, 0, 4);
+        AssertNear(Vector3.zero, t.position);
+        AssertNear(new Vector3(3, 1, 1), t.localScale);
+        LongPress(app, 0, 5);
+        AssertNear(Vector3.one, t.localScale);
+        Assert.InRange(t.eulerAngles.z, 39.9f, 40.1f);
+        LongPress(app, 0, 6);
+        AssertNear(Vector3.zero, t.eulerAngles);
+        AssertNear(Vector3.one, Objects.objects[0].Scale);
+
+        LongPress(app, 0, 3);
+        Assert.Contains("title \"Delete Sphere\"", app.Run("show Canvas/Message(Clone)"));
+        app.Run("click " + Dialog + "no"); // the button labelled "Yes"
+        Assert.Empty(Objects.objects);
+        Assert.False(t);
+    }
+
+    [Fact]
+    public void MirrorReflectsTheObjectAcrossEachAxisAndIsExportedAsASecondObject()
+    {
+        using App app = new App();
+        app.Run("type Canvas/MeshManager/posX 2", "type Canvas/MeshManager/posY 1", "type Canvas/MeshManager/posZ 3");
+        ObjectsManager.Objects o = Objects.objects[0];
+        Vector3[] reflected = { new Vector3(-2, 1, 3), new Vector3(2, -1, 3), new Vector3(2, 1, -3) };
+        for (int axis = 0; axis < 3; axis++)
+        {
+            app.Run("call Mirror.mirrorObject " + axis);
+            Assert.Equal(axis, o.mirrorAxes);
+            AssertNear(reflected[axis], o.mirror.transform.position);
+            Assert.Equal(-1, o.mirror.transform.localScale[axis]);
+            Assert.Same(o.mesh, o.mirror.GetComponent<MeshFilter>().sharedMesh);
+        }
+        app.Run("call Save_Load.showExportMenu 0", "type Canvas/Save_Load/exportName both", "call Save_Load.ExportMesh");
+        string[] obj = File.ReadAllLines(Path.Combine(app.Folder, "Exports", "both.obj"));
+        Assert.Equal(new[] { "o Sphere.001", "o Sphere.002" }, obj.Where(l => l.StartsWith("o ")));
+        Assert.Equal(2 * 642, obj.Count(l => l.StartsWith("v ")));
+        Assert.Equal(2 * 1280, obj.Count(l => l.StartsWith("f ")));
+        Assert.Contains(obj.Skip(obj.ToList().IndexOf("o Sphere.002")), l => l.StartsWith("v 2 1 -4 "));
+
+        GameObject mirror = o.mirror;
+        app.Run("call Mirror.mirrorObject 2");
+        Assert.Equal(-1, o.mirrorAxes);
+        Assert.Null(o.mirror);
+        Assert.False(mirror);
+    }
+
+    [Fact]
+    public void UndoAndRedoRestoreThePreviousAndNextStates()
+    {
+        using App app = new App();
+        ObjectsManager.Objects o = Objects.objects[0];
+        app.Run("type Canvas/MeshManager/posX 2");
+        Vector3[] before = o.mesh.vertices;
+        string at = Screen(new Vector3(1.5f, 0.3f, 0));
+        app.Run("drag " + at + " " + Screen(new Vector3(2.5f, 0.3f, 0)));
+        Assert.NotEqual(before, o.mesh.vertices);
+        Vector3[] stroke = o.mesh.vertices;
+
+        app.Run("call ObjectsManager.undoRedo -1");
+        Assert.Equal(before, o.mesh.vertices);
+        app.Run("call ObjectsManager.undoRedo -1");
+        AssertNear(Vector3.zero, o.go.transform.position);
+        Assert.Equal("0", MeshManager.instance.positionInput[0].text);
+        Assert.Equal(0.2f, Objects.undoBtn.colors.normalColor.a, 3);
+        Assert.Equal(1f, Objects.redoBtn.colors.normalColor.a, 3);
+        app.Run("call ObjectsManager.undoRedo 1", "call ObjectsManager.undoRedo 1");
+        AssertNear(new Vector3(2, 0, 0), o.go.transform.position);
+        Assert.Equal(stroke, o.mesh.vertices);
+        Assert.Equal(0.2f, Objects.redoBtn.colors.normalColor.a, 3);
+    }
+}

@@ -1,0 +1,451 @@
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using StbImageSharp;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+using Xunit;
+
+public class ScreenTests
+{
+    static GameObject Find(string path) { return Commands.Find(path); }
+
+    static ImageResult Decode(string path)
+    {
+        return ImageResult.FromMemory(File.ReadAllBytes(path), ColorComponents.RedGreenBlueAlpha);
+    }
+
+    static byte[] Pixel(ImageResult image, int x, int y)
+    {
+        int i = (y * image.Width + x) * 4;
+        return image.Data.Skip(i).Take(4).ToArray();
+    }
+
+    [Fact]
+    public void RenderSavesJpgOrTransparentPngSharesAndEdits()
+    {
+        using App app = new App();
+        Cam cam = App.Get<Cam>();
+        app.Run("call Cam.render", "wait 1");
+        Assert.True(cam.saveRenderBtn.interactable);
+        Assert.Contains("Render has been saved", app.Run("call Cam.saveRenderNow", "wait 1", "show"));
+        ImageResult jpg = Decode(Path.Combine(app.Folder, "Renders", "untitled_Render_00001.jpg"));
+        Assert.Equal(1280, jpg.Height);
+        // The logo (blank white art) lightens the bottom right corner, left of a margin.
+        Assert.True(Pixel(jpg, 693, 1279)[2] > Pixel(jpg, 600, 1279)[2] + 30);
+
+        // The edit panel: the first section starts open, the others folded; a tap on a header flips it.
+        app.Run("call Cam.editRender");
+        Assert.True(cam.editingPanel.activeSelf);
+        Assert.False(cam.opsPanel.activeSelf);
+        RectTransform effects = Find("Canvas/RenderEditing/content/SubEffects").GetComponent<RectTransform>();
+        RectTransform background = Find("Canvas/RenderEditing/content/SubBackground").GetComponent<RectTransform>();
+        Assert.Equal(new[] { 300f, 60 }, new[] { effects.sizeDelta.y, background.sizeDelta.y });
+        app.Run("click Canvas/RenderEditing/content/SubBackground/Background", "click Canvas/RenderEditing/content/SubEffects/Effects");
+        Assert.Equal(new[] { 60f, 300 }, new[] { effects.sizeDelta.y, background.sizeDelta.y });
+
+        // Colour effects: a field clamps to the slider's range.
+        app.Run("type Canvas/Cam/hue 2", "slide Canvas/Cam/satSlider 0.25", "call Cam.setHue");
+        Assert.Equal(1, cam.hueSlider.value);
+        Assert.Equal(1, cam.hsvRenderMat.GetFloat("_Hue"));
+        Assert.Equal(0.25f, cam.hsvRenderMat.GetFloat("_Saturation"));
+        Assert.Equal("0.25", cam.colorEffectInputs[1].text);
+        app.Run("call Cam.resetEffects");
+        Assert.Equal(0, cam.hsvRenderMat.GetFloat("_Hue"));
+
+        // A transparent background renders again and saves a PNG without the logo.
+        app.Run("click Canvas/Cam/transparentTog", "wait 1", "call Cam.saveRenderNow", "wait 1");
+        Assert.True(cam.editingPanel.activeSelf);
+        ImageResult png = Decode(Path.Combine(app.Folder, "Renders", "untitled_Render_00002.png"));
+        Assert.Equal(0, Pixel(png, 693, 1279)[3]);
+
+        string log = app.Run("call Cam.shareRenderNow", "wait 1");
+        Assert.True(File.Exists(Cam.currentTempRenderPath));
+        Assert.Contains("Main.filePath(\"" + Cam.currentTempRenderPath + "\")", log);
+        Assert.Contains("Main.initialize(com.unity3d.player.UnityPlayerActivity, 0)", log);
+    }
+
+    [Fact]
+    public void TurntableGifIsRecordedToTheChosenFile()
+    {
+        using App app = new App();
+        Transform axes = App.Get<ObjectsManager>().camAxes.transform;
+        app.Run("call Cam.setViewRotaion 2", "call GifRecorder.startRecording");
+        Assert.Equal("untitled", Find("Canvas/FileManager/savingFileInput").GetComponent<InputField>().text);
+        app.Run("type Canvas/FileManager/savingFileInput turn", "click Canvas/FileManager/selectBtn", "wait 8");
+        Assert.Equal(270, axes.eulerAngles.y, 3);
+        Assert.False(App.Get<GifRecorder>().waitScreen.activeSelf);
+
+        using FileStream stream = File.OpenRead(Path.Combine(app.Folder, "turn.gif"));
+        AnimatedFrameResult[] frames = ImageResult.AnimatedGifFramesFromStream(stream, ColorComponents.RedGreenBlueAlpha).ToArray();
+        // A frame every 5 degrees from 0 to 360, half the screen's size, the render camera's background.
+        Assert.Equal(73, frames.Length);
+        Assert.Equal(360, frames[0].Width);
+        Assert.Equal(640, frames[0].Height);
+        Color32 background = App.Get<Cam>().RenderCam.backgroundColor;
+        byte[] pixel = Pixel(frames[72], 10, 10);
+        Assert.InRange(pixel[0], background.r - 8, background.r + 8);
+        Assert.InRange(pixel[2], background.b - 8, background.b + 8);
+    }
+
+    [Fact]
+    public void CameraViewsZoomFieldOfViewProjectionAndFields()
+    {
+        using App app = new App();
+        Cam cam = App.Get<Cam>();
+        Transform axes = cam.transform.parent;
+        app.Run("call Cam.setViewRotaion 2");
+        Assert.Equal(270, axes.eulerAngles.y, 3);
+        Assert.Equal("270", cam.rotationInput[1].text);
+        // Past the presets the view turns to the opposite side.
+        app.Run("call Cam.setViewRotaion 6");
+        Assert.Equal(90, axes.eulerAngles.y, 3);
+        app.Run("type Canvas/Cam/camRotY 45", "type Canvas/Cam/camPosX 3");
+        Assert.Equal(45, axes.eulerAngles.y, 3);
+        Assert.Equal(new Vector3(3, 0, 0), axes.position);
+        app.Run("call Cam.resetPosition");
+        Assert.Equal(Vector3.zero, axes.position);
+        Assert.Equal(-10, cam.transform.localPosition.z, 3);
+
+        app.Run("call Cam.zoomInOut -1", "call Cam.zoomInOut 0");
+        float z = cam.transform.localPosition.z;
+        app.Run("wait 1");
+        Assert.True(z < -10);
+        Assert.Equal(z, cam.transform.localPosition.z);
+        // Zooming in stops at the pivot.
+        app.Run("call Cam.zoomInOut 1", "wait 1", "call Cam.zoomInOut 0");
+        Assert.Equal(0, cam.transform.localPosition.z);
+
+        app.Run("slide Canvas/Cam/FieldOfViewSlider/Slider 80");
+        Assert.Equal(80, cam.cam.fieldOfView);
+        Assert.Equal("80", cam.FieldOfViewSlider.InputField.text);
+        app.Run("type Canvas/Cam/FieldOfViewSlider/InputField 500");
+        Assert.Equal(120, cam.cam.fieldOfView);
+        Assert.Equal("120", cam.FieldOfViewSlider.InputField.text);
+        app.Run("choose Canvas/Cam/projectionDropDown 1");
+        Assert.True(cam.cam.orthographic);
+        Assert.False(cam.FieldOfViewSlider.gameObject.activeSelf);
+
+        app.Run("toggle Canvas/Cam/autoRotateToggle off");
+        Assert.False(cam.autoRotate);
+        float turned = cam.transform.parent.eulerAngles.y;
+        app.Run("toggle Canvas/Cam/autoRotateToggle on", "wait 1");
+        Assert.True(cam.autoRotate);
+        Assert.InRange(Mathf.DeltaAngle(turned, cam.transform.parent.eulerAngles.y), 10, 30);
+        app.Run("toggle Canvas/Cam/autoRotateToggle off");
+        app.Run("call Cam.QuickNav 1");
+        Image display = App.Get<Sculpter>().quickToolDisplay;
+        Assert.True(display.gameObject.activeSelf);
+        Assert.Same(cam.quickNavButtons[1].image.sprite, display.sprite);
+        app.Run("call Cam.QuickNavOff");
+        Assert.False(display.gameObject.activeSelf);
+    }
+
+    /// <summary>Puts fingers 0.. at the given points in one frame (a gesture of several fingers).</summary>
+    static void Fingers(App app, TouchPhase phase, params Vector2[] at)
+    {
+        for (int i = 0; i < at.Length; i++) Input.SetTouch(i, phase, at[i]);
+        app.Player.Frames(1);
+    }
+
+    [Fact]
+    public void TouchesRotatePanAndPinchTheCamera()
+    {
+        using App app = new App();
+        Cam cam = App.Get<Cam>();
+        Transform axes = cam.transform.parent;
+        // One finger on empty space turns the view, unless rotation is locked.
+        app.Run("drag 50 1200 250 1200");
+        Assert.Equal(66.67f, axes.eulerAngles.y, 1);
+        app.Run("call Cam.lockRotation", "drag 50 1200 250 1200", "call Cam.lockRotation");
+        Assert.Equal(66.67f, axes.eulerAngles.y, 1);
+        Assert.False(cam.lockRotationOn);
+
+        // Two fingers moving apart pinch the camera in.
+        Fingers(app, TouchPhase.Began, new Vector2(300, 640), new Vector2(420, 640));
+        Fingers(app, TouchPhase.Moved, new Vector2(250, 640), new Vector2(470, 640));
+        Fingers(app, TouchPhase.Ended, new Vector2(250, 640), new Vector2(470, 640));
+        Assert.Equal(-10 + 100 / 30f, cam.transform.localPosition.z, 3);
+        Assert.Equal(66.67f, axes.eulerAngles.y, 1);
+
+        // Two fingers moving together turn the view about the screen's horizontal axis.
+        Quaternion before = axes.rotation;
+        Fingers(app, TouchPhase.Began, new Vector2(300, 400), new Vector2(420, 400));
+        Fingers(app, TouchPhase.Moved, new Vector2(300, 460), new Vector2(420, 460));
+        Fingers(app, TouchPhase.Ended, new Vector2(300, 460), new Vector2(420, 460));
+        Assert.Equal(20, Quaternion.Angle(before, axes.rotation), 2);
+
+        // Three fingers pan the pivot.
+        Vector2[] three = { new Vector2(200, 400), new Vector2(300, 400), new Vector2(400, 400) };
+        Fingers(app, TouchPhase.Began, three);
+        Fingers(app, TouchPhase.Moved, three.Select(p => p + new Vector2(300, 0)).ToArray());
+        Fingers(app, TouchPhase.Ended, three.Select(p => p + new Vector2(300, 0)).ToArray());
+        Assert.Equal(1, axes.position.magnitude, 3);
+    }
+
+    /// <summary>Taps the file manager's row that shows the label, then settles.</summary>
+    static void ClickRow(App app, string label)
+    {
+        Transform list = Find("Canvas/FileManager/list/container").transform;
+        Transform row = Enumerable.Range(1, list.childCount - 1).Select(list.GetChild).First(r => r.GetChild(0).GetComponent<Text>().text == label);
+        PointerInput.Click(row.gameObject);
+        app.Player.Settle();
+    }
+
+    static void WritePng(string path, int width, int height, Color32 color)
+    {
+        Texture2D t = new Texture2D(width, height);
+        t.SetPixels32(Enumerable.Repeat(color, width * height).ToArray());
+        File.WriteAllBytes(path, t.EncodeToPNG());
+    }
+
+    [Fact]
+    public void ReferenceImageIsLoadedSetUpAndKeptInTheProject()
+    {
+        using App app = new App();
+        References refs = App.Get<References>();
+        string png = Path.Combine(app.Folder, "ref.png");
+        WritePng(png, 4, 2, new Color32(255, 0, 0, 255));
+        app.Run("call References.showRefsMenu", "click Canvas/References/refDisplay");
+        ClickRow(app, "ref.png");
+        app.Run("click Canvas/FileManager/selectBtn");
+        Assert.Equal(png, refs.refs[0].path);
+        Texture front = refs.refDisplay.GetComponent<RawImage>().texture;
+        Assert.Equal(4, front.width);
+        Assert.Same(front, refs.refs[0].mat.mainTexture);
+        Assert.Equal(1, refs.refs[0].mat.GetFloat("_hasRef"));
+        Assert.True(refs.removeBtn.interactable);
+
+        app.Run("type Canvas/References/widthField 2", "type Canvas/References/offsetXField 1", "click Canvas/References/enableTog",
+            "call References.chnageOpacity 0.5", "choose Canvas/References/renderMode 1");
+        Assert.Equal(new Vector3(-2, 1, -1), refs.referencePlanes[0].transform.localScale);
+        Assert.Equal(new Vector3(1, 0, 20), refs.referencePlanes[0].transform.position);
+        Assert.False(refs.referencePlanes[0].activeSelf);
+        Assert.Equal(0.5f, refs.refs[0].mat.GetFloat("_opacityValue"));
+        Assert.Same(refs.frontShader, refs.refs[0].mat.shader);
+        Assert.Equal(3005, refs.refs[0].mat2.renderQueue);
+
+        app.Run("call Save_Load.showSaveProjectMenu on", "type Canvas/Save_Load/SaveProjectMenu/Menu/InputField withRef", "call Save_Load.saveNewProject", "wait 1",
+            "call Manager.newSession", "wait 1");
+        Assert.Equal(string.Empty, refs.refs[0].path);
+        app.Run("call Save_Load.showLoadProjectMenu on", "click Canvas/Save_Load/loadProjects/project(Clone)", "call Save_Load.openProject", "wait 2");
+        Assert.Equal(png, refs.refs[0].path);
+        Assert.Equal(4, refs.refDisplay.GetComponent<RawImage>().texture.width);
+        Assert.Equal(2, refs.refs[0].width);
+        Assert.Equal(1, refs.refs[0].offset.x);
+        Assert.False(refs.refs[0].active);
+
+        app.Run("call References.remove 0");
+        Assert.Equal(string.Empty, refs.refs[0].path);
+        Assert.Null(refs.refDisplay.GetComponent<RawImage>().texture);
+        Assert.Equal(0, refs.refs[0].mat.GetFloat("_hasRef"));
+        Assert.False(refs.removeBtn.interactable);
+    }
+
+    [Fact]
+    public void PreferencesCancelApplyAndPersistAcrossARestart()
+    {
+        App app = new App();
+        Preferences prefs = App.Get<Preferences>();
+        app.Run("call Preferences.showPrefs", "choose Canvas/Preferences/background 0", "click Canvas/Preferences/RenderWatermarkTog", "call Preferences.cancel");
+        Assert.False(prefs.PrefsMenu.activeSelf);
+        Assert.Equal(2, prefs.background.value);
+        Assert.True(prefs.RenderWatermarkTog.isOn);
+
+        string matcaps = Path.Combine(app.Folder, "MyMatcaps");
+        Directory.CreateDirectory(matcaps);
+        WritePng(Path.Combine(matcaps, "m.png"), 4, 4, new Color32(90, 90, 200, 255));
+        WritePng(Path.Combine(app.Folder, "back.png"), 6, 2, new Color32(0, 200, 0, 255));
+        app.Run("call Preferences.showPrefs", "choose Canvas/Preferences/orientation 1");
+        // A phone asks before turning to landscape.
+        Assert.Contains("landscape mode is meant for devices with big screens", Commands.Show("Canvas"));
+        app.Run("click Canvas/Message(Clone)/buttons/yes", "choose Canvas/Preferences/background 3", "call Preferences.setBackgroundPath");
+        ClickRow(app, "back.png");
+        app.Run("click Canvas/FileManager/selectBtn", "call Preferences.setMatcapsPath", "call FileManager.Back");
+        ClickRow(app, "MyMatcaps");
+        // No render yet, so no Renders folder: the file manager opens the app folder.
+        app.Run("click Canvas/FileManager/selectBtn", "call Preferences.setRendersPath");
+        ClickRow(app, "MyMatcaps");
+        app.Run("click Canvas/FileManager/selectBtn");
+        prefs.backgroundColorPicker.Color = new Color32(10, 20, 30, 255); // as the colour picker leaves it
+        Assert.Contains("Analytics: Ads State=Reduced", app.Run("choose Canvas/Preferences/adsDrop 1"));
+        app.Run("click Canvas/Preferences/showRecent", "click Canvas/Preferences/RenderWatermarkTog", "click Canvas/Preferences/startWithEmptySceneTog",
+            "click Canvas/Preferences/stylusOnlyModeTog", "call Preferences.applyPrefs");
+        Assert.False(prefs.PrefsMenu.activeSelf);
+        Assert.Equal(6, prefs.backgroundImage.texture.width);
+        Assert.Single(App.Get<ObjectsManager>().objects);
+
+        // A finger stroke does not sculpt in stylus only mode.
+        Vector3[] before = App.Get<ObjectsManager>().objects[0].mesh.vertices;
+        app.Run("drag 340 640 380 640");
+        Assert.Equal(before, App.Get<ObjectsManager>().objects[0].mesh.vertices);
+
+        app.Dispose();
+        using App again = new App(app.DataRoot);
+        prefs = App.Get<Preferences>();
+        Assert.Empty(App.Get<ObjectsManager>().objects);
+        Assert.False(App.Get<Save_Load>().welcome.activeSelf);
+        Assert.Equal(ScreenOrientation.LandscapeLeft, Screen.orientation);
+        Assert.Equal(6, prefs.backgroundImage.texture.width);
+        Assert.Equal(new Color32(10, 20, 30, 255), (Color32)prefs.backgroundImage.color);
+        Assert.False(Preferences.renderWatermark);
+        Assert.True(Preferences.stylusOnlyMode);
+        Assert.Equal(1, prefs.adsDrop.value);
+        Assert.Equal(matcaps + "/", Preferences.rendersPath);
+        Assert.Single(AssetsLoader.matcapsLoaded);
+    }
+
+    static Transform[] AddOnRows(IAPmanager iap)
+    {
+        Transform holder = iap.iapsHolder.transform;
+        return Enumerable.Range(1, holder.childCount - 1).Select(holder.GetChild).ToArray();
+    }
+
+    static string[] Prices(IAPmanager iap)
+    {
+        return AddOnRows(iap).Select(r => r.GetChild(2).GetChild(0).GetComponent<Text>().text).ToArray();
+    }
+
+    /// <summary>The billing stand-in is unpaid; only a test may make it paid.</summary>
+    [Fact]
+    public void AddOnsAreListedUnpaidPurchasesFailPaidOnesAreAdded()
+    {
+        using App app = new App();
+        IAPmanager iap = App.Get<IAPmanager>();
+        app.Run("call IAPmanager.loadIaps");
+        Assert.True(iap.iapPanel.activeSelf);
+        Transform[] rows = AddOnRows(iap);
+        Assert.Equal(new[] { "Import formats", "Custom matcaps", "Custom alphas" }, rows.Select(r => r.GetChild(1).GetComponent<Text>().text));
+        Assert.Equal(new[] { "$0.99", "$0.99", "$0.99" }, Prices(iap));
+
+        string log = app.Run("click Canvas/IAPmanager/iaps/addon(Clone)/buy", "call Manager.showDonationMenu on", "call IAPmanager.Donation1",
+            "call IAPmanager.Donation5", "call IAPmanager.Donation10", "call IAPmanager.RestorePurchases");
+        foreach (string id in new[] { "import_formats", "donation1", "donation5", "donation10" }) Assert.Contains("purchase of " + id + " failed", log);
+        Assert.Contains("RestorePurchases FAIL. Not supported", log);
+        Assert.Equal(new[] { "$0.99", "$0.99", "$0.99" }, Prices(iap));
+        Assert.False(IAPmanager.check.import_formats());
+        Assert.True(iap.donateMenu.activeSelf);
+
+        FieldInfo paid = typeof(UnityEngine.Purchasing.UnityPurchasing).GetField("paid", BindingFlags.NonPublic | BindingFlags.Static);
+        paid.SetValue(null, true);
+        try
+        {
+            app.Run("click Canvas/IAPmanager/iaps/addon(Clone)/buy", "call IAPmanager.Donation5");
+        }
+        finally
+        {
+            paid.SetValue(null, false);
+        }
+        Assert.Equal(new[] { "Added", "$0.99", "$0.99" }, Prices(iap));
+        Assert.True(IAPmanager.check.import_formats());
+        Assert.False(iap.donateMenu.activeSelf);
+    }
+
+    [Fact]
+    public void InterstitialAdIsShownAfterAnActionOnceLoaded()
+    {
+        using App app = new App();
+        Assert.DoesNotContain("Ad: interstitial shown", app.Run("call Manager.newSession", "wait 1"));
+        // The loader asks for an ad three minutes after start.
+        app.Run("wait 200");
+        Assert.Contains("Ad: interstitial shown", app.Run("call ObjectsManager.undoRedo -1", "wait 1"));
+        Assert.False(App.Get<a_d>().waitAdScreen.activeSelf);
+        Assert.DoesNotContain("Ad: interstitial shown", app.Run("call ObjectsManager.undoRedo 1", "wait 1"));
+    }
+
+    [Fact]
+    public void MenuScreensLinksAndOutsideTaps()
+    {
+        using App app = new App();
+        Manager manager = App.Get<Manager>();
+        bool grid = manager.grid.activeSelf;
+        app.Run("call Manager.showHideGrid");
+        Assert.NotEqual(grid, manager.grid.activeSelf);
+
+        string log = app.Run("call Manager.facebookGroup", "call Manager.sendMail", "call Manager.sendFeedback 1", "call Manager.shareIt");
+        Assert.Contains("OpenURL: https://www.facebook.com/groups/SculptPlus/", log);
+        Assert.Contains("OpenURL: mailto:contact@cylemex.net", log);
+        Assert.Contains("OpenURL: mailto:feedback@cylemex.net?subject=[sculpt+][Feature]", log);
+        Assert.Contains("Main.initialize(com.unity3d.player.UnityPlayerActivity, 4)", log);
+
+        // About and the quick guide stay up for a tap on their page and go for a tap outside it.
+        foreach (string show in new[] { "call Manager.showAbout", "call Manager.showGuideNow on" })
+        {
+            app.Run(show);
+            GameObject screen = show.EndsWith("on") ? manager.quickGuide : manager.about;
+            Vector2 page = PointerInput.ScreenPosition(screen.transform.Find("page").gameObject);
+            app.Run("wait 1", "touch down " + page.x + " " + page.y, "touch up " + page.x + " " + page.y, "wait 1");
+            Assert.True(screen.activeSelf);
+            app.Run("touch down 5 5", "touch up 5 5");
+            Assert.False(screen.activeSelf);
+        }
+    }
+
+    [Fact]
+    public void ImageViewerShowsTheTappedRender()
+    {
+        using App app = new App();
+        ImageViewer viewer = App.Get<ImageViewer>();
+        app.Run("call Cam.render", "wait 1", "click Canvas/Cam/RenderImage");
+        Assert.True(viewer.gameObject.activeSelf);
+        Assert.Same(App.Get<Cam>().RenderImage.texture, viewer.imageDisplay.texture);
+        Vector2 size = viewer.imageDisplayRect.sizeDelta;
+        // Two fingers moving apart zoom in, up to twice the size.
+        Fingers(app, TouchPhase.Began, new Vector2(300, 640), new Vector2(420, 640));
+        Fingers(app, TouchPhase.Moved, new Vector2(200, 640), new Vector2(520, 640));
+        Fingers(app, TouchPhase.Ended, new Vector2(200, 640), new Vector2(520, 640));
+        Assert.Equal(size * 2, viewer.imageDisplayRect.sizeDelta);
+        app.Run("call ImageViewer.close");
+        Assert.False(viewer.gameObject.activeSelf);
+        Assert.Null(viewer.imageDisplay.texture);
+    }
+
+    [Fact]
+    public void StatusDebuggerAndWidgets()
+    {
+        using App app = new App();
+        SystemStatus status = App.Get<SystemStatus>();
+        Assert.Matches(@"^\d\d:\d\d$", status.timeText.text);
+        Assert.Equal(SystemInfo.batteryLevel, status.batterieRect.localScale.x);
+        Debugger.Log("fps", "30 fps");
+        app.Run("wait 0.1");
+        Assert.Equal("30 fps\n", App.Get<Debugger>().textContent.text);
+
+        // A switch flips and tells its handler.
+        myToggle culling = Find("Canvas/Sculpter/backFaceCulling").GetComponent<myToggle>();
+        bool on = culling.isOn;
+        app.Run("click Canvas/Sculpter/backFaceCulling");
+        Assert.Equal(!on, culling.isOn);
+        Assert.Equal(!on, Sculpter.backFaceCulling);
+
+        // A header drags its panel, which then offers close and reset.
+        GameObject header = Find("Canvas/Mode/sculptToolsPanel/header");
+        Transform panel = header.transform.parent;
+        Vector3 start = panel.position;
+        Vector2 at = PointerInput.ScreenPosition(header);
+        Input.SetTouch(0, TouchPhase.Began, at);
+        app.Player.Frames(1);
+        PointerInput.Down(header);
+        Input.SetTouch(0, TouchPhase.Moved, at + new Vector2(100, -200));
+        app.Player.Frames(1);
+        PointerInput.Drag(header, new Vector2(100, -200));
+        app.Player.Frames(1);
+        PointerInput.Up(header);
+        Input.SetTouch(0, TouchPhase.Ended, at + new Vector2(100, -200));
+        app.Player.Frames(1);
+        Assert.Equal(start + new Vector3(100, -200, 0), panel.position);
+        app.Run("click Canvas/Mode/sculptToolsPanel/resetBtn");
+        Assert.Equal(start, panel.position);
+        Assert.False(panel.Find("closeBtn").gameObject.activeSelf);
+
+        // Spinners turn and blinkers fade while shown.
+        GameObject spinner = App.Get<LoadWork>().spinner, blink = Find("Canvas/Sculpter/waitingScreen/blink");
+        spinner.transform.parent.gameObject.SetActive(true);
+        blink.transform.parent.gameObject.SetActive(true);
+        float alpha = blink.GetComponent<Image>().color.a;
+        app.Run("wait 0.3");
+        Assert.NotEqual(0, spinner.transform.eulerAngles.z);
+        Assert.NotEqual(alpha, blink.GetComponent<Image>().color.a);
+    }
+}

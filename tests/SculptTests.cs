@@ -1,0 +1,364 @@
+// Jobs 5, 8, 9, 10 and 11: sculpt strokes and brush settings, the gizmos and transform fields, the mesh
+// menu, the modes and the shading. The sphere sits at the origin and the main camera looks at it from
+// (0,0,-10), so a drag near the screen centre (360,640) runs over it.
+using System;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using Xunit;
+
+public class SculptTests
+{
+    const string Stroke = "drag 400 640 440 660";
+
+    static Vector3[] Verts() { return App.Get<ObjectsManager>().objects[0].mesh.vertices; }
+
+    /// <summary>Runs the commands and returns how far each vertex of the first object moved.</summary>
+    static Vector3[] Moves(App app, out Vector3[] before, params string[] commands)
+    {
+        Vector3[] b = before = Verts();
+        app.Run(commands);
+        return Verts().Select((v, i) => v - b[i]).ToArray();
+    }
+
+    static int Count(Vector3[] moves) { return moves.Count(m => m.magnitude > 1e-5f); }
+
+    /// <summary>1 when every moved vertex went outward, -1 when every one went inward, 0 otherwise.</summary>
+    static int Direction(Vector3[] before, Vector3[] moves)
+    {
+        int[] signs = moves.Select((m, i) => m.magnitude > 1e-5f ? Math.Sign(Vector3.Dot(m, before[i])) : 0).Where(s => s != 0).ToArray();
+        return signs.Length > 0 && signs.All(s => s == signs[0]) ? signs[0] : 0;
+    }
+
+    /// <summary>How far the moves are from mirror images of each other across the plane normal to an axis.</summary>
+    static float Asymmetry(Vector3[] before, Vector3[] moves, int axis)
+    {
+        float sum = 0;
+        for (int i = 0; i < before.Length; i++)
+        {
+            Vector3 mirror = before[i];
+            mirror[axis] = -mirror[axis];
+            int k = 0;
+            for (int j = 1; j < before.Length; j++) if ((before[j] - mirror).sqrMagnitude < (before[k] - mirror).sqrMagnitude) k = j;
+            Vector3 flipped = moves[i];
+            flipped[axis] = -flipped[axis];
+            sum += (flipped - moves[k]).magnitude;
+        }
+        return sum;
+    }
+
+    /// <summary>A data root whose app folder holds a black image in Sculpt+/folder, loaded at start.</summary>
+    static string RootWithBlackImage(string folder)
+    {
+        string root = Path.Combine(Path.GetTempPath(), "sculpt-tests", Guid.NewGuid().ToString("N"));
+        Directory.CreateDirectory(Path.Combine(root, "Sculpt+", folder));
+        Texture2D black = new Texture2D(4, 4);
+        black.SetPixels32(Enumerable.Repeat(new Color32(0, 0, 0, 255), 16).ToArray());
+        File.WriteAllBytes(Path.Combine(root, "Sculpt+", folder, "black.png"), black.EncodeToPNG());
+        return root;
+    }
+
+    /// <summary>A tap on a UI object that has no unique path (copies of a template).</summary>
+    static void Click(App app, GameObject target)
+    {
+        Assert.True(PointerInput.Click(target));
+        app.Player.Settle();
+    }
+
+    static void Near(Vector3 expected, Vector3 actual)
+    {
+        Assert.True(Vector3.Distance(expected, actual) < 1e-3f, expected + " != " + actual);
+    }
+
+    static string DragFrom(GameObject handle, float dx, float dy)
+    {
+        Vector3 p = Camera.main.WorldToScreenPoint(handle.transform.position);
+        return $"drag {p.x} {p.y} {p.x + dx} {p.y + dy}";
+    }
+
+    [Fact]
+    public void ToolZeroStrokeMovesHitVerticesOutwardUndoRestoresAndSymmetryMirrors()
+    {
+        using App app = new App();
+        Vector3[] moves = Moves(app, out Vector3[] before, Stroke);
+        Assert.InRange(Count(moves), 50, 641);
+        Assert.Equal(1, Direction(before, moves));
+        app.Run("call ObjectsManager.undoRedo -1");
+        Assert.Equal(before, Verts());
+
+        // Symmetry x is on at start; -1 is none. Off-centre, so that no mirror plane holds the stroke.
+        foreach (int axis in new[] { -1, 0, 1, 2 })
+        {
+            moves = Moves(app, out before, "call Sculpter.setSymmetry " + axis, "drag 420 700 440 720");
+            app.Run("call ObjectsManager.undoRedo -1");
+            for (int a = 0; a < 3; a++)
+            {
+                float asymmetry = Asymmetry(before, moves, a);
+                Assert.True(a == axis ? asymmetry < 0.01f : asymmetry > 1, "axis " + a + " with symmetry " + axis);
+            }
+        }
+        Assert.Equal("z", App.Get<Sculpter>().currentSymmetryText.text);
+    }
+
+    [Fact]
+    public void EveryOtherToolChangesTheMesh()
+    {
+        using App app = new App();
+        for (int tool = 1; tool < 10; tool++)
+        {
+            Vector3[] moves = Moves(app, out _, "click Canvas/Mode/sculptToolsPanel/tool" + tool, Stroke);
+            Assert.Equal(tool, App.Get<sculptToolsSelection>().selectedToolIndex);
+            Assert.True(Count(moves) > 10, "tool " + tool);
+        }
+    }
+
+    [Fact]
+    public void InvertAndQuickInvertFlipTheDirection()
+    {
+        using App app = new App();
+        Sculpter sculpter = App.Get<Sculpter>();
+        // A tap on the invert button: pressed and released within a frame, then the finger is gone.
+        sculpter.QuickInvert(true);
+        sculpter.QuickInvert(false);
+        app.Run("wait 0.1");
+        Vector3[] moves = Moves(app, out Vector3[] before, Stroke);
+        Assert.Equal(-1, Direction(before, moves));
+        app.Run("call ObjectsManager.undoRedo -1");
+
+        // Quick invert, held through a stroke, flips it back outward.
+        moves = Moves(app, out before, "call Sculpter.QuickInvert on", Stroke, "call Sculpter.QuickInvert off");
+        Assert.Equal(1, Direction(before, moves));
+        Assert.True(sculpter.isInvert);
+        Assert.Equal(1, sculpter.quickInvert);
+    }
+
+    [Fact]
+    public void SizeStrengthAndBackFaceCullingSetWhatAStrokeReaches()
+    {
+        using App app = new App();
+        Sculpter sculpter = App.Get<Sculpter>();
+        app.Run("call Sculpter.showSize", "touch down 100 200", "call Sculpter.dragingValue on", "touch move 400 200", "call Sculpter.dragingValue off");
+        Assert.Equal(1, sculpter.brushRadius);
+        Assert.Equal(1, sculpter.sizeFill.fillAmount);
+        Assert.True(sculpter.previewBrushTrack.activeSelf);
+        Assert.Equal(720, sculpter.previewBrushTrack.GetComponent<Shape>().size);
+        app.Run("touch up 400 200", "call Sculpter.endInput");
+        Assert.False(sculpter.previewBrushTrack.activeSelf);
+
+        // A brush this size takes the whole sphere, unless back-face culling keeps the far side.
+        app.Run("call Sculpter.setSymmetry -1");
+        string centre = "drag 350 640 370 640";
+        Assert.Equal(642, Count(Moves(app, out _, centre)));
+        Vector3[] moves = Moves(app, out Vector3[] before, "click Canvas/Sculpter/backFaceCulling", centre);
+        Vector3 forward = Camera.main.transform.forward;
+        Assert.True(Sculpter.backFaceCulling);
+        Assert.InRange(Count(moves), 100, 500);
+        Assert.DoesNotContain(Enumerable.Range(0, 642), i => moves[i].magnitude > 1e-5f && Vector3.Dot(before[i].normalized, forward) > 0.2f);
+
+        app.Run("call Sculpter.showStrength", "touch down 400 200", "call Sculpter.dragingValue on", "touch move 100 200",
+            "call Sculpter.dragingValue off", "touch up 100 200", "call Sculpter.endInput");
+        Assert.Equal(0, sculpter.strength);
+        Assert.Equal(0, sculpter.strengthFill.fillAmount);
+        Assert.Equal(0, Count(Moves(app, out _, Stroke)));
+    }
+
+    [Fact]
+    public void SmoothingPreviewBrushAlphaAndFalloffShapeTheStroke()
+    {
+        using App app = new App(RootWithBlackImage("Alphas"));
+        Vector3[] moves = Moves(app, out Vector3[] before, "call Sculpter.smoothingClick", Stroke);
+        Assert.Equal(-1, Direction(before, moves));
+        app.Run("call ObjectsManager.undoRedo -1");
+        Assert.Equal(0, Count(Moves(app, out _, "call Sculpter.smoothingClick", "call Sculpter.PreviewBrush on", Stroke)));
+
+        // Alpha 2 is the black image of the app folder: it lets nothing through...
+        brushSelection brushes = App.Get<brushSelection>();
+        app.Run("call Sculpter.PreviewBrush off", "call brushSelection.clickedBrush 2");
+        Assert.Same(brushes.brushes[2], brushes.BrushDisplay.texture);
+        Assert.Equal(0, Count(Moves(app, out _, Stroke)));
+
+        // ...but the falloff curve, averaged with it, does.
+        moves = Moves(app, out before, "click Canvas/Sculpter/falloffToggle", Stroke);
+        Assert.True(App.Get<Sculpter>().falloffToggle.isOn);
+        Assert.Equal(100, App.Get<Bezier>().PreviewImage.texture.width);
+        Assert.Equal(1, Direction(before, moves));
+    }
+
+    [Fact]
+    public void GizmoDragsMoveScaleAndRotateWithSnapping()
+    {
+        using App app = new App();
+        GizmosManager gizmos = App.Get<GizmosManager>();
+        ObjectsManager.Objects sphere = App.Get<ObjectsManager>().objects[0];
+        Transform t = sphere.go.transform;
+        app.Run("call GizmosManager.setGizmosOn", "call GizmosManager.setCurrentTool 0");
+        Assert.True(gizmos.gizmosHolder.activeInHierarchy);
+
+        app.Run(DragFrom(gizmos.movingAxis.Axis[0], -110, 0));
+        Near(new Vector3(-2.2f, 0, 0), t.position);
+        app.Run("type Canvas/GizmosManager/snapPos 0.75", DragFrom(gizmos.movingAxis.Axis[0], 110, 0));
+        Near(new Vector3(0.05f, 0, 0), t.position);
+        Assert.Equal(t.position, sphere.Position);
+
+        app.Run("call GizmosManager.setCurrentTool 1", "type Canvas/GizmosManager/snapScale 0.5", DragFrom(gizmos.scalers.Axis[1], 0, 60));
+        Near(new Vector3(1, 2, 1), t.localScale);
+        Assert.Equal(t.localScale, sphere.Scale);
+
+        // Rotate: the cursor turns 80 degrees about the object's centre on screen, snapped to 90.
+        app.Run("call GizmosManager.setCurrentTool 2", "type Canvas/GizmosManager/snapRot 45");
+        Vector3 centre = Camera.main.WorldToScreenPoint(t.position);
+        Vector3 start = Camera.main.WorldToScreenPoint(gizmos.rotaters.Axis[0].transform.position);
+        app.Run($"drag {start.x} {start.y} {centre.x + 35} {centre.y + 197}");
+        Assert.True(Quaternion.Angle(Quaternion.Euler(90, 0, 0), t.rotation) < 0.01f, t.eulerAngles.ToString());
+        Assert.Equal("45.00", gizmos.snapRot.text);
+    }
+
+    [Fact]
+    public void TransformFieldsAndResetSetTheObjectTransform()
+    {
+        using App app = new App();
+        ObjectsManager.Objects sphere = App.Get<ObjectsManager>().objects[0];
+        Transform t = sphere.go.transform;
+        app.Run("type Canvas/MeshManager/posX 2", "type Canvas/MeshManager/scaleY -3", "type Canvas/MeshManager/rotZ 30");
+        Near(new Vector3(2, 0, 0), t.position);
+        Near(new Vector3(1, 3, 1), t.localScale);
+        Assert.Equal("3", App.Get<MeshManager>().scaleInput[1].text);
+        Near(new Vector3(0, 0, 30), t.eulerAngles);
+        Near(t.eulerAngles, sphere.Rotation);
+
+        app.Run("call MeshManager.resetTransform 0", "call MeshManager.resetTransform 1", "call MeshManager.resetTransform 2");
+        Near(Vector3.zero, t.position);
+        Near(Vector3.one, t.localScale);
+        Near(Vector3.zero, t.eulerAngles);
+        Assert.Equal(Vector3.one, sphere.Scale);
+    }
+
+    [Fact]
+    public void MeshMenuFlipsSubdividesAndWorksTheMask()
+    {
+        using App app = new App();
+        ObjectsManager objects = App.Get<ObjectsManager>();
+        for (int axis = 0; axis < 3; axis++)
+        {
+            Vector3[] before = Verts();
+            app.Run("call MeshManager.flipMesh " + axis);
+            Vector3 flip = Vector3.one;
+            flip[axis] = -1;
+            Assert.Equal(before.Select(v => Vector3.Scale(v, flip)), Verts());
+        }
+
+        // Subdivision runs on a worker thread while frames go on; the waiting screen goes when it is done.
+        app.Run("call MeshManager.subdevideMesh");
+        GameObject waiting = App.Get<Sculpter>().waitingScreen;
+        for (int i = 0; i < 100 && waiting.activeSelf; i++)
+        {
+            Thread.Sleep(20);
+            app.Player.Frames(1);
+        }
+        Mesh mesh = objects.objects[0].mesh;
+        Assert.Equal(4 * 1280, mesh.triangles.Length / 3);
+        Assert.Equal(2562, mesh.vertexCount);
+
+        // Flipping a clear mask masks everything: the new object is the whole mesh.
+        app.Run("call MeshManager.flipMask");
+        Assert.All(mesh.colors, c => Assert.Equal(0, c.a));
+        app.Run("call MeshManager.createMeshFromMask");
+        Assert.Equal(2, objects.objects.Count);
+        Assert.Equal("Sphere mask", objects.currentSculpter.name);
+        Assert.Equal(5120, objects.objects[1].mesh.triangles.Length / 3);
+        app.Run("call MeshManager.clearMask");
+        Assert.All(objects.objects[1].mesh.colors, c => Assert.Equal(1, c.a));
+        Assert.Contains("Nothing is masked", app.Run("call MeshManager.createMeshFromMask", "show"));
+        Assert.Equal(2, objects.objects.Count);
+
+        app.Run("call MeshManager.hideMask on", "call MeshManager.remesh");
+        Assert.All(objects.objects, o => Assert.Equal(1, o.mat.GetFloat("_hideMask")));
+        Assert.True(objects.objects[1].mesh.colors.Distinct().Count() > 10);
+
+        // Solo view hides layer 11, the objects not selected.
+        app.Run("call MeshManager.soloView on");
+        Assert.Equal(0, Camera.main.cullingMask & (1 << 11));
+        app.Run("call MeshManager.soloView off");
+        Assert.NotEqual(0, Camera.main.cullingMask & (1 << 11));
+    }
+
+    [Fact]
+    public void VertexPaintColoursAndMaskingProtectsVertices()
+    {
+        using App app = new App();
+        Mesh mesh = App.Get<ObjectsManager>().objects[0].mesh;
+        app.Run("click Canvas/Mode", "click Canvas/Mode/container/Vertex paint");
+        Assert.Equal(Mode.modes.vertexpaint, Mode.CurrentMode);
+        Assert.Equal("Vertex paint", Commands.Find("Canvas/Mode/Text").GetComponent<UnityEngine.UI.Text>().text);
+        Color[] colours = mesh.colors;
+        Assert.Equal(0, Count(Moves(app, out _, Stroke)));
+        Color[] painted = mesh.colors;
+        Color red = App.Get<Sculpter>().paintColor.Color;
+        int[] changed = Enumerable.Range(0, painted.Length).Where(i => painted[i] != colours[i]).ToArray();
+        Assert.InRange(changed.Length, 50, 641);
+        Func<Color, float> off = c => Math.Abs(c.r - red.r) + Math.Abs(c.g - red.g) + Math.Abs(c.b - red.b);
+        Assert.All(changed, i => Assert.True(off(painted[i]) < off(colours[i]) && painted[i].a == 1));
+
+        // A masking stroke lowers the mask alpha; a sculpt stroke then leaves the fully masked vertices.
+        app.Run("click Canvas/Mode", "click Canvas/Mode/container/Masking");
+        Assert.Equal(0, Count(Moves(app, out _, Stroke)));
+        Color[] masked = mesh.colors;
+        Assert.Contains(masked, c => c.a == 0);
+        app.Run("click Canvas/Mode", "click Canvas/Mode/container/Sculpt");
+        Vector3[] moves = Moves(app, out _, Stroke);
+        Assert.True(Count(moves) > 50);
+        Assert.DoesNotContain(Enumerable.Range(0, moves.Length), i => masked[i].a == 0 && moves[i] != Vector3.zero);
+    }
+
+    [Fact]
+    public void MatcapFlatShadingAndObjectColourWithRecentColours()
+    {
+        using App app = new App(RootWithBlackImage("Matcaps"));
+        ObjectsManager.Objects sphere = App.Get<ObjectsManager>().objects[0];
+        MatSelection mats = App.Get<MatSelection>();
+        Click(app, mats.matsBtns[1].gameObject);
+        Assert.Equal(1, sphere.matIndex);
+        Assert.Same(mats.mats[1].sprite, sphere.mat.GetTexture("_MatCap"));
+
+        app.Run("click Canvas/MatSelection/flatShadedToggle");
+        Assert.Equal("Flat", sphere.mat.shader.name);
+        app.Run("click Canvas/MatSelection/flatShadedToggle");
+        Assert.Equal("Matcap", sphere.mat.shader.name);
+
+        // The object colour: the picker opens; a drag on its saturation/value box sets the colour.
+        GetColorPicker objectColor = App.Get<ColorPicker>().GetColorPicker;
+        app.Run("click Canvas/ColorPicker/objectColor");
+        CustomColorPicker picker = objectColor.myColorPicker.GetComponent<CustomColorPicker>();
+        Assert.True(picker.gameObject.activeSelf);
+        Assert.Equal("Object color", picker.headerText.text);
+        Vector3 box = picker.Box.transform.position;
+        string at = $"{box.x + 30} {box.y - 40}";
+        app.Run("touch down " + at, "call CustomColorPicker.pointerBoxClick", "touch move " + at, "touch up " + at);
+        Color32 chosen = picker.col;
+        Assert.NotEqual(Color.white, picker.col);
+        Assert.Equal(picker.col, sphere.color);
+        Assert.Equal(picker.col, sphere.mat.GetColor("_Color"));
+
+        // Recent colours: add, then a long press on one for replace and delete.
+        Transform recent = picker.recentColorsHolder.transform;
+        app.Run("call CustomColorPicker.addColor");
+        Assert.Equal($"{chosen.r},{chosen.g},{chosen.b} ", PlayerPrefs.GetString("recentColors"));
+        Assert.Equal(3, recent.childCount);
+        string corner = $"{box.x + 60} {box.y + 60}";
+        app.Run("touch down " + corner, "call CustomColorPicker.pointerBoxClick", "touch move " + corner, "touch up " + corner);
+        app.Run("touch down 10 10", "call CustomColorPicker.hold", "wait 0.5", "touch up 10 10");
+        Click(app, recent.GetChild(1).gameObject);
+        Click(app, picker.deletePanel.transform.GetChild(0).gameObject);
+        Assert.Equal("255,0,0 ", PlayerPrefs.GetString("recentColors"));
+        Assert.Equal(Color.red, sphere.color);
+        app.Run("touch down 10 10", "call CustomColorPicker.hold", "wait 0.5", "touch up 10 10");
+        Click(app, recent.GetChild(1).gameObject);
+        Click(app, picker.deletePanel.transform.GetChild(1).gameObject);
+        Assert.Equal(string.Empty, PlayerPrefs.GetString("recentColors"));
+        Assert.Equal(2, recent.childCount);
+        app.Run("call CustomColorPicker.done");
+        Assert.False(picker.gameObject.activeSelf);
+    }
+}
