@@ -38,6 +38,16 @@ public sealed class App : IDisposable
         return Log.ToString().Substring(start);
     }
 
+    /// <summary>Runs frames in real time until done, for work the scripts do on a thread of their own.</summary>
+    public void Until(Func<bool> done)
+    {
+        for (int i = 0; i < 200 && !done(); i++)
+        {
+            System.Threading.Thread.Sleep(20);
+            Player.Frames(1);
+        }
+    }
+
     public static T Get<T>() where T : UnityEngine.Object
     {
         return Resources.FindObjectsOfTypeAll<T>()[0];

@@ -152,7 +152,7 @@ public class ObjectsTests
         LongPress(app, 0, 0);
         AssertNear(new Vector3(5, 0, 0), Objects.camAxes.transform.position);
         LongPress(app, 0, 1);
-        app.Run("wait 1");
+        app.Until(() => !App.Get<Sculpter>().waitingScreen.activeSelf);
         Assert.Equal(642 + 1920, Objects.objects[0].mesh.vertexCount);
         LongPress(app, 0, 2);
         app.Run("keyboard Rock");

@@ -4,7 +4,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Threading;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using Xunit;
@@ -252,11 +251,7 @@ public class SculptTests
         // Subdivision runs on a worker thread while frames go on; the waiting screen goes when it is done.
         app.Run("call MeshManager.subdevideMesh");
         GameObject waiting = App.Get<Sculpter>().waitingScreen;
-        for (int i = 0; i < 100 && waiting.activeSelf; i++)
-        {
-            Thread.Sleep(20);
-            app.Player.Frames(1);
-        }
+        app.Until(() => !waiting.activeSelf);
         Mesh mesh = objects.objects[0].mesh;
         Assert.Equal(4 * 1280, mesh.triangles.Length / 3);
         Assert.Equal(2562, mesh.vertexCount);
