@@ -99,15 +99,26 @@ public class Commands
         Settle();
     }
 
-    /// <summary>Finds an object by its names from the root, "/"-separated, active or not.</summary>
+    /// <summary>Finds an object by its names from the root, "/"-separated, active or not; "name#N" is the
+    /// N-th (from 0) of several children of that name, as the rows of a list.</summary>
     public static GameObject Find(string path)
     {
-        string[] parts = path.Split('/', 2);
+        string[] parts = path.Split('/');
         foreach (GameObject go in Resources.FindObjectsOfTypeAll<Transform>().Select(t => t.gameObject))
         {
             if (go.transform.parent != null || go.name != parts[0]) continue;
-            if (parts.Length == 1) return go;
-            Transform t = go.transform.Find(parts[1]);
+            Transform t = go.transform;
+            for (int p = 1; p < parts.Length && t != null; p++)
+            {
+                string[] name = parts[p].Split('#');
+                int n = name.Length > 1 ? int.Parse(name[1]) : 0;
+                Transform next = null;
+                for (int i = 0; i < t.childCount && next == null; i++)
+                {
+                    if (t.GetChild(i).name == name[0] && n-- == 0) next = t.GetChild(i);
+                }
+                t = next;
+            }
             if (t != null) return t.gameObject;
         }
         throw new ArgumentException("No object at " + path);
