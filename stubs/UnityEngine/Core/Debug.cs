@@ -13,8 +13,6 @@ namespace UnityEngine
             lock (gate) Console.Out.WriteLine(message);
         }
 
-        public static void LogWarning(object message) { Log("Warning: " + message); }
-
         public static void LogError(object message) { Log("Error: " + message); }
 
         public static void LogException(Exception e)

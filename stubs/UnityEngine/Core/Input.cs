@@ -58,8 +58,6 @@ namespace UnityEngine
         /// <summary>The host presses a key; the next frame reports it down.</summary>
         public static void PressKey(KeyCode key) { keysQueued.Add(key); }
 
-        public static bool anyTouch { get { return fingers.Count > 0; } }
-
         internal static void BeginFrame()
         {
             touches.Clear();

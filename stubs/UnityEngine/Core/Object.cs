@@ -19,8 +19,6 @@ namespace UnityEngine
             set { m_Name = value; }
         }
 
-        public int GetInstanceID() { return instanceId; }
-
         public override bool Equals(object other) { return other is Object o ? this == o : other == null && !this; }
 
         public override int GetHashCode() { return instanceId; }
@@ -42,11 +40,6 @@ namespace UnityEngine
         public static void Destroy(Object obj, float t = 0f)
         {
             if (obj) EngineHost.destroyQueue.Add(obj);
-        }
-
-        public static void DestroyImmediate(Object obj)
-        {
-            if (obj) EngineHost.DestroyNow(obj);
         }
 
         internal virtual void OnDestroyObject() { destroyed = true; }

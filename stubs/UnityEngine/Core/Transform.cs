@@ -33,12 +33,6 @@ namespace UnityEngine
 
         public Vector3 localScale { get { return m_LocalScale; } set { m_LocalScale = value; } }
 
-        public Vector3 localEulerAngles
-        {
-            get { return m_LocalRotation.eulerAngles; }
-            set { m_LocalRotation = Quaternion.Euler(value); }
-        }
-
         public Matrix4x4 localToWorldMatrix
         {
             get
@@ -178,7 +172,6 @@ namespace UnityEngine
 
         public void SetAsLastSibling() { SetSiblingIndex(int.MaxValue); }
 
-        public void SetAsFirstSibling() { SetSiblingIndex(0); }
     }
 
     public class RectTransform : Transform

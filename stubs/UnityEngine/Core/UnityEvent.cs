@@ -77,13 +77,9 @@ namespace UnityEngine.Events
             });
         }
 
-        public int GetPersistentEventCount() { return m_PersistentCalls.Count; }
-
         protected void AddDelegate(Delegate d) { listeners.Add(d); }
 
         protected void RemoveDelegate(Delegate d) { listeners.Remove(d); }
-
-        public void RemoveAllListeners() { listeners.Clear(); }
 
         protected void InvokeAll(params object[] args)
         {

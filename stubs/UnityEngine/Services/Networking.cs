@@ -121,7 +121,6 @@ namespace UnityEngine.Networking
     {
         internal UnityWebRequest request;
 
-        public UnityWebRequest webRequest { get { return request; } }
     }
 
     public class UnityWebRequest

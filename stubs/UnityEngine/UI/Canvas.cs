@@ -56,7 +56,6 @@ namespace UnityEngine
 
         public bool interactable { get { return m_Interactable; } set { m_Interactable = value; } }
 
-        public bool blocksRaycasts { get { return m_BlocksRaycasts; } set { m_BlocksRaycasts = value; } }
     }
 
     public static class RectTransformUtility

@@ -59,8 +59,6 @@ namespace UnityEngine.EventSystems
         /// <summary>The EventSystem last enabled; null when it is disabled.</summary>
         public static EventSystem current { get { return current_; } set { current_ = value; } }
 
-        public GameObject currentSelectedGameObject { get { return selected; } }
-
         protected override void OnEnable() { current_ = this; }
 
         protected override void OnDisable()

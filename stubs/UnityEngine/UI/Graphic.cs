@@ -78,8 +78,6 @@ namespace UnityEngine.UI
             }
         }
 
-        public bool raycastTarget { get { return m_RaycastTarget; } set { m_RaycastTarget = value; } }
-
         public virtual Texture mainTexture { get { return s_WhiteTexture; } }
 
         public RectTransform rectTransform { get { return transform as RectTransform; } }

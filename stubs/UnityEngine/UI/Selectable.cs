@@ -22,14 +22,6 @@ namespace UnityEngine.UI
 
         public Color highlightedColor { get { return m_HighlightedColor; } set { m_HighlightedColor = value; } }
 
-        public Color pressedColor { get { return m_PressedColor; } set { m_PressedColor = value; } }
-
-        public Color disabledColor { get { return m_DisabledColor; } set { m_DisabledColor = value; } }
-
-        public float colorMultiplier { get { return m_ColorMultiplier; } set { m_ColorMultiplier = value; } }
-
-        public float fadeDuration { get { return m_FadeDuration; } set { m_FadeDuration = value; } }
-
         public static ColorBlock defaultColorBlock
         {
             get
