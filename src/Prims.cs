@@ -22,8 +22,11 @@ public static class Prims
         Mesh mesh = new Mesh();
         mesh.setIndex();
         mesh.vertices = vertices;
-        mesh.normals = normals;
         mesh.triangles = triangles;
+        if (normals != null)
+            mesh.normals = normals;
+        else
+            mesh.RecalculateNormals();
         mesh.uv = uv;
         mesh.colors = colors;
         mesh.RecalculateBounds();
@@ -50,22 +53,6 @@ public static class Prims
             tris.Add(c);
             tris.Add(b);
         }
-    }
-
-    // Area-weighted vertex normals from the triangles.
-    static Vector3[] smoothNormals(List<Vector3> verts, List<int> tris)
-    {
-        Vector3[] normals = new Vector3[verts.Count];
-        for (int i = 0; i < tris.Count; i += 3)
-        {
-            Vector3 n = Vector3.Cross(verts[tris[i + 1]] - verts[tris[i]], verts[tris[i + 2]] - verts[tris[i]]);
-            normals[tris[i]] += n;
-            normals[tris[i + 1]] += n;
-            normals[tris[i + 2]] += n;
-        }
-        for (int i = 0; i < normals.Length; i++)
-            normals[i] = normals[i].normalized;
-        return normals;
     }
 
     public static class IcoSphere
@@ -226,7 +213,7 @@ public static class Prims
                     }
                 }
             }
-            return make("Cube", pos, mat, col, verts.ToArray(), smoothNormals(verts, tris), tris.ToArray(), uvs.ToArray());
+            return make("Cube", pos, mat, col, verts.ToArray(), null, tris.ToArray(), uvs.ToArray());
         }
     }
 
@@ -275,12 +262,8 @@ public static class Prims
     {
         public static GameObject Create(Mesh mesh, Material mat, Color col)
         {
-            Vector3[] vertices = mesh.vertices;
-            int[] triangles = mesh.triangles;
             Vector3[] normals = mesh.normals;
-            if (normals.Length == 0)
-                normals = smoothNormals(new List<Vector3>(vertices), new List<int>(triangles));
-            return make(mesh.name, Vector3.zero, mat, col, vertices, normals, triangles, mesh.uv);
+            return make(mesh.name, Vector3.zero, mat, col, mesh.vertices, normals.Length > 0 ? normals : null, mesh.triangles, mesh.uv);
         }
     }
 }

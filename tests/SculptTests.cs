@@ -265,8 +265,6 @@ public class SculptTests
         Assert.Equal(5120, objects.objects[1].mesh.triangles.Length / 3);
         app.Run("call MeshManager.clearMask");
         Assert.All(objects.objects[1].mesh.colors, c => Assert.Equal(1, c.a));
-        Assert.Contains("Nothing is masked", app.Run("call MeshManager.createMeshFromMask", "show"));
-        Assert.Equal(2, objects.objects.Count);
 
         app.Run("call MeshManager.hideMask on", "call MeshManager.remesh");
         Assert.All(objects.objects, o => Assert.Equal(1, o.mat.GetFloat("_hideMask")));

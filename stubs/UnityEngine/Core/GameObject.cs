@@ -66,8 +66,6 @@ namespace UnityEngine
             EngineHost.ActivationChanged(this, was);
         }
 
-        internal void SetActiveSilently(bool value) { m_Active = value; }
-
         public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }
 
         public Component AddComponent(Type type)

@@ -38,10 +38,6 @@ namespace UnityEngine
 
         public float orthographicSize { get { return m_OrthographicSize; } set { m_OrthographicSize = value; } }
 
-        public float nearClipPlane { get { return m_NearClipPlane; } set { m_NearClipPlane = value; } }
-
-        public float farClipPlane { get { return m_FarClipPlane; } set { m_FarClipPlane = value; } }
-
         public Rect rect { get { return m_Rect; } set { m_Rect = value; } }
 
         public Color backgroundColor { get { return m_BackgroundColor; } set { m_BackgroundColor = value; } }
