@@ -241,6 +241,13 @@ public class ScreenTests
         Assert.Null(refs.refDisplay.GetComponent<RawImage>().texture);
         Assert.Equal(0, refs.refs[0].mat.GetFloat("_hasRef"));
         Assert.False(refs.removeBtn.interactable);
+
+        // A width that is no number: the script's own exception is printed, as Unity's console does.
+        app.AllowExceptions = true;
+        string log = app.Run("type Canvas/References/widthField abc");
+        Assert.Contains("Exception: System.FormatException", log);
+        Assert.Contains("at References.updateSize()", log);
+        Assert.Equal(1, EngineHost.exceptions);
     }
 
     [Fact]

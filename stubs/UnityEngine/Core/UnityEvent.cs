@@ -84,7 +84,17 @@ namespace UnityEngine.Events
         protected void InvokeAll(params object[] args)
         {
             foreach (PersistentCall call in m_PersistentCalls.ToArray()) call.Invoke(args);
-            foreach (Delegate d in listeners.ToArray()) d.DynamicInvoke(args);
+            foreach (Delegate d in listeners.ToArray())
+            {
+                try
+                {
+                    d.DynamicInvoke(args);
+                }
+                catch (TargetInvocationException e)
+                {
+                    System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(e.InnerException).Throw();
+                }
+            }
         }
     }
 
