@@ -52,7 +52,7 @@ public class Commands
                     TouchScreenKeyboard.active.done = true;
                     break;
                 case "wait": Frames(Mathf.CeilToInt(float.Parse(words[1], CultureInfo.InvariantCulture) / Time.step)); return;
-                case "show": Console.Out.Write(Show(words.Length > 1 ? words[1] : "Canvas")); return;
+                case "show": Console.Out.Write(Show(words.Length > 1 ? line.Substring(words[0].Length).Trim() : "Canvas")); return;
                 case "quit": Application.Quit(); return;
                 default: Console.Out.WriteLine("Unknown command: " + words[0]); return;
             }
