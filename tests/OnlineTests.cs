@@ -102,11 +102,13 @@ public class OnlineTests
         App app = new App();
         SignUpAndLogIn(app, site, "bob", true);
         Assert.Contains("You are logged in", Notes());
+        Assert.Contains("Your account has been activated.", Notes());
         Assert.Equal("Logged in as: bob", App.Get<user>().logState.text);
         app.Dispose();
 
         using App again = new App(app.DataRoot);
         Assert.True(App.Get<user>().currentUser.connected);
+        Assert.DoesNotContain("Your account has been activated.", Notes());
         Assert.Equal("Logged in as: bob", App.Get<user>().logState.text);
     }
 

@@ -99,7 +99,7 @@ public static class Program
                 return Results.StatusCode(403);
             Render r = new Render { id = ++lastRenderId, userId = sender.id, bytes = upload };
             r.name = new string(Get(q, "projectname").Where(c => ":,&\n".IndexOf(c) < 0).ToArray());
-            r.path = "sculpt+/gallery/uploads/" + r.id + (upload.Length > 0 && upload[0] == 0x89 ? ".png" : ".jpg");
+            r.path = "gallery/uploads/" + r.id + (upload.Length > 0 && upload[0] == 0x89 ? ".png" : ".jpg");
             renders.Add(r);
             return Lines("uploaded:true");
         }
@@ -121,8 +121,9 @@ public static class Program
                 return Lines("signed_up:true");
             case "login":
                 if (!passwordOk) return Lines("logged_in:false");
+                bool activates = !named.activated;
                 named.activated = true;
-                return Lines("logged_in:true", "userId:" + named.id, "username:" + named.name, "activated:true");
+                return Lines("logged_in:true", "userId:" + named.id, "username:" + named.name, "activated:" + (activates ? "true" : "false"));
             case "resendemail":
                 User byMail = users.Find(x => x.email == Get(q, "email"));
                 if (byMail == null) return Lines("emailExist:false");
