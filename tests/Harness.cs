@@ -16,6 +16,8 @@ public sealed class App : IDisposable
     static Dictionary<FieldInfo, object> firstValues;
     public readonly StringWriter Log = new StringWriter();
     public readonly string DataRoot;
+    /// <summary>The app's own folder (FileManager.getDefaultPath) under this data root.</summary>
+    public readonly string Folder;
     public readonly Commands Player;
     /// <summary>Set by a test whose error path lets an exception reach the console, as the app does.</summary>
     public bool AllowExceptions;
@@ -24,7 +26,7 @@ public sealed class App : IDisposable
     {
         DataRoot = dataRoot ?? Path.Combine(Path.GetTempPath(), "sculpt-tests", Guid.NewGuid().ToString("N"));
         Directory.CreateDirectory(DataRoot);
-        Environment.SetEnvironmentVariable("SCULPT_DATA_ROOT", DataRoot);
+        Folder = FolderOf(DataRoot);
         Console.SetOut(Log);
         ResetStatics();
         Player = Commands.Start();
@@ -53,8 +55,18 @@ public sealed class App : IDisposable
         return Resources.FindObjectsOfTypeAll<T>()[0];
     }
 
-    /// <summary>The app's own folder (FileManager.getDefaultPath) under this data root.</summary>
-    public string Folder { get { return Path.Combine(DataRoot, "Sculpt+"); } }
+    /// <summary>The app's own folder under a data root, as FileManager.getDefaultPath gives (and makes) it.</summary>
+    public static string FolderOf(string dataRoot)
+    {
+        Environment.SetEnvironmentVariable("SCULPT_DATA_ROOT", dataRoot);
+        return FileManager.getDefaultPath().TrimEnd('/');
+    }
+
+    /// <summary>The file of project NAME in the app's Projects folder, with the app's project extension (Save_Load).</summary>
+    public string Project(string name)
+    {
+        return Folder + "/Projects/" + name + typeof(Save_Load).GetField("saveExtension", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(Get<Save_Load>());
+    }
 
     public void Dispose()
     {

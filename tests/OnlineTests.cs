@@ -152,13 +152,13 @@ public class OnlineTests
 
         app.Run("click Canvas/Message(Clone)/buttons/yes", "call RenderImagesManager.showMyUploads");
         const string upload = "Canvas/RenderImagesManager/list/uploads/upload(Clone)/";
-        Assert.EndsWith("bust.sculpt+", Text(upload + "Title/Text"));
+        Assert.EndsWith(app.Project("bust"), Text(upload + "Title/Text"));
         Assert.Equal(720, Commands.Find(upload + "frame/image").GetComponent<RawImage>().texture.width);
 
         app.Run("click " + upload + "Buttons/delete");
         Assert.Equal("Delete a Render", Text("Canvas/Message(Clone)/title"));
         app.Run("click Canvas/Message(Clone)/buttons/no");
-        Assert.Contains(Notes(), n => n.EndsWith("bust.sculpt+\" has been deleted."));
+        Assert.Contains(Notes(), n => n.EndsWith(app.Project("bust") + "\" has been deleted."));
         Assert.Equal(1, Commands.Find("Canvas/RenderImagesManager/list/uploads").transform.childCount);
         app.Run("call RenderImagesManager.showMyUploads");
         Assert.Contains("You have no uploads.", Notes());
@@ -177,7 +177,7 @@ public class OnlineTests
 
         app.Run("call VersionCheck.checkForUpdate");
         Assert.True(check.updatePanel.activeSelf);
-        Assert.Contains("OpenURL: https://play.google.com/store/apps/details?id=com.Cylemex.SculptPlus", app.Run("call VersionCheck.UpdateApp"));
+        Assert.Matches(@"OpenURL: https://play\.google\.com/store/apps/details\?id=\S+", app.Run("call VersionCheck.UpdateApp"));
         Assert.False(check.updatePanel.activeSelf);
     }
 

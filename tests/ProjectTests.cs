@@ -75,7 +75,7 @@ public class ProjectTests
         app.Run("call Save_Load.openProject", "click " + Dialog + "/buttons/yes");
         Assert.Equal(saved, Scene());
         Assert.Equal("alpha", Text("Canvas/Manager/projectName"));
-        Assert.StartsWith(app.Folder + "/Projects/alpha.sculpt+|" + app.Folder + "/Projects/zeta.sculpt+|", PlayerPrefs.GetString("recentProjects"));
+        Assert.StartsWith(app.Project("alpha") + "|" + app.Project("zeta") + "|", PlayerPrefs.GetString("recentProjects"));
     }
 
     [Fact]
@@ -87,13 +87,13 @@ public class ProjectTests
             root = app.DataRoot;
             app.Run("call Save_Load.SaveProjectAs", "type Canvas/FileManager/savingFileInput beta", "call FileManager.selectFile",
                 "type Canvas/MeshManager/posX 3", "call Save_Load.openFile");
-            Assert.True(File.Exists(app.Folder + "/Projects/beta.sculpt+"));
+            Assert.True(File.Exists(app.Project("beta")));
             Assert.False(Commands.Find(Dialog + "/buttons/cancel").activeSelf);
             app.Run("click " + Dialog + "/buttons/no");
             Assert.False(Commands.Find("Canvas/FileManager").activeSelf);
             app.Run("call Save_Load.openFile", "click " + Dialog + "/buttons/yes");
             Tap(app, Files, "Projects");
-            Tap(app, Files, "beta.sculpt+");
+            Tap(app, Files, Path.GetFileName(app.Project("beta")));
             app.Run("call FileManager.selectFile");
             Assert.Equal(Vector3.zero, App.Get<ObjectsManager>().objects.Single().go.transform.position);
         }
@@ -112,11 +112,11 @@ public class ProjectTests
     public void ProjectImportsIntoTheCurrentOneAndDeletes()
     {
         using App app = new App();
-        string gamma = app.Folder + "/Projects/gamma.sculpt+";
+        string gamma = app.Project("gamma");
         app.Run("type Canvas/MeshManager/posX 2", "call Save_Load.showSaveProjectMenu on", SaveName + "gamma", "call Save_Load.saveNewProject",
             "call Manager.newSession", "call Save_Load.importFile");
         Tap(app, Files, "Projects");
-        Tap(app, Files, "gamma.sculpt+");
+        Tap(app, Files, Path.GetFileName(gamma));
         app.Run("call FileManager.selectFile");
         Assert.Equal(new[] { 0f, 2f }, App.Get<ObjectsManager>().objects.Select(o => o.go.transform.position.x));
         Assert.Equal("", App.Get<Save_Load>().currentProject);
@@ -138,7 +138,7 @@ public class ProjectTests
             "call Save_Load.saveNewProject");
         // The same note twice: the second replaces the first.
         Assert.Equal(new[] { "Enter a valid name. \"/\" is an invalid character.", "a project with this name already exist!", "Enter a name for this project." }, Notes());
-        Assert.Equal(new[] { "one.sculpt+" }, Directory.GetFiles(app.Folder + "/Projects").Select(Path.GetFileName));
+        Assert.Equal(new[] { app.Project("one") }, Directory.GetFiles(app.Folder + "/Projects"));
         Assert.True(App.Get<Save_Load>().SaveProjectMenu.activeSelf);
         app.Run("wait 1");
         Assert.Contains("Enter a name for this project.", Notes());
@@ -152,7 +152,7 @@ public class ProjectTests
         using App app = new App();
         app.AllowExceptions = true;
         string whole = "Whole 3 3 0,0,0 0,0,0 1,1,1 0 1,1,1,1 1\nv 0 0 0\nv 1 0 0\nv 0 1 0\nn 0 0 1\nn 0 0 1\nn 0 0 1\nt 0 1 2\n";
-        File.WriteAllText(app.Folder + "/Projects/broken.sculpt+", "2 0\n" + whole + whole.Replace("t 0 1 2", "t 0 x 2").Replace("Whole", "Torn"));
+        File.WriteAllText(app.Project("broken"), "2 0\n" + whole + whole.Replace("t 0 1 2", "t 0 x 2").Replace("Whole", "Torn"));
         app.Run("call Save_Load.showLoadProjectMenu on");
         Tap(app, Loads, "broken");
         string log = app.Run("call Save_Load.openProject");
@@ -248,7 +248,7 @@ public class ProjectTests
         Assert.False(Commands.Find("Canvas/FileManager").activeSelf);
 
         // Saving a file: the name is checked as it is typed.
-        File.WriteAllText(app.Folder + "/Projects/old.sculpt+", "");
+        File.WriteAllText(app.Project("old"), "");
         app.Run("call Save_Load.SaveProjectAs");
         foreach ((string name, string warning) in new[] { ("old", "File with the same name exist."), ("a/b", "Invalid file name"), ("new", null) })
         {

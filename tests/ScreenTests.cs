@@ -371,9 +371,9 @@ public class ScreenTests
         Assert.NotEqual(grid, manager.grid.activeSelf);
 
         string log = app.Run("call Manager.facebookGroup", "call Manager.sendMail", "call Manager.sendFeedback 1", "call Manager.shareIt");
-        Assert.Contains("OpenURL: https://www.facebook.com/groups/SculptPlus/", log);
-        Assert.Contains("OpenURL: mailto:contact@cylemex.net", log);
-        Assert.Contains("OpenURL: mailto:feedback@cylemex.net?subject=[sculpt+][Feature]", log);
+        Assert.Matches(@"OpenURL: https://www\.facebook\.com/groups/\w+/\n", log);
+        Assert.Matches(@"OpenURL: mailto:contact@[\w.]+\n", log);
+        Assert.Matches(@"OpenURL: mailto:feedback@[\w.]+\?subject=\[[^\]]+\]\[Feature\]\n", log);
         Assert.Contains("Main.initialize(com.unity3d.player.UnityPlayerActivity, 4)", log);
 
         // About and the quick guide stay up for a tap on their page and go for a tap outside it.

@@ -48,14 +48,15 @@ public class SculptTests
         return sum;
     }
 
-    /// <summary>A data root whose app folder holds a black image in Sculpt+/folder, loaded at start.</summary>
+    /// <summary>A data root whose app folder holds a black image in its subfolder FOLDER, loaded at start.</summary>
     static string RootWithBlackImage(string folder)
     {
         string root = Path.Combine(Path.GetTempPath(), "sculpt-tests", Guid.NewGuid().ToString("N"));
-        Directory.CreateDirectory(Path.Combine(root, "Sculpt+", folder));
+        folder = Path.Combine(App.FolderOf(root), folder);
+        Directory.CreateDirectory(folder);
         Texture2D black = new Texture2D(4, 4);
         black.SetPixels32(Enumerable.Repeat(new Color32(0, 0, 0, 255), 16).ToArray());
-        File.WriteAllBytes(Path.Combine(root, "Sculpt+", folder, "black.png"), black.EncodeToPNG());
+        File.WriteAllBytes(Path.Combine(folder, "black.png"), black.EncodeToPNG());
         return root;
     }
 

@@ -1,7 +1,8 @@
 // Stand-in for Unity's AndroidJavaClass and AndroidJavaObject (the Java bridge of the device, not on
-// these machines): each call is printed as `Android: <class>.<member>(<args>)`. The activity and the
-// pen plugin's instance exist; the instance answers, per current touch, pressure 1 and type
-// "finger", and false for pen support and detachment. Anything else does nothing and returns default.
+// these machines): each call is printed as `Android: <class>.<member>(<args>)`. The activity and a
+// class's static `instance` exist; the pen plugin's fields, by the names the scripts read, answer per
+// current touch pressure 1 and type "finger", and false for pen support and detachment. Anything else
+// does nothing and returns default.
 using System;
 using System.Linq;
 
@@ -9,7 +10,6 @@ namespace UnityEngine
 {
     public class AndroidJavaObject : IDisposable
     {
-        const string PenPlugin = "com.cylemex.spenplugin.MainActivity";
         internal readonly string className;
 
         internal AndroidJavaObject(string className) { this.className = className; }
@@ -24,7 +24,6 @@ namespace UnityEngine
         public T Get<T>(string fieldName)
         {
             Print(className, fieldName, new object[0]);
-            if (className != PenPlugin) return default(T);
             int count = Input.touchCount;
             object value = null;
             switch (fieldName)
@@ -52,8 +51,8 @@ namespace UnityEngine
         public T CallStatic<T>(string methodName, params object[] args)
         {
             Print(className, methodName, args);
-            if (className == PenPlugin && methodName == "instance" && typeof(T) == typeof(AndroidJavaObject))
-                return (T)(object)new AndroidJavaObject(PenPlugin);
+            if (methodName == "instance" && typeof(T) == typeof(AndroidJavaObject))
+                return (T)(object)new AndroidJavaObject(className);
             return default(T);
         }
 
