@@ -21,12 +21,15 @@ public sealed class App : IDisposable
     public readonly Commands Player;
     /// <summary>Set by a test whose error path lets an exception reach the console, as the app does.</summary>
     public bool AllowExceptions;
+    /// <summary>Where the app's requests go while no web stand-in runs: a closed port of this machine, so none leaves it.</summary>
+    public const string Offline = "http://127.0.0.1:1";
 
     public App(string dataRoot = null)
     {
         DataRoot = dataRoot ?? Path.Combine(Path.GetTempPath(), "sculpt-tests", Guid.NewGuid().ToString("N"));
         Directory.CreateDirectory(DataRoot);
         Folder = FolderOf(DataRoot);
+        Environment.SetEnvironmentVariable("SCULPT_WEB_BASE", Environment.GetEnvironmentVariable("SCULPT_WEB_BASE") ?? Offline);
         Console.SetOut(Log);
         ResetStatics();
         Player = Commands.Start();

@@ -57,7 +57,7 @@ sealed class WebSiteProcess : IDisposable
 
     public void Dispose()
     {
-        Environment.SetEnvironmentVariable("SCULPT_WEB_BASE", null);
+        Environment.SetEnvironmentVariable("SCULPT_WEB_BASE", App.Offline);
         if (!process.HasExited) process.Kill(true);
         process.WaitForExit();
     }
