@@ -492,12 +492,12 @@ public static class ObjectsMethodes
         return new Vector3(float.Parse(p[0]), float.Parse(p[1]), float.Parse(p[2]));
     }
     /// <summary>
-    /// Reads "r,g,b,a" as Save_Load writes colours; a missing alpha gives 1.
+    /// Reads "r,g,b,a" as Save_Load writes colours.
     /// </summary>
     public static Color StringToColor(this string s, char separator)
     {
         string[] p = s.Split(separator);
-        return new Color(float.Parse(p[0]), float.Parse(p[1]), float.Parse(p[2]), p.Length > 3 ? float.Parse(p[3]) : 1f);
+        return new Color(float.Parse(p[0]), float.Parse(p[1]), float.Parse(p[2]), float.Parse(p[3]));
     }
     /// <summary>
     /// Moves the transform's local position by v.

@@ -79,8 +79,6 @@ namespace UnityEngine.Events
 
         protected void AddDelegate(Delegate d) { listeners.Add(d); }
 
-        protected void RemoveDelegate(Delegate d) { listeners.Remove(d); }
-
         protected void InvokeAll(params object[] args)
         {
             foreach (PersistentCall call in m_PersistentCalls.ToArray()) call.Invoke(args);
@@ -103,8 +101,6 @@ namespace UnityEngine.Events
     {
         public void AddListener(UnityAction call) { AddDelegate(call); }
 
-        public void RemoveListener(UnityAction call) { RemoveDelegate(call); }
-
         public void Invoke() { InvokeAll(); }
     }
 
@@ -112,8 +108,6 @@ namespace UnityEngine.Events
     public class UnityEvent<T0> : UnityEventBase
     {
         public void AddListener(UnityAction<T0> call) { AddDelegate(call); }
-
-        public void RemoveListener(UnityAction<T0> call) { RemoveDelegate(call); }
 
         public void Invoke(T0 arg0) { InvokeAll(arg0); }
     }

@@ -1,5 +1,5 @@
 // Stand-in for Unity's Mathf (engine not on these machines): float math helpers with Unity's rules
-// (Round is banker's rounding, Sign(0) is 1, Lerp clamps t, DeltaAngle/Repeat as Unity defines them).
+// (Round is banker's rounding, Sign(0) is 1, DeltaAngle/Repeat as Unity defines them).
 using System;
 
 namespace UnityEngine
@@ -8,7 +8,6 @@ namespace UnityEngine
     {
         public const float PI = 3.14159274f;
         public const float Infinity = float.PositiveInfinity;
-        public const float NegativeInfinity = float.NegativeInfinity;
         public const float Deg2Rad = PI * 2f / 360f;
         public const float Rad2Deg = 1f / Deg2Rad;
         public static readonly float Epsilon = float.Epsilon;
@@ -92,8 +91,6 @@ namespace UnityEngine
             return value;
         }
 
-        public static float Lerp(float a, float b, float t) { return a + (b - a) * Clamp01(t); }
-
         public static float Floor(float f) { return (float)Math.Floor(f); }
         public static int FloorToInt(float f) { return (int)Math.Floor(f); }
         public static int CeilToInt(float f) { return (int)Math.Ceiling(f); }
@@ -102,12 +99,8 @@ namespace UnityEngine
         public static float Sqrt(float f) { return (float)Math.Sqrt(f); }
         public static float Sin(float f) { return (float)Math.Sin(f); }
         public static float Cos(float f) { return (float)Math.Cos(f); }
-        public static float Tan(float f) { return (float)Math.Tan(f); }
         public static float Asin(float f) { return (float)Math.Asin(f); }
-        public static float Acos(float f) { return (float)Math.Acos(f); }
-        public static float Atan(float f) { return (float)Math.Atan(f); }
         public static float Atan2(float y, float x) { return (float)Math.Atan2(y, x); }
-        public static float Pow(float f, float p) { return (float)Math.Pow(f, p); }
 
         public static float Sign(float f) { return f >= 0f ? 1f : -1f; }
 

@@ -134,7 +134,6 @@ namespace UnityEngine.UI
 
         [SerializeField] float m_MinValue = 0f;
         [SerializeField] float m_MaxValue = 1f;
-        [SerializeField] bool m_WholeNumbers;
         [SerializeField] float m_Value;
         [SerializeField] RectTransform m_FillRect;
         [SerializeField] SliderEvent m_OnValueChanged = new SliderEvent();
@@ -163,24 +162,13 @@ namespace UnityEngine.UI
             }
         }
 
-        public bool wholeNumbers
-        {
-            get { return m_WholeNumbers; }
-            set
-            {
-                m_WholeNumbers = value;
-                this.value = m_Value;
-            }
-        }
-
-        /// <summary>Clamped to minValue..maxValue (rounded with wholeNumbers).</summary>
+        /// <summary>Clamped to minValue..maxValue.</summary>
         public float value
         {
             get { return m_Value; }
             set
             {
                 float v = Mathf.Clamp(value, m_MinValue, m_MaxValue);
-                if (m_WholeNumbers) v = Mathf.Round(v);
                 if (m_Value == v) return;
                 m_Value = v;
                 m_OnValueChanged.Invoke(v);
