@@ -29,7 +29,7 @@ public class ObjectsTests
 
     static void LongPress(App app, int row, int item)
     {
-        app.Run("touch down 40 40", "call ObjectsManager.showPopUp " + row, "wait 0.5");
+        app.Run($"press {Row}#{row} 40 40", "wait 0.5");
         Assert.True(Objects.popUp.activeSelf);
         app.Run("touch up 40 40", "call ObjectsManager.popSelectedItem " + item);
     }
@@ -140,8 +140,10 @@ public class ObjectsTests
         app.Run("click " + Row + "/showHide");
         Assert.False(Objects.objects[0].go.activeSelf);
         Assert.False(Objects.objects[0].active);
-        app.Run("click " + Row + "/showHide");
+        // Held, the button still only shows it: the row under it does not get the press for its long-press menu.
+        app.Run("press " + Row + "/showHide 40 40", "wait 0.5", "touch up 40 40");
         Assert.True(Objects.objects[0].go.activeSelf);
+        Assert.False(Objects.popUp.activeSelf);
     }
 
     [Fact]

@@ -142,13 +142,6 @@ public class ScreenTests
         Assert.False(display.gameObject.activeSelf);
     }
 
-    /// <summary>Puts fingers 0.. at the given points in one frame (a gesture of several fingers).</summary>
-    static void Fingers(App app, TouchPhase phase, params Vector2[] at)
-    {
-        for (int i = 0; i < at.Length; i++) Input.SetTouch(i, phase, at[i]);
-        app.Player.Frames(1);
-    }
-
     [Fact]
     public void TouchesRotatePanAndPinchTheCamera()
     {
@@ -163,24 +156,17 @@ public class ScreenTests
         Assert.False(cam.lockRotationOn);
 
         // Two fingers moving apart pinch the camera in.
-        Fingers(app, TouchPhase.Began, new Vector2(300, 640), new Vector2(420, 640));
-        Fingers(app, TouchPhase.Moved, new Vector2(250, 640), new Vector2(470, 640));
-        Fingers(app, TouchPhase.Ended, new Vector2(250, 640), new Vector2(470, 640));
+        app.Run("touch down 300 640 0 420 640 1", "touch move 250 640 0 470 640 1", "touch up 250 640 0 470 640 1");
         Assert.Equal(-10 + 100 / 30f, cam.transform.localPosition.z, 3);
         Assert.Equal(66.67f, axes.eulerAngles.y, 1);
 
         // Two fingers moving together turn the view about the screen's horizontal axis.
         Quaternion before = axes.rotation;
-        Fingers(app, TouchPhase.Began, new Vector2(300, 400), new Vector2(420, 400));
-        Fingers(app, TouchPhase.Moved, new Vector2(300, 460), new Vector2(420, 460));
-        Fingers(app, TouchPhase.Ended, new Vector2(300, 460), new Vector2(420, 460));
+        app.Run("touch down 300 400 0 420 400 1", "touch move 300 460 0 420 460 1", "touch up 300 460 0 420 460 1");
         Assert.Equal(20, Quaternion.Angle(before, axes.rotation), 2);
 
         // Three fingers pan the pivot.
-        Vector2[] three = { new Vector2(200, 400), new Vector2(300, 400), new Vector2(400, 400) };
-        Fingers(app, TouchPhase.Began, three);
-        Fingers(app, TouchPhase.Moved, three.Select(p => p + new Vector2(300, 0)).ToArray());
-        Fingers(app, TouchPhase.Ended, three.Select(p => p + new Vector2(300, 0)).ToArray());
+        app.Run("touch down 200 400 0 300 400 1 400 400 2", "touch move 500 400 0 600 400 1 700 400 2", "touch up 500 400 0 600 400 1 700 400 2");
         Assert.Equal(1, axes.position.magnitude, 3);
     }
 
@@ -392,9 +378,7 @@ public class ScreenTests
         Assert.Same(App.Get<Cam>().RenderImage.texture, viewer.imageDisplay.texture);
         Vector2 size = viewer.imageDisplayRect.sizeDelta;
         // Two fingers moving apart zoom in, up to twice the size.
-        Fingers(app, TouchPhase.Began, new Vector2(300, 640), new Vector2(420, 640));
-        Fingers(app, TouchPhase.Moved, new Vector2(200, 640), new Vector2(520, 640));
-        Fingers(app, TouchPhase.Ended, new Vector2(200, 640), new Vector2(520, 640));
+        app.Run("touch down 300 640 0 420 640 1", "touch move 200 640 0 520 640 1", "touch up 200 640 0 520 640 1");
         Assert.Equal(size * 2, viewer.imageDisplayRect.sizeDelta);
         app.Run("call ImageViewer.close");
         Assert.False(viewer.gameObject.activeSelf);
@@ -424,16 +408,7 @@ public class ScreenTests
         Transform panel = header.transform.parent;
         Vector3 start = panel.position;
         Vector2 at = PointerInput.ScreenPosition(header);
-        Input.SetTouch(0, TouchPhase.Began, at);
-        app.Player.Frames(1);
-        PointerInput.Down(header);
-        Input.SetTouch(0, TouchPhase.Moved, at + new Vector2(100, -200));
-        app.Player.Frames(1);
-        PointerInput.Drag(header, new Vector2(100, -200));
-        app.Player.Frames(1);
-        PointerInput.Up(header);
-        Input.SetTouch(0, TouchPhase.Ended, at + new Vector2(100, -200));
-        app.Player.Frames(1);
+        app.Run($"press Canvas/Mode/sculptToolsPanel/header {at.x} {at.y}", $"touch move {at.x + 100} {at.y - 200}", $"touch up {at.x + 100} {at.y - 200}");
         Assert.Equal(start + new Vector3(100, -200, 0), panel.position);
         app.Run("click Canvas/Mode/sculptToolsPanel/resetBtn");
         Assert.Equal(start, panel.position);

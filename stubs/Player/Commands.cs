@@ -45,6 +45,7 @@ public class Commands
                 case "slide": Done(PointerInput.Slide(Active(words[1]).GetComponent<Slider>(), float.Parse(words[2], CultureInfo.InvariantCulture))); break;
                 case "toggle": Done(PointerInput.SetToggle(Active(words[1]).GetComponent<Toggle>(), words[2] == "on")); break;
                 case "touch": Touch(words); break;
+                case "press": Done(PointerInput.Press(Active(words[1]), words.Length > 4 ? int.Parse(words[4]) : 0, Point(words, 2))); break;
                 case "drag": Drag(words); return;
                 case "key": Input.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), words[1], true)); break;
                 case "keyboard":
@@ -172,11 +173,20 @@ public class Commands
         return Convert.ChangeType(text, type, CultureInfo.InvariantCulture);
     }
 
+    static Vector2 Point(string[] words, int at)
+    {
+        return new Vector2(float.Parse(words[at], CultureInfo.InvariantCulture), float.Parse(words[at + 1], CultureInfo.InvariantCulture));
+    }
+
+    /// <summary>"touch down|move|up X Y [finger] [X Y finger ...]": each finger changes in the same frame.</summary>
     void Touch(string[] words)
     {
         TouchPhase phase = words[1] == "down" ? TouchPhase.Began : words[1] == "up" ? TouchPhase.Ended : TouchPhase.Moved;
-        int finger = words.Length > 4 ? int.Parse(words[4]) : 0;
-        Input.SetTouch(finger, phase, new Vector2(float.Parse(words[2], CultureInfo.InvariantCulture), float.Parse(words[3], CultureInfo.InvariantCulture)));
+        for (int i = 2; i < words.Length; i += 3)
+        {
+            int finger = words.Length > i + 2 ? int.Parse(words[i + 2]) : 0;
+            Input.SetTouch(finger, phase, Point(words, i));
+        }
     }
 
     void Drag(string[] words)

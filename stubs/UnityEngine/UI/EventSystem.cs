@@ -1,6 +1,9 @@
 // Stand-in for Unity's UIBehaviour, EventSystem, event data and pointer handler interfaces (engine
-// not on these machines). There is no UI hit-testing: the host sends pointer events to UI objects
-// through PointerInput, and its touches go to the 3D view, so nothing is ever under the pointer.
+// not on these machines). There is no UI hit-testing: the host names the UI object a finger presses
+// (PointerInput.Press); that finger is over the UI until it is lifted, and each frame the EventSystem
+// turns its moves and release into pointer events. Other touches go to the 3D view.
+using System.Collections.Generic;
+
 namespace UnityEngine.EventSystems
 {
     public interface IEventSystemHandler { }
@@ -20,9 +23,19 @@ namespace UnityEngine.EventSystems
         void OnPointerClick(PointerEventData eventData);
     }
 
+    public interface IBeginDragHandler : IEventSystemHandler
+    {
+        void OnBeginDrag(PointerEventData eventData);
+    }
+
     public interface IDragHandler : IEventSystemHandler
     {
         void OnDrag(PointerEventData eventData);
+    }
+
+    public interface IEndDragHandler : IEventSystemHandler
+    {
+        void OnEndDrag(PointerEventData eventData);
     }
 
     public class BaseEventData
@@ -55,6 +68,8 @@ namespace UnityEngine.EventSystems
     {
         static EventSystem current_;
         GameObject selected;
+        /// <summary>The fingers pressed on UI objects, by finger id.</summary>
+        internal readonly Dictionary<int, PointerInput.Pointer> pressed = new Dictionary<int, PointerInput.Pointer>();
 
         /// <summary>The EventSystem last enabled; null when it is disabled.</summary>
         public static EventSystem current { get { return current_; } set { current_ = value; } }
@@ -79,8 +94,26 @@ namespace UnityEngine.EventSystems
             }
         }
 
+        /// <summary>Sends the pressed fingers' down, moves and release to their objects (the input module's part).</summary>
+        void Update()
+        {
+            for (int i = 0; i < Input.touchCount; i++)
+            {
+                Touch t = Input.GetTouch(i);
+                if (!pressed.TryGetValue(t.fingerId, out PointerInput.Pointer press)) continue;
+                if (t.phase == TouchPhase.Began) PointerInput.Down(press, t.position);
+                else if (t.phase == TouchPhase.Moved) PointerInput.Move(press, t.position);
+                else if (t.phase == TouchPhase.Ended)
+                {
+                    pressed.Remove(t.fingerId);
+                    PointerInput.Release(press);
+                }
+            }
+        }
+
         public bool IsPointerOverGameObject() { return false; }
 
-        public bool IsPointerOverGameObject(int pointerId) { return false; }
+        /// <summary>True while the finger pressed on a UI object is down.</summary>
+        public bool IsPointerOverGameObject(int pointerId) { return pressed.ContainsKey(pointerId); }
     }
 }

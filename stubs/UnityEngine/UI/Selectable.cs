@@ -40,7 +40,7 @@ namespace UnityEngine.UI
     }
 
     [RequireComponent(typeof(RectTransform))]
-    public class Selectable : UIBehaviour
+    public class Selectable : UIBehaviour, IPointerDownHandler, IPointerUpHandler
     {
         [SerializeField] bool m_Interactable = true;
         [SerializeField] ColorBlock m_Colors = ColorBlock.defaultColorBlock;
@@ -83,6 +83,12 @@ namespace UnityEngine.UI
         }
 
         internal bool Usable() { return IsActive() && IsInteractable(); }
+
+        /// <summary>Unity's tints the control while pressed (nothing is drawn here); as a handler it takes the
+        /// press, so no object above the control gets it.</summary>
+        public virtual void OnPointerDown(PointerEventData eventData) { }
+
+        public virtual void OnPointerUp(PointerEventData eventData) { }
     }
 
     public class Button : Selectable, IPointerClickHandler
