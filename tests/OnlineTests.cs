@@ -197,7 +197,7 @@ public class OnlineTests
     }
 
     [Fact]
-    public void CommunityListingFillsPanelsAndLoadsMoreAtTheBottom()
+    public void CommunityListingFillsPanelsLoadsMoreAtTheBottomAndReloadsOnAPull()
     {
         using WebSiteProcess site = new WebSiteProcess();
         using App app = new App();
@@ -214,14 +214,23 @@ public class OnlineTests
             Assert.Equal(8, work.GetChild(0).GetChild(0).GetComponent<RawImage>().texture.width);
         }
 
-        // The scroll view's part: the list is 3000 high in a 900 view; a drag past its bottom, then the release springs back.
+        // Swipes up scroll the list (15 rows 400 high in a view 900 high) to its end, even from a render, which
+        // does not open; one more past the end loads the next page as the list springs back.
         RectTransform rect = content.GetComponent<RectTransform>();
-        rect.sizeDelta = new Vector2(rect.sizeDelta.x, 3000);
-        rect.anchoredPosition = new Vector2(0, 2400);
-        app.Run("touch down 360 1200");
-        rect.anchoredPosition = new Vector2(0, 2100);
-        app.Run("touch up 360 1200");
+        void Swipe(string on, float from, float to) => app.Run($"press Canvas/Community/{on} 360 {from}", $"touch move 360 {to}", $"touch up 360 {to}");
+        for (int i = 0; i < 5; i++) Swipe("content/work(Clone)#2/frame/image", 100, 1200);
+        Assert.Equal(6000 - 900, rect.anchoredPosition.y);
+        Assert.False(App.Get<ImageViewer>().gameObject.activeSelf);
+        Assert.Equal(1 + 15, content.childCount);
+        Swipe("content", 100, 1200);
         Assert.Equal(1 + 19, content.childCount);
         Assert.Equal("sculptor_20", content.GetChild(19).GetChild(2).GetComponent<Text>().text);
+
+        // Back at the top, a pull down reloads the first page.
+        for (int i = 0; i < 7; i++) Swipe("content", 1200, 100);
+        Assert.Equal(0, rect.anchoredPosition.y);
+        Swipe("content", 1000, 200);
+        Assert.Equal(1 + 15, content.childCount);
+        Assert.Equal(0, rect.anchoredPosition.y);
     }
 }

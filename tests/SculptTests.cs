@@ -118,16 +118,14 @@ public class SculptTests
     {
         using App app = new App();
         Sculpter sculpter = App.Get<Sculpter>();
-        // A tap on the invert button: pressed and released within a frame, then the finger is gone.
-        sculpter.QuickInvert(true);
-        sculpter.QuickInvert(false);
-        app.Run("wait 0.1");
-        Vector3[] moves = Moves(app, out Vector3[] before, Stroke);
+        // A tap on the quick invert button inverts the strokes.
+        Vector3[] moves = Moves(app, out Vector3[] before, "click Canvas/Sculpter/quickInvertBtn", Stroke);
         Assert.Equal(-1, Direction(before, moves));
         app.Run("call ObjectsManager.undoRedo -1");
 
-        // Quick invert, held through a stroke, flips it back outward.
-        moves = Moves(app, out before, "call Sculpter.QuickInvert on", Stroke, "call Sculpter.QuickInvert off");
+        // Held by one finger through another finger's stroke, it flips that stroke back outward.
+        moves = Moves(app, out before, "press Canvas/Sculpter/quickInvertBtn 600 100", "touch down 400 640 1", "touch move 420 650 1",
+            "touch move 440 660 1", "touch up 440 660 1", "touch up 600 100");
         Assert.Equal(1, Direction(before, moves));
         Assert.True(sculpter.isInvert);
         Assert.Equal(1, sculpter.quickInvert);
@@ -138,13 +136,16 @@ public class SculptTests
     {
         using App app = new App();
         Sculpter sculpter = App.Get<Sculpter>();
-        app.Run("call Sculpter.showSize", "touch down 100 200", "call Sculpter.dragingValue on", "touch move 400 200", "call Sculpter.dragingValue off");
+        // A drag anywhere on the size panel sets the size (the camera stays still); the release closes the panel.
+        Quaternion view = Camera.main.transform.rotation;
+        app.Run("call Sculpter.showSize", "press Canvas/Sculpter/dragPanel 100 200", "touch move 400 200");
         Assert.Equal(1, sculpter.brushRadius);
         Assert.Equal(1, sculpter.sizeFill.fillAmount);
         Assert.True(sculpter.previewBrushTrack.activeSelf);
         Assert.Equal(720, sculpter.previewBrushTrack.GetComponent<Shape>().size);
-        app.Run("touch up 400 200", "call Sculpter.endInput");
-        Assert.False(sculpter.previewBrushTrack.activeSelf);
+        app.Run("touch up 400 200");
+        Assert.False(sculpter.previewBrushTrack.activeSelf || sculpter.dragPanel.activeSelf);
+        Assert.Equal(view, Camera.main.transform.rotation);
 
         // A brush this size takes the whole sphere, unless back-face culling keeps the far side.
         app.Run("call Sculpter.setSymmetry -1");
@@ -156,8 +157,7 @@ public class SculptTests
         Assert.InRange(Count(moves), 100, 500);
         Assert.DoesNotContain(Enumerable.Range(0, 642), i => moves[i].magnitude > 1e-5f && Vector3.Dot(before[i].normalized, forward) > 0.2f);
 
-        app.Run("call Sculpter.showStrength", "touch down 400 200", "call Sculpter.dragingValue on", "touch move 100 200",
-            "call Sculpter.dragingValue off", "touch up 100 200", "call Sculpter.endInput");
+        app.Run("call Sculpter.showStrength", "press Canvas/Sculpter/dragPanel 400 200", "touch move 100 200", "touch up 100 200");
         Assert.Equal(0, sculpter.strength);
         Assert.Equal(0, sculpter.strengthFill.fillAmount);
         Assert.Equal(0, Count(Moves(app, out _, Stroke)));
@@ -320,38 +320,44 @@ public class SculptTests
         app.Run("click Canvas/MatSelection/flatShadedToggle");
         Assert.Equal("Matcap", sphere.mat.shader.name);
 
-        // The object colour: the picker opens; a drag on its saturation/value box sets the colour.
+        // The object colour: the picker opens; a press on its box sets saturation and value, a press on its ring
+        // the hue: green at the lower left, blue at the lower right. Nothing is sculpted through it.
         GetColorPicker objectColor = App.Get<ColorPicker>().GetColorPicker;
         app.Run("click Canvas/ColorPicker/objectColor");
         CustomColorPicker picker = objectColor.myColorPicker.GetComponent<CustomColorPicker>();
         Assert.True(picker.gameObject.activeSelf);
         Assert.Equal("Object color", picker.headerText.text);
-        Vector3 box = picker.Box.transform.position;
-        string at = $"{box.x + 30} {box.y - 40}";
-        app.Run("touch down " + at, "call CustomColorPicker.pointerBoxClick", "touch move " + at, "touch up " + at);
-        Color32 chosen = picker.col;
-        Assert.NotEqual(Color.white, picker.col);
-        Assert.Equal(picker.col, sphere.color);
-        Assert.Equal(picker.col, sphere.mat.GetColor("_Color"));
+        const string Body = "Canvas/ColorPicker(Clone)/body/";
+        Vector3 centre = picker.Circle.transform.position;
+        string[] Tap(string part, float dx, float dy) => new[] { $"press {Body}{part} {centre.x + dx} {centre.y + dy}", $"touch up {centre.x + dx} {centre.y + dy}" };
+        Vector3[] before = Verts();
+        foreach ((float dx, float hue) in new[] { (-87f, 1 / 3f), (87f, 2 / 3f) })
+        {
+            app.Run(Tap("Box", 60, 60));
+            app.Run(Tap("Circle", dx, -50));
+            Color.RGBToHSV(sphere.color, out float h, out float sat, out float v);
+            Assert.Equal(hue, h, 2);
+            Assert.Equal((1f, 1f), (sat, v));
+            Assert.Equal(sphere.color, sphere.mat.GetColor("_Color"));
+        }
+        Assert.Equal(before, Verts());
 
-        // Recent colours: add, then a long press on one for replace and delete.
+        // Recent colours: add, then a long press on one for replace (by the current colour) and delete.
         Transform recent = picker.recentColorsHolder.transform;
-        app.Run("call CustomColorPicker.addColor");
-        Assert.Equal($"{chosen.r},{chosen.g},{chosen.b} ", PlayerPrefs.GetString("recentColors"));
+        app.Run("click " + Body + "recentColors/add");
+        Color32 blue = picker.col;
+        Assert.Equal($"{blue.r},{blue.g},{blue.b} ", PlayerPrefs.GetString("recentColors"));
         Assert.Equal(3, recent.childCount);
-        string corner = $"{box.x + 60} {box.y + 60}";
-        app.Run("touch down " + corner, "call CustomColorPicker.pointerBoxClick", "touch move " + corner, "touch up " + corner);
-        app.Run("touch down 10 10", "call CustomColorPicker.hold", "wait 0.5", "touch up 10 10");
-        Click(app, recent.GetChild(1).gameObject);
-        Click(app, picker.deletePanel.transform.GetChild(0).gameObject);
-        Assert.Equal("255,0,0 ", PlayerPrefs.GetString("recentColors"));
-        Assert.Equal(Color.red, sphere.color);
-        app.Run("touch down 10 10", "call CustomColorPicker.hold", "wait 0.5", "touch up 10 10");
-        Click(app, recent.GetChild(1).gameObject);
-        Click(app, picker.deletePanel.transform.GetChild(1).gameObject);
+        app.Run(Tap("Circle", -87, -50));
+        Color32 green = picker.col;
+        string longPress = "press " + Body + "recentColors/recent(Clone) 10 10";
+        app.Run(longPress, "wait 0.5", "touch up 10 10", "click " + Body + "deletePanel/replace");
+        Assert.Equal($"{green.r},{green.g},{green.b} ", PlayerPrefs.GetString("recentColors"));
+        Assert.Equal(green, (Color32)sphere.color);
+        app.Run(longPress, "wait 0.5", "touch up 10 10", "click " + Body + "deletePanel/delete");
         Assert.Equal(string.Empty, PlayerPrefs.GetString("recentColors"));
         Assert.Equal(2, recent.childCount);
-        app.Run("call CustomColorPicker.done");
+        app.Run("click " + Body + "done");
         Assert.False(picker.gameObject.activeSelf);
     }
 }

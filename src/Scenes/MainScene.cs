@@ -266,6 +266,10 @@ public static class MainScene
         sculpter.falloffToggle.Onchange.AddPersistentCall(bezier, "UpdateMe");
         sculpter.stg.gameObject.AddComponent<SliderSwitcher>();
         sculpter.dragPanel.AddComponent<PointerEvents>().upEvent.AddPersistentCall(sculpter, "endInput");
+        Bind(sculpter.dragPanel, EventTriggerType.PointerDown, sculpter, "dragingValue", true);
+        Bind(sculpter.dragPanel, EventTriggerType.Drag, sculpter, "dragingValue", false);
+        Bind(sculpter.quickInvertBtn.gameObject, EventTriggerType.PointerDown, sculpter, "QuickInvert", true);
+        Bind(sculpter.quickInvertBtn.gameObject, EventTriggerType.PointerUp, sculpter, "QuickInvert", false);
 
         // Gizmos: move, scale and rotate handles on layer 8, one a local axis.
         GameObject holder = Node("gizmos", null);
@@ -409,9 +413,17 @@ public static class MainScene
         Filled(version);
         Hide(version.waitingScreen, version.noupdatePanel);
 
-        // Community renders: the panel template (0 image frame, 2 author, 3 score).
-        community.contentHolder = UI("content", community.transform);
+        // Community renders: a scroll view 900 high (LoadWork's measure) whose top-anchored content is as high
+        // as its rows; the panel template (0 image frame, 2 author, 3 score).
+        community.GetComponent<RectTransform>().sizeDelta = new Vector2(720, 900);
+        community.contentHolder = UI("content", community.transform, typeof(VerticalLayoutGroup), typeof(ContentSizeFitter));
+        RectTransform content = community.contentHolder.GetComponent<RectTransform>();
+        content.anchorMin = content.anchorMax = content.pivot = new Vector2(0.5f, 1);
+        content.anchoredPosition = Vector2.zero;
+        content.sizeDelta = new Vector2(720, 0);
+        community.gameObject.AddComponent<ScrollRect>().content = content;
         GameObject work = UI("work", community.contentHolder.transform);
+        work.GetComponent<RectTransform>().sizeDelta = new Vector2(720, 400);
         GameObject frame = UI("frame", work.transform);
         UI("image", frame.transform, typeof(RawImage), typeof(ViewThis));
         UI("loading", frame.transform, typeof(Image), typeof(spin));
@@ -549,6 +561,22 @@ public static class MainScene
         Resources.RegisterPrefab("Prefabs/UI/Message", prefab);
     }
 
+    /// <summary>The picker's hue ring as data: the pixel in direction d from the centre has the hue that
+    /// CustomColorPicker reads back for d (setColor turns "up" anticlockwise by hue * 360 degrees).</summary>
+    static Texture2D HueRing()
+    {
+        const int n = 128;
+        Color[] pixels = new Color[n * n];
+        for (int y = 0; y < n; y++)
+        {
+            for (int x = 0; x < n; x++) pixels[y * n + x] = Color.HSVToRGB(Mathf.Repeat(Mathf.Atan2(n / 2f - x - 0.5f, y + 0.5f - n / 2f) / (2 * Mathf.PI), 1), 1, 1);
+        }
+        Texture2D ring = new Texture2D(n, n);
+        ring.SetPixels(pixels);
+        ring.Apply();
+        return ring;
+    }
+
     /// <summary>Prefabs/UI/ColorPicker: the picker with child 1 its body.</summary>
     static void ColorPickerPrefab()
     {
@@ -563,10 +591,13 @@ public static class MainScene
         picker.Box.rectTransform.sizeDelta = new Vector2(120, 120);
         picker.PointerBox = Add<Image>("PointerBox", picker.Box.transform);
         picker.recentColorsHolder = UI("recentColors", body.transform);
-        Control(typeof(Button), "recent", picker.recentColorsHolder.transform);
+        Bind(Control(typeof(Button), "recent", picker.recentColorsHolder.transform).gameObject, EventTriggerType.PointerDown, picker, "hold");
         picker.addColBtn = ((Button)Control(typeof(Button), "add", picker.recentColorsHolder.transform)).gameObject;
         picker.addColBtn.GetComponent<Button>().onClick.AddPersistentCall(picker, "addColor");
         Control(typeof(Button), "done", body.transform).GetComponent<Button>().onClick.AddPersistentCall(picker, "done");
+        Bind(picker.Circle.gameObject, EventTriggerType.PointerDown, picker, "pointerColClick");
+        Bind(picker.Box.gameObject, EventTriggerType.PointerDown, picker, "pointerBoxClick");
+        picker.colorCircle = HueRing();
         Fill(picker, body.transform);
         Controls<Button>(picker.deletePanel.transform, "replace", "delete")[0].onClick.AddPersistentCall(picker, "replace");
         picker.deletePanel.transform.GetChild(1).GetComponent<Button>().onClick.AddPersistentCall(picker, "delete");

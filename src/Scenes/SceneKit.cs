@@ -9,6 +9,7 @@ using System;
 using System.Collections.Generic;
 using System.Reflection;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.UI;
 
 public static class SceneKit
@@ -176,5 +177,15 @@ public static class SceneKit
     public static void Options(Dropdown dropdown, params string[] options)
     {
         foreach (string o in options) dropdown.options.Add(new Dropdown.OptionData(o));
+    }
+
+    /// <summary>An EventTrigger entry of the object (its trigger added when it has none) calling the target's method.</summary>
+    public static void Bind(GameObject control, EventTriggerType type, UnityEngine.Object target, string method, object argument = null)
+    {
+        EventTrigger trigger = control.GetComponent<EventTrigger>();
+        if (trigger == null) trigger = control.AddComponent<EventTrigger>();
+        EventTrigger.Entry entry = new EventTrigger.Entry { eventID = type };
+        entry.callback.AddPersistentCall(target, method, argument);
+        trigger.triggers.Add(entry);
     }
 }
