@@ -45,7 +45,7 @@ namespace UnityEngine.UI
             if (dragging || m_Content == null) return;
             float y = m_Content.anchoredPosition.y, inside = Mathf.Clamp(y, 0, Range());
             if (y == inside) return;
-            y = Mathf.Abs(y - inside) < 0.5f ? inside : Mathf.Lerp(y, inside, Time.deltaTime / Elasticity);
+            y = Mathf.Abs(y - inside) < 0.5f ? inside : y + (inside - y) * Mathf.Clamp01(Time.deltaTime / Elasticity);
             m_Content.anchoredPosition = new Vector2(m_Content.anchoredPosition.x, y);
         }
     }
