@@ -7,7 +7,12 @@ using Xunit;
 public class ObjectsTests
 {
     const string Dialog = "Canvas/Message(Clone)/buttons/";
-    const string Prims = "Canvas/PrimitiveManager/";
+    const string Prims = "Canvas/PrimitiveManager/primsPanel/";
+    const string ShowPrims = "call PrimitiveManager.showPrims";
+    const string Mesh = "type Canvas/MeshManager/meshMenu/";
+    const string ShowMesh = "call MeshManager.showMeshMenu";
+    const string New = "click Canvas/Manager/menu/New";
+    const string Menu = "call Manager.ShowMenu";
     const string Row = "Canvas/ObjectsManager/objectsList/container/object(Clone)";
 
     static ObjectsManager Objects { get { return App.Get<ObjectsManager>(); } }
@@ -15,7 +20,7 @@ public class ObjectsTests
     /// <summary>Picks primitive i in the prims list (0-3 primitives, 4 the base mesh) and creates it.</summary>
     static void Create(App app, int i)
     {
-        app.Run("call PrimitiveManager.showPrims", "call PrimitiveManager.loadPrims " + (i < 4 ? 0 : 1));
+        app.Run(ShowPrims, "click " + Prims + (i < 4 ? "primsBtn" : "baseBtn"));
         Transform list = Commands.Find(Prims + "primsList/container").transform;
         PointerInput.Click(list.GetChild(i < 4 ? i + 1 : 1).GetChild(0).gameObject);
         app.Run("call PrimitiveManager.createNow");
@@ -44,17 +49,17 @@ public class ObjectsTests
     {
         using App app = new App();
         GameObject first = Objects.objects[0].go;
-        app.Run("call Manager.newSession");
+        app.Run(Menu, New);
         Assert.False(first);
         Assert.Single(Objects.objects);
         Assert.Throws<System.ArgumentException>(() => Commands.Find("Canvas/Message(Clone)"));
 
         Create(app, 2);
-        app.Run("call Manager.newSession");
+        app.Run(Menu, New);
         Assert.Contains("title \"Unsaved changes\"", app.Run("show Canvas/Message(Clone)"));
         app.Run("click " + Dialog + "no");
         Assert.Equal(2, Objects.objects.Count);
-        app.Run("call Manager.newSession", "click " + Dialog + "yes");
+        app.Run(Menu, New, "click " + Dialog + "yes");
         Assert.Equal(new[] { "Sphere" }, Objects.objects.Select(o => o.go.name));
         Assert.True(Save_Load.saved);
 
@@ -89,7 +94,7 @@ public class ObjectsTests
     public void DragCreatePlacesTheNewObjectAtTheHitPointWithTheChosenMirror()
     {
         using App app = new App();
-        app.Run("click " + Prims + "primMirrorX", "click " + Prims + "primMirrorY", "click " + Prims + "dragCreate");
+        app.Run(ShowPrims, "click " + Prims + "primMirrorX", "click " + Prims + "primMirrorY", "click " + Prims + "dragCreate");
         Assert.Equal(1, PrimitiveManager.mirrorIndex);
         app.Run("call PrimitiveManager.createNow");
         Assert.True(Objects.PrimitiveManager.creatingPanel.activeSelf);
@@ -108,7 +113,7 @@ public class ObjectsTests
         Assert.False(PrimitiveManager.isDrag);
         Assert.False(Objects.PrimitiveManager.creatingPanel.activeSelf);
 
-        app.Run("click " + Prims + "primMirrorY");
+        app.Run(ShowPrims, "click " + Prims + "primMirrorY");
         Assert.Equal(-1, PrimitiveManager.mirrorIndex);
     }
 
@@ -116,7 +121,7 @@ public class ObjectsTests
     public void ContinuousDragCreateWithMergeJoinsEachNewObjectIntoTheFirst()
     {
         using App app = new App();
-        app.Run("click " + Prims + "dragCreate", "click " + Prims + "continuousTog", "click " + Prims + "mergeTog", "call PrimitiveManager.createNow");
+        app.Run(ShowPrims, "click " + Prims + "dragCreate", "click " + Prims + "continuousTog", "click " + Prims + "mergeTog", "call PrimitiveManager.createNow");
         foreach (float y in new[] { 0.5f, -0.5f, 0 })
         {
             string at = Screen(new Vector3(-0.5f, y, 0));
@@ -148,7 +153,7 @@ public class ObjectsTests
     public void LongPressMenuGoesToSubdividesRenamesAndDuplicates()
     {
         using App app = new App();
-        app.Run("type Canvas/MeshManager/posX 5");
+        app.Run(ShowMesh, Mesh + "posX 5");
         LongPress(app, 0, 0);
         AssertNear(new Vector3(5, 0, 0), Objects.camAxes.transform.position);
         LongPress(app, 0, 1);
@@ -171,7 +176,7 @@ public class ObjectsTests
     public void LongPressMenuResetsTheTransformAndDeletesAfterTheDialog()
     {
         using App app = new App();
-        app.Run("type Canvas/MeshManager/posY 2", "type Canvas/MeshManager/scaleX 3", "type Canvas/MeshManager/rotZ 40");
+        app.Run(ShowMesh, Mesh + "posY 2", Mesh + "scaleX 3", Mesh + "rotZ 40");
         Transform t = Objects.objects[0].go.transform;
         LongPress(app, 0, 4);
         AssertNear(Vector3.zero, t.position);
@@ -194,7 +199,7 @@ public class ObjectsTests
     public void MirrorReflectsTheObjectAcrossEachAxisAndIsExportedAsASecondObject()
     {
         using App app = new App();
-        app.Run("type Canvas/MeshManager/posX 2", "type Canvas/MeshManager/posY 1", "type Canvas/MeshManager/posZ 3");
+        app.Run(ShowMesh, Mesh + "posX 2", Mesh + "posY 1", Mesh + "posZ 3");
         ObjectsManager.Objects o = Objects.objects[0];
         Vector3[] reflected = { new Vector3(-2, 1, 3), new Vector3(2, -1, 3), new Vector3(2, 1, -3) };
         for (int axis = 0; axis < 3; axis++)
@@ -205,7 +210,8 @@ public class ObjectsTests
             Assert.Equal(-1, o.mirror.transform.localScale[axis]);
             Assert.Same(o.mesh, o.mirror.GetComponent<MeshFilter>().sharedMesh);
         }
-        app.Run("call Save_Load.showExportMenu 0", "type Canvas/Save_Load/exportName both", "call Save_Load.ExportMesh");
+        app.Run(Menu, "click Canvas/Manager/menu/Export", "click Canvas/Manager/menu/Export/sub/OBJ", "type Canvas/Save_Load/exportMenu/exportName both",
+            "call Save_Load.ExportMesh");
         string[] obj = File.ReadAllLines(Path.Combine(app.Folder, "Exports", "both.obj"));
         Assert.Equal(new[] { "o Sphere.001", "o Sphere.002" }, obj.Where(l => l.StartsWith("o ")));
         Assert.Equal(2 * 642, obj.Count(l => l.StartsWith("v ")));
@@ -224,21 +230,21 @@ public class ObjectsTests
     {
         using App app = new App();
         ObjectsManager.Objects o = Objects.objects[0];
-        app.Run("type Canvas/MeshManager/posX 2");
+        app.Run(ShowMesh, Mesh + "posX 2");
         Vector3[] before = o.mesh.vertices;
         string at = Screen(new Vector3(1.5f, 0.3f, 0));
         app.Run("drag " + at + " " + Screen(new Vector3(2.5f, 0.3f, 0)));
         Assert.NotEqual(before, o.mesh.vertices);
         Vector3[] stroke = o.mesh.vertices;
 
-        app.Run("call ObjectsManager.undoRedo -1");
+        app.Run("click Canvas/ObjectsManager/undoBtn");
         Assert.Equal(before, o.mesh.vertices);
-        app.Run("call ObjectsManager.undoRedo -1");
+        app.Run("click Canvas/ObjectsManager/undoBtn");
         AssertNear(Vector3.zero, o.go.transform.position);
         Assert.Equal("0", MeshManager.instance.positionInput[0].text);
         Assert.Equal(0.2f, Objects.undoBtn.colors.normalColor.a, 3);
         Assert.Equal(1f, Objects.redoBtn.colors.normalColor.a, 3);
-        app.Run("call ObjectsManager.undoRedo 1", "call ObjectsManager.undoRedo 1");
+        app.Run("click Canvas/ObjectsManager/redoBtn", "click Canvas/ObjectsManager/redoBtn");
         AssertNear(new Vector3(2, 0, 0), o.go.transform.position);
         Assert.Equal(stroke, o.mesh.vertices);
         Assert.Equal(0.2f, Objects.redoBtn.colors.normalColor.a, 3);

@@ -66,6 +66,7 @@ sealed class WebSiteProcess : IDisposable
 public class OnlineTests
 {
     const string Panel = "Canvas/user/loginsigneupPanel/";
+    const string Account = "click Canvas/Preferences/PrefsMenu/signuploginBtn";
 
     static string Text(string path)
     {
@@ -87,7 +88,8 @@ public class OnlineTests
     /// <summary>Signs up, then logs in with the mailed password; returns it.</summary>
     static string SignUpAndLogIn(App app, WebSiteProcess site, string name, bool stay = false)
     {
-        app.Run("call user.loginOrsignup 0", "type " + Panel + "signup/username " + name, "type " + Panel + "signup/email " + name + "@example.com", "call user.signup");
+        app.Run("call Manager.ShowMenu", "click Canvas/Manager/menu/Preferences", Account, "type " + Panel + "signup/username " + name,
+            "type " + Panel + "signup/email " + name + "@example.com", "call user.signup");
         Assert.Equal("You have signed up!", Text("Canvas/Message(Clone)/title"));
         app.Run("click Canvas/Message(Clone)/buttons/yes");
         string password = site.Password(name);
@@ -100,6 +102,7 @@ public class OnlineTests
     {
         using WebSiteProcess site = new WebSiteProcess();
         App app = new App();
+        Assert.Equal("Not Logged In", App.Get<user>().logState.text);
         SignUpAndLogIn(app, site, "bob", true);
         Assert.Contains("You are logged in", Notes());
         Assert.Equal("Logged in as: bob", App.Get<user>().logState.text);
@@ -116,8 +119,9 @@ public class OnlineTests
         using WebSiteProcess site = new WebSiteProcess();
         using App app = new App();
         string old = SignUpAndLogIn(app, site, "ann");
-        app.Run("call user.loginOrsignup 0", "call user.editPassword on", "type Canvas/user/password_ep " + old,
-            "type Canvas/user/newpassword_ep clay2024new", "type Canvas/user/repassword_ep clay2024new", "call user.saveAccountPassword");
+        const string Fields = "type Canvas/user/editPasswordPanel/";
+        app.Run(Account, "call user.editPassword on", Fields + "password_ep " + old, Fields + "newpassword_ep clay2024new", Fields + "repassword_ep clay2024new",
+            "call user.saveAccountPassword");
         Assert.Contains("Your password has been succesfully changed.", Notes());
 
         app.Run("call user.logout");
@@ -145,11 +149,11 @@ public class OnlineTests
         using App app = new App();
         SignUpAndLogIn(app, site, "cat");
         app.Run("call Save_Load.showSaveProjectMenu on", "type Canvas/Save_Load/SaveProjectMenu/Menu/InputField bust", "call Save_Load.saveNewProject",
-            "call Cam.render", "call Cam.UploadRender");
+            "click Canvas/Cam/renderBtn", "click Canvas/Cam/uploadRenderBtn");
         Assert.Equal("Upload sccess", Text("Canvas/Message(Clone)/title"));
 
         app.Run("click Canvas/Message(Clone)/buttons/yes", "call RenderImagesManager.showMyUploads");
-        const string upload = "Canvas/RenderImagesManager/list/uploads/upload(Clone)/";
+        const string upload = "Canvas/RenderImagesManager/rendersPanel/list/uploads/upload(Clone)/";
         Assert.EndsWith("bust.sculpt+", Text(upload + "Title/Text"));
         Assert.Equal(720, Commands.Find(upload + "frame/image").GetComponent<RawImage>().texture.width);
 
@@ -157,7 +161,7 @@ public class OnlineTests
         Assert.Equal("Delete a Render", Text("Canvas/Message(Clone)/title"));
         app.Run("click Canvas/Message(Clone)/buttons/no");
         Assert.Contains(Notes(), n => n.EndsWith("bust.sculpt+\" has been deleted."));
-        Assert.Equal(1, Commands.Find("Canvas/RenderImagesManager/list/uploads").transform.childCount);
+        Assert.Equal(1, Commands.Find("Canvas/RenderImagesManager/rendersPanel/list/uploads").transform.childCount);
         app.Run("call RenderImagesManager.showMyUploads");
         Assert.Contains("You have no uploads.", Notes());
     }

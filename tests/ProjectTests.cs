@@ -10,7 +10,13 @@ public class ProjectTests
 {
     const string SaveName = "type Canvas/Save_Load/SaveProjectMenu/Menu/InputField ";
     const string Files = "Canvas/FileManager/list/container";
-    const string Loads = "Canvas/Save_Load/loadProjects";
+    const string Loads = "Canvas/Save_Load/LoadProjectMenu/loadProjects";
+    const string OpenSelected = "click Canvas/Save_Load/LoadProjectMenu/openProjectBtn";
+    const string Mesh = "type Canvas/MeshManager/meshMenu/";
+    // The main menu: opened, then a button of it or of a submenu.
+    const string Menu = "call Manager.ShowMenu";
+    const string Open = "click Canvas/Manager/menu/Open";
+    const string Export = "click Canvas/Manager/menu/Export";
     const string Dialog = "Canvas/Message(Clone)";
 
     static Transform[] Shown(string list)
@@ -54,25 +60,25 @@ public class ProjectTests
     public void SavedProjectOpensBackFromTheLoadMenu()
     {
         using App app = new App();
-        app.Run("call PrimitiveManager.showPrims", "call PrimitiveManager.loadPrims 0", "call PrimitiveManager.createNow",
-            "type Canvas/MeshManager/posX 2", "type Canvas/MeshManager/rotY 30", "type Canvas/MeshManager/scaleZ 1.5", "call Mirror.mirrorObject 0");
+        app.Run("call PrimitiveManager.showPrims", "click Canvas/PrimitiveManager/primsPanel/primsBtn", "call PrimitiveManager.createNow",
+            "call MeshManager.showMeshMenu", Mesh + "posX 2", Mesh + "rotY 30", Mesh + "scaleZ 1.5", "call Mirror.mirrorObject 0");
         GetColorPicker colour = App.Get<ObjectsManager>().colorPicker;
         colour.setColor(new Color(1, 0.5f, 0.5f));
         colour.changeColor();
         string saved = Scene();
         app.Run("call Save_Load.showSaveProjectMenu on", SaveName + "alpha", "call Save_Load.saveNewProject");
-        app.Run("call Save_Load.showSaveProjectMenu on", SaveName + "zeta", "call Save_Load.saveNewProject", "type Canvas/MeshManager/posX 5",
-            "call Save_Load.showLoadProjectMenu on");
+        app.Run("call Save_Load.showSaveProjectMenu on", SaveName + "zeta", "call Save_Load.saveNewProject", Mesh + "posX 5",
+            Menu, Open, Open + "/sub/Projects");
         Assert.Equal(new[] { "zeta", "alpha" }, Rows(Loads));
-        app.Run("choose Canvas/Save_Load/orderDrop 1");
+        app.Run("choose Canvas/Save_Load/LoadProjectMenu/orderDrop 1");
         Assert.Equal(new[] { "alpha", "zeta" }, Rows(Loads));
         Tap(app, Loads, "alpha");
         // Unsaved changes: cancel keeps the scene, yes opens the project.
-        app.Run("call Save_Load.openProject");
+        app.Run(OpenSelected);
         Assert.Equal("Unsaved changes", Text(Dialog + "/title"));
         app.Run("click " + Dialog + "/buttons/no");
         Assert.Equal(5, App.Get<ObjectsManager>().currentSculpter.transform.position.x);
-        app.Run("call Save_Load.openProject", "click " + Dialog + "/buttons/yes");
+        app.Run(OpenSelected, "click " + Dialog + "/buttons/yes");
         Assert.Equal(saved, Scene());
         Assert.Equal("alpha", Text("Canvas/Manager/projectName"));
         Assert.StartsWith(app.Folder + "/Projects/alpha.sculpt+|" + app.Folder + "/Projects/zeta.sculpt+|", PlayerPrefs.GetString("recentProjects"));
@@ -85,13 +91,13 @@ public class ProjectTests
         using (App app = new App())
         {
             root = app.DataRoot;
-            app.Run("call Save_Load.SaveProjectAs", "type Canvas/FileManager/savingFileInput beta", "call FileManager.selectFile",
-                "type Canvas/MeshManager/posX 3", "call Save_Load.openFile");
+            app.Run("call Save_Load.SaveProjectAs", "type Canvas/FileManager/savingFilePanel/savingFileInput beta", "call FileManager.selectFile",
+                "call MeshManager.showMeshMenu", Mesh + "posX 3", Menu, Open, Open + "/sub/OpenFile");
             Assert.True(File.Exists(app.Folder + "/Projects/beta.sculpt+"));
             Assert.False(Commands.Find(Dialog + "/buttons/cancel").activeSelf);
             app.Run("click " + Dialog + "/buttons/no");
             Assert.False(Commands.Find("Canvas/FileManager").activeSelf);
-            app.Run("call Save_Load.openFile", "click " + Dialog + "/buttons/yes");
+            app.Run(Menu, Open, Open + "/sub/OpenFile", "click " + Dialog + "/buttons/yes");
             Tap(app, Files, "Projects");
             Tap(app, Files, "beta.sculpt+");
             app.Run("call FileManager.selectFile");
@@ -99,9 +105,9 @@ public class ProjectTests
         }
         using (App app = new App(root))
         {
-            Assert.Equal(new[] { "beta" }, Rows("Canvas/Save_Load/recentProjects"));
-            app.Run("type Canvas/MeshManager/posX 4");
-            Tap(app, "Canvas/Save_Load/recentProjects", "beta");
+            Assert.Equal(new[] { "beta" }, Rows("Canvas/Save_Load/welcome/recentProjects"));
+            app.Run("call MeshManager.showMeshMenu", Mesh + "posX 4");
+            Tap(app, "Canvas/Save_Load/welcome/recentProjects", "beta");
             app.Run("click " + Dialog + "/buttons/yes");
             Assert.Equal(Vector3.zero, App.Get<ObjectsManager>().objects.Single().go.transform.position);
             Assert.Equal("beta", Text("Canvas/Manager/projectName"));
@@ -113,14 +119,14 @@ public class ProjectTests
     {
         using App app = new App();
         string gamma = app.Folder + "/Projects/gamma.sculpt+";
-        app.Run("type Canvas/MeshManager/posX 2", "call Save_Load.showSaveProjectMenu on", SaveName + "gamma", "call Save_Load.saveNewProject",
-            "call Manager.newSession", "call Save_Load.importFile");
+        app.Run("call MeshManager.showMeshMenu", Mesh + "posX 2", "call Save_Load.showSaveProjectMenu on", SaveName + "gamma",
+            "call Save_Load.saveNewProject", Menu, "click Canvas/Manager/menu/New", Menu, Open, Open + "/sub/ImportProject");
         Tap(app, Files, "Projects");
         Tap(app, Files, "gamma.sculpt+");
         app.Run("call FileManager.selectFile");
         Assert.Equal(new[] { 0f, 2f }, App.Get<ObjectsManager>().objects.Select(o => o.go.transform.position.x));
         Assert.Equal("", App.Get<Save_Load>().currentProject);
-        app.Run("call Save_Load.showLoadProjectMenu on", "click " + Loads + "/project(Clone)/child1");
+        app.Run(Menu, Open, Open + "/sub/Projects", "click " + Loads + "/project(Clone)/child1");
         Assert.Equal("Delete Project", Text(Dialog + "/title"));
         app.Run("click " + Dialog + "/buttons/no");
         Assert.False(File.Exists(gamma));
@@ -153,9 +159,9 @@ public class ProjectTests
         app.AllowExceptions = true;
         string whole = "Whole 3 3 0,0,0 0,0,0 1,1,1 0 1,1,1,1 1\nv 0 0 0\nv 1 0 0\nv 0 1 0\nn 0 0 1\nn 0 0 1\nn 0 0 1\nt 0 1 2\n";
         File.WriteAllText(app.Folder + "/Projects/broken.sculpt+", "2 0\n" + whole + whole.Replace("t 0 1 2", "t 0 x 2").Replace("Whole", "Torn"));
-        app.Run("call Save_Load.showLoadProjectMenu on");
+        app.Run(Menu, Open, Open + "/sub/Projects");
         Tap(app, Loads, "broken");
-        string log = app.Run("call Save_Load.openProject");
+        string log = app.Run(OpenSelected);
         Assert.Contains("Exception: System.FormatException", log);
         Assert.Equal("failed to load project", Text(Dialog + "/title"));
         Assert.Empty(App.Get<ObjectsManager>().objects);
@@ -172,7 +178,7 @@ public class ProjectTests
         Save_Load saveLoad = App.Get<Save_Load>();
         saveLoad.importScale = 2;
         saveLoad.importRot = new Vector3(0, 90, 0);
-        app.Run("call Save_Load.importMesh 0");
+        app.Run(Menu, Open, Open + "/sub/ImportOBJ");
         Tap(app, Files, "pyramid.obj");
         app.Run("call FileManager.selectFile");
         ObjectsManager.Objects imported = App.Get<ObjectsManager>().objects.Last();
@@ -189,10 +195,10 @@ public class ProjectTests
     {
         using App app = new App();
         Directory.CreateDirectory(app.Folder + "/Out");
-        app.Run("type Canvas/MeshManager/posX 3", "call Save_Load.showExportMenu 0", "call Save_Load.setExportPath");
+        app.Run("call MeshManager.showMeshMenu", Mesh + "posX 3", Menu, Export, Export + "/sub/OBJ", "call Save_Load.setExportPath");
         Tap(app, Files, "Out");
-        app.Run("call FileManager.selectFile", "type Canvas/Save_Load/exportName ball", "call Save_Load.ExportMesh");
-        Assert.Equal(app.Folder + "/Out/", Text("Canvas/Save_Load/exportPath"));
+        app.Run("call FileManager.selectFile", "type Canvas/Save_Load/exportMenu/exportName ball", "call Save_Load.ExportMesh");
+        Assert.Equal(app.Folder + "/Out/", Text("Canvas/Save_Load/exportMenu/exportPath"));
         Assert.Equal("Exported", Text(Dialog + "/title"));
         Assert.Equal(new[] { "Ok" }, Rows(Dialog + "/buttons"));
         string[] obj = File.ReadAllLines(app.Folder + "/Out/ball.obj");
@@ -201,7 +207,7 @@ public class ProjectTests
         Assert.Equal(1280, obj.Count(l => l.StartsWith("f ")));
         Assert.All(v, l => Assert.InRange(float.Parse(l.Split(' ')[1]), 1.999f, 4.001f));
         Assert.Contains(v, l => l.StartsWith("v 4 "));
-        app.Run("click " + Dialog + "/buttons/yes", "call Save_Load.showExportMenu 1", "call Save_Load.ExportMesh");
+        app.Run("click " + Dialog + "/buttons/yes", Menu, Export, Export + "/sub/STL", "call Save_Load.ExportMesh");
         string stl = File.ReadAllText(app.Folder + "/Out/ball.stl");
         Assert.Equal(1280, stl.Split("facet normal").Length - 1);
         Assert.All(stl.Split("vertex ").Skip(1), l => Assert.InRange(float.Parse(l.Split(' ')[0]), 1.999f, 4.001f));
@@ -213,10 +219,10 @@ public class ProjectTests
         using App app = new App();
         Directory.CreateDirectory(app.Folder + "/Exports");
         File.WriteAllText(app.Folder + "/Exports/taken.obj", "");
-        app.Run("call Save_Load.showExportMenu 0");
+        app.Run(Menu, Export, Export + "/sub/OBJ");
         foreach ((string name, string note) in new[] { ("", "Enter a name"), ("a/b", "Enter a valid name"), ("taken", "file with this name already exist") })
         {
-            app.Run("type Canvas/Save_Load/exportName " + name, "call Save_Load.ExportMesh");
+            app.Run("type Canvas/Save_Load/exportMenu/exportName " + name, "call Save_Load.ExportMesh");
             Assert.Contains(note, Notes());
         }
         Assert.Equal("", File.ReadAllText(app.Folder + "/Exports/taken.obj"));
@@ -233,10 +239,11 @@ public class ProjectTests
         app.Run("call Preferences.setBackgroundPath");
         Tap(app, Files, "Pics");
         Assert.Equal(new[] { "Sub", "shot.png" }, Rows(Files));
-        app.Run("call FileManager.addToFavs", "call FileManager.Back");
+        app.Run("click Canvas/FileManager/favButtons", "click Canvas/FileManager/backButton");
         Assert.Contains("Pics", Rows(Files));
         app.Run("call FileManager.showFavsMenu");
-        Tap(app, "Canvas/FileManager/favsContainer", "Pics");
+        Tap(app, "Canvas/FileManager/favsMenu/favsContainer", "Pics");
+        Assert.False(Commands.Find("Canvas/FileManager/favsMenu").activeSelf);
         Assert.Equal(new[] { "Sub", "shot.png" }, Rows(Files));
         Assert.False(Commands.Find("Canvas/FileManager/selectBtn").GetComponent<Button>().interactable);
         Tap(app, Files, "shot.png");
@@ -252,14 +259,17 @@ public class ProjectTests
         app.Run("call Save_Load.SaveProjectAs");
         foreach ((string name, string warning) in new[] { ("old", "File with the same name exist."), ("a/b", "Invalid file name"), ("new", null) })
         {
-            app.Run("type Canvas/FileManager/savingFileInput " + name);
+            app.Run("type Canvas/FileManager/savingFilePanel/savingFileInput " + name);
             Assert.Equal(warning == null, Commands.Find("Canvas/FileManager/selectBtn").GetComponent<Button>().interactable);
             Assert.Equal(warning != null, Commands.Find("Canvas/FileManager/warningText").activeSelf);
             if (warning != null) Assert.Equal(warning, Text("Canvas/FileManager/warningText/Text"));
         }
-        app.Run("type Canvas/FileManager/savingFileInput  ", "click Canvas/FileManager/selectBtn");
+        app.Run("type Canvas/FileManager/savingFilePanel/savingFileInput  ", "click Canvas/FileManager/selectBtn");
         Assert.Contains("Enter a file name", Notes());
         Assert.True(Commands.Find("Canvas/FileManager").activeSelf);
+        // The phone's back key closes it.
+        app.Run("key Escape");
+        Assert.False(Commands.Find("Canvas/FileManager").activeSelf);
     }
 
     [Fact]

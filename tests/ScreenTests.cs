@@ -9,6 +9,11 @@ using Xunit;
 
 public class ScreenTests
 {
+    const string Menu = "call Manager.ShowMenu";
+    const string ShowPrefs = "click Canvas/Manager/menu/Preferences";
+    const string Prefs = "Canvas/Preferences/PrefsMenu/";
+    const string Refs = "Canvas/References/refsMenu/";
+
     static GameObject Find(string path) { return Commands.Find(path); }
 
     static ImageResult Decode(string path)
@@ -27,26 +32,26 @@ public class ScreenTests
     {
         using App app = new App();
         Cam cam = App.Get<Cam>();
-        app.Run("call Cam.render", "wait 1");
+        app.Run("click Canvas/Cam/renderBtn", "wait 1");
         Assert.True(cam.saveRenderBtn.interactable);
-        Assert.Contains("Render has been saved", app.Run("call Cam.saveRenderNow", "wait 1", "show"));
+        Assert.Contains("Render has been saved", app.Run("click Canvas/Cam/saveRenderBtn", "wait 1", "show"));
         ImageResult jpg = Decode(Path.Combine(app.Folder, "Renders", "untitled_Render_00001.jpg"));
         Assert.Equal(1280, jpg.Height);
         // The logo (blank white art) lightens the bottom right corner, left of a margin.
         Assert.True(Pixel(jpg, 693, 1279)[2] > Pixel(jpg, 600, 1279)[2] + 30);
 
         // The edit panel: the first section starts open, the others folded; a tap on a header flips it.
-        app.Run("call Cam.editRender");
+        app.Run("click Canvas/Cam/editRenderBtn");
         Assert.True(cam.editingPanel.activeSelf);
         Assert.False(cam.opsPanel.activeSelf);
-        RectTransform effects = Find("Canvas/RenderEditing/content/SubEffects").GetComponent<RectTransform>();
-        RectTransform background = Find("Canvas/RenderEditing/content/SubBackground").GetComponent<RectTransform>();
+        RectTransform effects = Find("Canvas/Cam/editingPanel/RenderEditing/content/SubEffects").GetComponent<RectTransform>();
+        RectTransform background = Find("Canvas/Cam/editingPanel/RenderEditing/content/SubBackground").GetComponent<RectTransform>();
         Assert.Equal(new[] { 300f, 60 }, new[] { effects.sizeDelta.y, background.sizeDelta.y });
-        app.Run("click Canvas/RenderEditing/content/SubBackground/Background", "click Canvas/RenderEditing/content/SubEffects/Effects");
+        app.Run("click Canvas/Cam/editingPanel/RenderEditing/content/SubBackground/Background", "click Canvas/Cam/editingPanel/RenderEditing/content/SubEffects/Effects");
         Assert.Equal(new[] { 60f, 300 }, new[] { effects.sizeDelta.y, background.sizeDelta.y });
 
         // Colour effects: a field clamps to the slider's range.
-        app.Run("type Canvas/Cam/hue 2", "slide Canvas/Cam/satSlider 0.25", "call Cam.setHue");
+        app.Run("type Canvas/Cam/editingPanel/hue 2", "slide Canvas/Cam/editingPanel/satSlider 0.25", "call Cam.setHue");
         Assert.Equal(1, cam.hueSlider.value);
         Assert.Equal(1, cam.hsvRenderMat.GetFloat("_Hue"));
         Assert.Equal(0.25f, cam.hsvRenderMat.GetFloat("_Saturation"));
@@ -55,12 +60,12 @@ public class ScreenTests
         Assert.Equal(0, cam.hsvRenderMat.GetFloat("_Hue"));
 
         // A transparent background renders again and saves a PNG without the logo.
-        app.Run("click Canvas/Cam/transparentTog", "wait 1", "call Cam.saveRenderNow", "wait 1");
+        app.Run("click Canvas/Cam/editingPanel/transparentTog", "wait 1", "click Canvas/Cam/saveRenderBtn", "wait 1");
         Assert.True(cam.editingPanel.activeSelf);
         ImageResult png = Decode(Path.Combine(app.Folder, "Renders", "untitled_Render_00002.png"));
         Assert.Equal(0, Pixel(png, 693, 1279)[3]);
 
-        string log = app.Run("call Cam.shareRenderNow", "wait 1");
+        string log = app.Run("click Canvas/Cam/shareRenderBtn", "wait 1");
         Assert.True(File.Exists(Cam.currentTempRenderPath));
         Assert.Contains("Main.filePath(\"" + Cam.currentTempRenderPath + "\")", log);
         Assert.Contains("Main.initialize(com.unity3d.player.UnityPlayerActivity, 0)", log);
@@ -72,8 +77,8 @@ public class ScreenTests
         using App app = new App();
         Transform axes = App.Get<ObjectsManager>().camAxes.transform;
         app.Run("call Cam.setViewRotaion 2", "call GifRecorder.startRecording");
-        Assert.Equal("untitled", Find("Canvas/FileManager/savingFileInput").GetComponent<InputField>().text);
-        app.Run("type Canvas/FileManager/savingFileInput turn", "click Canvas/FileManager/selectBtn", "wait 8");
+        Assert.Equal("untitled", Find("Canvas/FileManager/savingFilePanel/savingFileInput").GetComponent<InputField>().text);
+        app.Run("type Canvas/FileManager/savingFilePanel/savingFileInput turn", "click Canvas/FileManager/selectBtn", "wait 8");
         Assert.Equal(270, axes.eulerAngles.y, 3);
         Assert.False(App.Get<GifRecorder>().waitScreen.activeSelf);
 
@@ -158,7 +163,7 @@ public class ScreenTests
         // One finger on empty space turns the view, unless rotation is locked.
         app.Run("drag 50 1200 250 1200");
         Assert.Equal(66.67f, axes.eulerAngles.y, 1);
-        app.Run("call Cam.lockRotation", "drag 50 1200 250 1200", "call Cam.lockRotation");
+        app.Run("click Canvas/Cam/lockRotationBtn", "drag 50 1200 250 1200", "click Canvas/Cam/lockRotationBtn");
         Assert.Equal(66.67f, axes.eulerAngles.y, 1);
         Assert.False(cam.lockRotationOn);
 
@@ -207,7 +212,7 @@ public class ScreenTests
         References refs = App.Get<References>();
         string png = Path.Combine(app.Folder, "ref.png");
         WritePng(png, 4, 2, new Color32(255, 0, 0, 255));
-        app.Run("call References.showRefsMenu", "click Canvas/References/refDisplay");
+        app.Run("call References.showRefsMenu", "click Canvas/References/refsMenu/refDisplay");
         ClickRow(app, "ref.png");
         app.Run("click Canvas/FileManager/selectBtn");
         Assert.Equal(png, refs.refs[0].path);
@@ -217,26 +222,28 @@ public class ScreenTests
         Assert.Equal(1, refs.refs[0].mat.GetFloat("_hasRef"));
         Assert.True(refs.removeBtn.interactable);
 
-        app.Run("type Canvas/References/widthField 2", "type Canvas/References/offsetXField 1", "click Canvas/References/enableTog",
-            "call References.chnageOpacity 0.5", "choose Canvas/References/renderMode 1");
+        app.Run("type " + Refs + "widthField 2", "type " + Refs + "offsetXField 1", "click " + Refs + "enableTog",
+            "slide " + Refs + "opacity 0.5", "choose " + Refs + "renderMode 1", "toggle " + Refs + "refsOn on");
         Assert.Equal(new Vector3(-2, 1, -1), refs.referencePlanes[0].transform.localScale);
         Assert.Equal(new Vector3(1, 0, 20), refs.referencePlanes[0].transform.position);
         Assert.False(refs.referencePlanes[0].activeSelf);
         Assert.Equal(0.5f, refs.refs[0].mat.GetFloat("_opacityValue"));
         Assert.Same(refs.frontShader, refs.refs[0].mat.shader);
         Assert.Equal(3005, refs.refs[0].mat2.renderQueue);
+        Assert.True(refs.ReferencesHolder.activeSelf);
 
         app.Run("call Save_Load.showSaveProjectMenu on", "type Canvas/Save_Load/SaveProjectMenu/Menu/InputField withRef", "call Save_Load.saveNewProject", "wait 1",
-            "call Manager.newSession", "wait 1");
+            Menu, "click Canvas/Manager/menu/New", "wait 1");
         Assert.Equal(string.Empty, refs.refs[0].path);
-        app.Run("call Save_Load.showLoadProjectMenu on", "click Canvas/Save_Load/loadProjects/project(Clone)", "call Save_Load.openProject", "wait 2");
+        app.Run(Menu, "click Canvas/Manager/menu/Open", "click Canvas/Manager/menu/Open/sub/Projects", "click Canvas/Save_Load/LoadProjectMenu/loadProjects/project(Clone)",
+            "click Canvas/Save_Load/LoadProjectMenu/openProjectBtn", "wait 2");
         Assert.Equal(png, refs.refs[0].path);
         Assert.Equal(4, refs.refDisplay.GetComponent<RawImage>().texture.width);
         Assert.Equal(2, refs.refs[0].width);
         Assert.Equal(1, refs.refs[0].offset.x);
         Assert.False(refs.refs[0].active);
 
-        app.Run("call References.remove 0");
+        app.Run("click " + Refs + "removeBtn");
         Assert.Equal(string.Empty, refs.refs[0].path);
         Assert.Null(refs.refDisplay.GetComponent<RawImage>().texture);
         Assert.Equal(0, refs.refs[0].mat.GetFloat("_hasRef"));
@@ -248,7 +255,7 @@ public class ScreenTests
     {
         App app = new App();
         Preferences prefs = App.Get<Preferences>();
-        app.Run("call Preferences.showPrefs", "choose Canvas/Preferences/background 0", "click Canvas/Preferences/RenderWatermarkTog", "call Preferences.cancel");
+        app.Run(Menu, ShowPrefs, "choose " + Prefs + "background 0", "click " + Prefs + "RenderWatermarkTog", "call Preferences.cancel");
         Assert.False(prefs.PrefsMenu.activeSelf);
         Assert.Equal(2, prefs.background.value);
         Assert.True(prefs.RenderWatermarkTog.isOn);
@@ -257,21 +264,21 @@ public class ScreenTests
         Directory.CreateDirectory(matcaps);
         WritePng(Path.Combine(matcaps, "m.png"), 4, 4, new Color32(90, 90, 200, 255));
         WritePng(Path.Combine(app.Folder, "back.png"), 6, 2, new Color32(0, 200, 0, 255));
-        app.Run("call Preferences.showPrefs", "choose Canvas/Preferences/orientation 1");
+        app.Run(Menu, ShowPrefs, "choose " + Prefs + "orientation 1");
         // A phone asks before turning to landscape.
         Assert.Contains("landscape mode is meant for devices with big screens", Commands.Show("Canvas"));
-        app.Run("click Canvas/Message(Clone)/buttons/yes", "choose Canvas/Preferences/background 3", "call Preferences.setBackgroundPath");
+        app.Run("click Canvas/Message(Clone)/buttons/yes", "choose " + Prefs + "background 3", "call Preferences.setBackgroundPath");
         ClickRow(app, "back.png");
-        app.Run("click Canvas/FileManager/selectBtn", "call Preferences.setMatcapsPath", "call FileManager.Back");
+        app.Run("click Canvas/FileManager/selectBtn", "call Preferences.setMatcapsPath", "click Canvas/FileManager/backButton");
         ClickRow(app, "MyMatcaps");
         // No render yet, so no Renders folder: the file manager opens the app folder.
         app.Run("click Canvas/FileManager/selectBtn", "call Preferences.setRendersPath");
         ClickRow(app, "MyMatcaps");
         app.Run("click Canvas/FileManager/selectBtn");
         prefs.backgroundColorPicker.Color = new Color32(10, 20, 30, 255); // as the colour picker leaves it
-        Assert.Contains("Analytics: Ads State=Reduced", app.Run("choose Canvas/Preferences/adsDrop 1"));
-        app.Run("click Canvas/Preferences/showRecent", "click Canvas/Preferences/RenderWatermarkTog", "click Canvas/Preferences/startWithEmptySceneTog",
-            "click Canvas/Preferences/stylusOnlyModeTog", "call Preferences.applyPrefs");
+        Assert.Contains("Analytics: Ads State=Reduced", app.Run("choose " + Prefs + "adsDrop 1"));
+        app.Run("click " + Prefs + "showRecent", "click " + Prefs + "RenderWatermarkTog", "click " + Prefs + "startWithEmptySceneTog",
+            "click " + Prefs + "stylusOnlyModeTog", "call Preferences.applyPrefs");
         Assert.False(prefs.PrefsMenu.activeSelf);
         Assert.Equal(6, prefs.backgroundImage.texture.width);
         Assert.Single(App.Get<ObjectsManager>().objects);
@@ -319,7 +326,7 @@ public class ScreenTests
         Assert.Equal(new[] { "Import formats", "Custom matcaps", "Custom alphas" }, rows.Select(r => r.GetChild(1).GetComponent<Text>().text));
         Assert.Equal(new[] { "$0.99", "$0.99", "$0.99" }, Prices(iap));
 
-        string log = app.Run("click Canvas/IAPmanager/iaps/addon(Clone)/buy", "call Manager.showDonationMenu on", "call IAPmanager.Donation1",
+        string log = app.Run("click Canvas/IAPmanager/iapPanel/iaps/addon(Clone)/buy", "call Manager.showDonationMenu on", "call IAPmanager.Donation1",
             "call IAPmanager.Donation5", "call IAPmanager.Donation10", "call IAPmanager.RestorePurchases");
         foreach (string id in new[] { "import_formats", "donation1", "donation5", "donation10" }) Assert.Contains("purchase of " + id + " failed", log);
         Assert.Contains("RestorePurchases FAIL. Not supported", log);
@@ -331,7 +338,7 @@ public class ScreenTests
         paid.SetValue(null, true);
         try
         {
-            app.Run("click Canvas/IAPmanager/iaps/addon(Clone)/buy", "call IAPmanager.Donation5");
+            app.Run("click Canvas/IAPmanager/iapPanel/iaps/addon(Clone)/buy", "call IAPmanager.Donation5");
         }
         finally
         {
@@ -346,12 +353,12 @@ public class ScreenTests
     public void InterstitialAdIsShownAfterAnActionOnceLoaded()
     {
         using App app = new App();
-        Assert.DoesNotContain("Ad: interstitial shown", app.Run("call Manager.newSession", "wait 1"));
+        Assert.DoesNotContain("Ad: interstitial shown", app.Run(Menu, "click Canvas/Manager/menu/New", "wait 1"));
         // The loader asks for an ad three minutes after start.
         app.Run("wait 200");
-        Assert.Contains("Ad: interstitial shown", app.Run("call ObjectsManager.undoRedo -1", "wait 1"));
+        Assert.Contains("Ad: interstitial shown", app.Run("click Canvas/ObjectsManager/undoBtn", "wait 1"));
         Assert.False(App.Get<a_d>().waitAdScreen.activeSelf);
-        Assert.DoesNotContain("Ad: interstitial shown", app.Run("call ObjectsManager.undoRedo 1", "wait 1"));
+        Assert.DoesNotContain("Ad: interstitial shown", app.Run("click Canvas/ObjectsManager/redoBtn", "wait 1"));
     }
 
     [Fact]
@@ -360,7 +367,7 @@ public class ScreenTests
         using App app = new App();
         Manager manager = App.Get<Manager>();
         bool grid = manager.grid.activeSelf;
-        app.Run("call Manager.showHideGrid");
+        app.Run("click Canvas/Manager/gridBtn");
         Assert.NotEqual(grid, manager.grid.activeSelf);
 
         string log = app.Run("call Manager.facebookGroup", "call Manager.sendMail", "call Manager.sendFeedback 1", "call Manager.shareIt");
@@ -370,10 +377,10 @@ public class ScreenTests
         Assert.Contains("Main.initialize(com.unity3d.player.UnityPlayerActivity, 4)", log);
 
         // About and the quick guide stay up for a tap on their page and go for a tap outside it.
-        foreach (string show in new[] { "call Manager.showAbout", "call Manager.showGuideNow on" })
+        foreach (string[] show in new[] { new[] { Menu, "click Canvas/Manager/menu/About" }, new[] { "call Manager.showGuideNow on" } })
         {
             app.Run(show);
-            GameObject screen = show.EndsWith("on") ? manager.quickGuide : manager.about;
+            GameObject screen = show.Length == 1 ? manager.quickGuide : manager.about;
             Vector2 page = PointerInput.ScreenPosition(screen.transform.Find("page").gameObject);
             app.Run("wait 1", "touch down " + page.x + " " + page.y, "touch up " + page.x + " " + page.y, "wait 1");
             Assert.True(screen.activeSelf);
@@ -387,7 +394,7 @@ public class ScreenTests
     {
         using App app = new App();
         ImageViewer viewer = App.Get<ImageViewer>();
-        app.Run("call Cam.render", "wait 1", "click Canvas/Cam/RenderImage");
+        app.Run("click Canvas/Cam/renderBtn", "wait 1", "click Canvas/Cam/RenderObj/RenderImage");
         Assert.True(viewer.gameObject.activeSelf);
         Assert.Same(App.Get<Cam>().RenderImage.texture, viewer.imageDisplay.texture);
         Vector2 size = viewer.imageDisplayRect.sizeDelta;
@@ -420,6 +427,7 @@ public class ScreenTests
         Assert.Equal(!on, Sculpter.backFaceCulling);
 
         // A header drags its panel, which then offers close and reset.
+        app.Run("click Canvas/Sculpter/sculptToolsBtn");
         GameObject header = Find("Canvas/Mode/sculptToolsPanel/header");
         Transform panel = header.transform.parent;
         Vector3 start = panel.position;

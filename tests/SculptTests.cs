@@ -11,6 +11,11 @@ using Xunit;
 public class SculptTests
 {
     const string Stroke = "drag 400 640 440 660";
+    const string Undo = "click Canvas/ObjectsManager/undoBtn";
+    const string Symmetry = "click Canvas/Sculpter/symmetryPanel/symmetry";
+    const string Mesh = "type Canvas/MeshManager/meshMenu/";
+    const string Gizmos = "click Canvas/GizmosManager/gizmosTools/";
+    const string Snap = "type Canvas/GizmosManager/settingsPanel/";
 
     static Vector3[] Verts() { return App.Get<ObjectsManager>().objects[0].mesh.vertices; }
 
@@ -84,14 +89,15 @@ public class SculptTests
         Vector3[] moves = Moves(app, out Vector3[] before, Stroke);
         Assert.InRange(Count(moves), 50, 641);
         Assert.Equal(1, Direction(before, moves));
-        app.Run("call ObjectsManager.undoRedo -1");
+        app.Run(Undo);
         Assert.Equal(before, Verts());
 
         // Symmetry x is on at start; -1 is none. Off-centre, so that no mirror plane holds the stroke.
+        app.Run("call Sculpter.showSymmetry");
         foreach (int axis in new[] { -1, 0, 1, 2 })
         {
-            moves = Moves(app, out before, "call Sculpter.setSymmetry " + axis, "drag 420 700 440 720");
-            app.Run("call ObjectsManager.undoRedo -1");
+            moves = Moves(app, out before, Symmetry + new[] { "None", "X", "Y", "Z" }[axis + 1], "drag 420 700 440 720");
+            app.Run(Undo);
             for (int a = 0; a < 3; a++)
             {
                 float asymmetry = Asymmetry(before, moves, a);
@@ -105,6 +111,7 @@ public class SculptTests
     public void EveryOtherToolChangesTheMesh()
     {
         using App app = new App();
+        app.Run("click Canvas/Sculpter/sculptToolsBtn");
         for (int tool = 1; tool < 10; tool++)
         {
             Vector3[] moves = Moves(app, out _, "click Canvas/Mode/sculptToolsPanel/tool" + tool, Stroke);
@@ -124,7 +131,7 @@ public class SculptTests
         app.Run("wait 0.1");
         Vector3[] moves = Moves(app, out Vector3[] before, Stroke);
         Assert.Equal(-1, Direction(before, moves));
-        app.Run("call ObjectsManager.undoRedo -1");
+        app.Run(Undo);
 
         // Quick invert, held through a stroke, flips it back outward.
         moves = Moves(app, out before, "call Sculpter.QuickInvert on", Stroke, "call Sculpter.QuickInvert off");
@@ -147,7 +154,7 @@ public class SculptTests
         Assert.False(sculpter.previewBrushTrack.activeSelf);
 
         // A brush this size takes the whole sphere, unless back-face culling keeps the far side.
-        app.Run("call Sculpter.setSymmetry -1");
+        app.Run("call Sculpter.showSymmetry", Symmetry + "None");
         string centre = "drag 350 640 370 640";
         Assert.Equal(642, Count(Moves(app, out _, centre)));
         Vector3[] moves = Moves(app, out Vector3[] before, "click Canvas/Sculpter/backFaceCulling", centre);
@@ -167,15 +174,16 @@ public class SculptTests
     public void SmoothingPreviewBrushAlphaAndFalloffShapeTheStroke()
     {
         using App app = new App(RootWithBlackImage("Alphas"));
-        Vector3[] moves = Moves(app, out Vector3[] before, "call Sculpter.smoothingClick", Stroke);
+        Vector3[] moves = Moves(app, out Vector3[] before, "click Canvas/Sculpter/smoothingBtn", Stroke);
         Assert.Equal(-1, Direction(before, moves));
-        app.Run("call ObjectsManager.undoRedo -1");
-        Assert.Equal(0, Count(Moves(app, out _, "call Sculpter.smoothingClick", "call Sculpter.PreviewBrush on", Stroke)));
+        app.Run(Undo);
+        Assert.Equal(0, Count(Moves(app, out _, "click Canvas/Sculpter/smoothingBtn", "call Sculpter.PreviewBrush on", Stroke)));
 
         // Alpha 2 is the black image of the app folder: it lets nothing through...
         brushSelection brushes = App.Get<brushSelection>();
-        app.Run("call Sculpter.PreviewBrush off", "call brushSelection.clickedBrush 2");
+        app.Run("call Sculpter.PreviewBrush off", "call brushSelection.ShowAlphaMenu on", "click Canvas/brushSelection/alphaMenu/alphas/container/brusheButton#2");
         Assert.Same(brushes.brushes[2], brushes.BrushDisplay.texture);
+        Assert.False(brushes.alphaMenu.activeSelf);
         Assert.Equal(0, Count(Moves(app, out _, Stroke)));
 
         // ...but the falloff curve, averaged with it, does.
@@ -192,21 +200,21 @@ public class SculptTests
         GizmosManager gizmos = App.Get<GizmosManager>();
         ObjectsManager.Objects sphere = App.Get<ObjectsManager>().objects[0];
         Transform t = sphere.go.transform;
-        app.Run("call GizmosManager.setGizmosOn", "call GizmosManager.setCurrentTool 0");
+        app.Run("click Canvas/GizmosManager/gizmosBtn", Gizmos + "move", "call GizmosManager.showSettings");
         Assert.True(gizmos.gizmosHolder.activeInHierarchy);
 
         app.Run(DragFrom(gizmos.movingAxis.Axis[0], -110, 0));
         Near(new Vector3(-2.2f, 0, 0), t.position);
-        app.Run("type Canvas/GizmosManager/snapPos 0.75", DragFrom(gizmos.movingAxis.Axis[0], 110, 0));
+        app.Run(Snap + "snapPos 0.75", DragFrom(gizmos.movingAxis.Axis[0], 110, 0));
         Near(new Vector3(0.05f, 0, 0), t.position);
         Assert.Equal(t.position, sphere.Position);
 
-        app.Run("call GizmosManager.setCurrentTool 1", "type Canvas/GizmosManager/snapScale 0.5", DragFrom(gizmos.scalers.Axis[1], 0, 60));
+        app.Run(Gizmos + "scale", Snap + "snapScale 0.5", DragFrom(gizmos.scalers.Axis[1], 0, 60));
         Near(new Vector3(1, 2, 1), t.localScale);
         Assert.Equal(t.localScale, sphere.Scale);
 
         // Rotate: the cursor turns 80 degrees about the object's centre on screen, snapped to 90.
-        app.Run("call GizmosManager.setCurrentTool 2", "type Canvas/GizmosManager/snapRot 45");
+        app.Run(Gizmos + "rotate", Snap + "snapRot 45");
         Vector3 centre = Camera.main.WorldToScreenPoint(t.position);
         Vector3 start = Camera.main.WorldToScreenPoint(gizmos.rotaters.Axis[0].transform.position);
         app.Run($"drag {start.x} {start.y} {centre.x + 35} {centre.y + 197}");
@@ -220,7 +228,7 @@ public class SculptTests
         using App app = new App();
         ObjectsManager.Objects sphere = App.Get<ObjectsManager>().objects[0];
         Transform t = sphere.go.transform;
-        app.Run("type Canvas/MeshManager/posX 2", "type Canvas/MeshManager/scaleY -3", "type Canvas/MeshManager/rotZ 30");
+        app.Run("call MeshManager.showMeshMenu", Mesh + "posX 2", Mesh + "scaleY -3", Mesh + "rotZ 30");
         Near(new Vector3(2, 0, 0), t.position);
         Near(new Vector3(1, 3, 1), t.localScale);
         Assert.Equal("3", App.Get<MeshManager>().scaleInput[1].text);
@@ -311,13 +319,14 @@ public class SculptTests
         using App app = new App(RootWithBlackImage("Matcaps"));
         ObjectsManager.Objects sphere = App.Get<ObjectsManager>().objects[0];
         MatSelection mats = App.Get<MatSelection>();
+        app.Run("call MatSelection.ShowMatsMenu on");
         Click(app, mats.matsBtns[1].gameObject);
         Assert.Equal(1, sphere.matIndex);
         Assert.Same(mats.mats[1].sprite, sphere.mat.GetTexture("_MatCap"));
 
-        app.Run("click Canvas/MatSelection/flatShadedToggle");
+        app.Run("click Canvas/MatSelection/matsMenu/flatShadedToggle");
         Assert.Equal("Flat", sphere.mat.shader.name);
-        app.Run("click Canvas/MatSelection/flatShadedToggle");
+        app.Run("click Canvas/MatSelection/matsMenu/flatShadedToggle");
         Assert.Equal("Matcap", sphere.mat.shader.name);
 
         // The object colour: the picker opens; a drag on its saturation/value box sets the colour.

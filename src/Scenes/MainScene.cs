@@ -41,6 +41,12 @@ public static class MainScene
 
     static System.Type[] Of(params System.Type[] types) { return types; }
 
+    /// <summary>Moves UI objects into the panel that shows them.</summary>
+    static void Into(GameObject panel, params Component[] parts)
+    {
+        foreach (Component part in parts) part.transform.SetParent(panel.transform, false);
+    }
+
     /// <summary>A fold section of MeshManager and RenderEditing: child 0 a button whose child 1 is the icon.</summary>
     static void Subs(Transform holder, params string[] names)
     {
@@ -128,8 +134,8 @@ public static class MainScene
         objects.colorPicker = manager.colorPicker = saveLoad.ColorPicker = objectColor;
         sculpter.paintColor = (GetColorPicker)Control(typeof(GetColorPicker), "paintColor", Holder(sculpter));
         sculpter.paintColor.startingColor = sculpter.paintColor.Color = Color.red;
-        preferences.backgroundColorPicker = (GetColorPicker)Control(typeof(GetColorPicker), "backgroundColor", Holder(preferences));
-        preferences.brushColorPicker = (GetColorPicker)Control(typeof(GetColorPicker), "brushColor", Holder(preferences));
+        preferences.backgroundColorPicker = (GetColorPicker)Control(typeof(GetColorPicker), "backgroundColor", prefsMenu.transform);
+        preferences.brushColorPicker = (GetColorPicker)Control(typeof(GetColorPicker), "brushColor", prefsMenu.transform);
 
         // References: six planes, two a side, and their image slots.
         references.referencePlanes = new GameObject[6];
@@ -143,12 +149,22 @@ public static class MainScene
         references.ReferencesHolder = refsHolder;
         references.references = new Texture2D[6];
         references.refMat = new Material(Shader.Find("Reference"));
-        references.refDisplay = UI("refDisplay", Holder(references), typeof(RawImage), typeof(Button)).GetComponent<Button>();
-        references.refDisplay2 = UI("refDisplay2", Holder(references), typeof(RawImage), typeof(Button)).GetComponent<Button>();
-        Options(Filled(references).selection, "Front", "Side", "Top");
+        references.refsMenu = UI("refsMenu", Holder(references));
+        Transform refsUI = references.refsMenu.transform;
+        references.refDisplay = UI("refDisplay", refsUI, typeof(RawImage), typeof(Button)).GetComponent<Button>();
+        references.refDisplay2 = UI("refDisplay2", refsUI, typeof(RawImage), typeof(Button)).GetComponent<Button>();
+        Options(Fill(references, refsUI).selection, "Front", "Side", "Top");
         Options(references.renderMode, "Back", "Front");
         references.enableTog.Onchange.AddPersistentCall(references, "enableRefTog");
         references.enableTog2.Onchange.AddPersistentCall(references, "enableRefTog2");
+        references.removeBtn.onClick.AddPersistentCall(references, "remove", 0);
+        references.removeBtn2.onClick.AddPersistentCall(references, "remove", 1);
+        Toggle refsOn = (Toggle)Control(typeof(Toggle), "refsOn", refsUI);
+        refsOn.isOn = false;
+        refsOn.onValueChanged.AddPersistentCall(references, "setRefOn");
+        Slider opacity = (Slider)Control(typeof(Slider), "opacity", refsUI);
+        opacity.value = 1;
+        opacity.onValueChanged.AddPersistentCall(references, "chnageOpacity");
 
         // Account: the login/sign-up panel holds the sign-up form as child 1 and the login form as child 2.
         Transform accountUI = Holder(account);
@@ -162,12 +178,20 @@ public static class MainScene
         account.stayLoggedIn = preferences.stayLoggedIn = (Toggle)Control(typeof(Toggle), "stayLoggedIn", login);
         account.signuploginImgs = new[] { Add<Image>("signupTab", account.loginsigneupPanel.transform.GetChild(0)), Add<Image>("loginTab", account.loginsigneupPanel.transform.GetChild(0)) };
         account.waitingscrren = UI("waitingscrren", canvas, typeof(Image));
-        account.signuploginBtn = ((Button)Control(typeof(Button), "signuploginBtn", accountUI)).gameObject;
+        // The account button and state sit in the preferences, with the texts of the logged-out state.
+        Button signuplogin = (Button)Control(typeof(Button), "signuploginBtn", prefsMenu.transform);
+        signuplogin.GetComponentInChildren<Text>().text = "Signup/Login";
+        signuplogin.onClick.AddPersistentCall(account, "loginOrsignup", 0);
+        account.signuploginBtn = signuplogin.gameObject;
+        account.logState = Add<Text>("logState", prefsMenu.transform);
+        account.logState.text = "Not Logged In";
         Filled(account);
         Filled(web);
+        Into(account.AccountPanel, account.username_a);
+        Into(account.editPasswordPanel, account.password_ep, account.newpassword_ep, account.repassword_ep);
         Hide(account.loginsigneupPanel, account.waitingscrren, account.AccountPanel, account.editPasswordPanel);
 
-        Filled(ads);
+        Filled(ads).waitAdScreen.SetActive(false);
 
         // Preferences.
         preferences.brushTracksHolder = UI("brushTracks", canvas);
@@ -178,7 +202,8 @@ public static class MainScene
         preferences.backgroundImage = backgroundImage;
         preferences.backgrounds = new[] { Blank, Blank };
         preferences.PrefsMenu = prefsMenu;
-        Filled(preferences);
+        Fill(preferences, prefsMenu.transform);
+        Into(preferences.customBackPanel, preferences.backgroundPathText);
         Options(preferences.orientation, "Portrait", "Landscape left", "Landscape right");
         Options(preferences.background, "Gradient", "Dark gradient", "Color", "Custom");
         Options(preferences.adsDrop, "Keep ads", "Reduce ads", "Disable ads");
@@ -201,16 +226,23 @@ public static class MainScene
         cam.lockRotationOn = true; // Start flips it: the app starts with rotation unlocked
         cam.layermask = (1 << 10) | (1 << 11);
         cam.backgroundCanvas = background.GetComponent<Canvas>();
+        // The render shows in RenderObj (render mode); the colour effects and the edit sections in editingPanel.
         Transform camUI = Holder(cam);
+        cam.RenderObj = UI("RenderObj", camUI);
+        cam.editingPanel = UI("editingPanel", camUI);
         cam.positionInput = Controls<InputField>(camUI, "camPosX", "camPosY", "camPosZ");
         cam.rotationInput = Controls<InputField>(camUI, "camRotX", "camRotY", "camRotZ");
-        cam.colorEffectInputs = Controls<InputField>(camUI, "hue", "saturation", "value", "contrast");
-        cam.sculptBtns = Controls<Button>(camUI, "sculptBtn");
+        cam.colorEffectInputs = Controls<InputField>(cam.editingPanel.transform, "hue", "saturation", "value", "contrast");
         cam.RenderBtns = Controls<Button>(camUI, "saveRenderBtn", "shareRenderBtn", "uploadRenderBtn", "editRenderBtn");
+        string[] renderCalls = { "saveRenderNow", "shareRenderNow", "UploadRender", "editRender" };
+        for (int i = 0; i < 4; i++) cam.RenderBtns[i].onClick.AddPersistentCall(cam, renderCalls[i]);
         cam.saveRenderBtn = cam.RenderBtns[0];
         cam.quickNavButtons = Controls<Button>(camUI, "quickMove", "quickRotate", "quickZoom");
-        cam.RenderImage = UI("RenderImage", camUI, typeof(RawImage), typeof(ViewThis)).GetComponent<RawImage>();
+        cam.RenderImage = UI("RenderImage", cam.RenderObj.transform, typeof(RawImage), typeof(ViewThis)).GetComponent<RawImage>();
         Filled(cam);
+        Into(cam.editingPanel, cam.hueSlider, cam.satSlider, cam.valueSlider, cam.ContrastSlider, cam.transparentTog);
+        cam.renderBtn.onClick.AddPersistentCall(cam, "render");
+        cam.lockRotationBtn.onClick.AddPersistentCall(cam, "lockRotation");
         cam.hueSlider.value = 0;
         cam.satSlider.value = cam.valueSlider.value = cam.ContrastSlider.value = 0.5f;
         foreach (Slider effect in new[] { cam.hueSlider, cam.satSlider, cam.valueSlider, cam.ContrastSlider }) effect.onValueChanged.AddPersistentCall(cam, "setHue");
@@ -228,17 +260,22 @@ public static class MainScene
         Hide(cam.boxBoundsObj, cam.boundsPlaneObj);
         Filled(navigation);
 
-        // Matcaps: the panel template, child 0 a button showing the matcap.
-        Transform matUI = Holder(matSelection);
-        matSelection.container = UI("container", matUI);
+        // Matcaps: the menu holds the list (the panel template, child 0 a button showing the matcap, then the
+        // custom matcaps' heading) and the flat shading toggle.
+        matSelection.matsMenu = UI("matsMenu", Holder(matSelection));
+        matSelection.container = UI("container", UI("matcaps", matSelection.matsMenu.transform).transform);
         UI("matcap", matSelection.container.transform).AddComponent<Image>();
         UI("image", matSelection.container.transform.GetChild(0), typeof(RawImage), typeof(Button));
+        matSelection.customBtn = UI("customBtn", matSelection.container.transform);
         Filled(matSelection);
+        Into(matSelection.matsMenu, matSelection.flatShadedToggle);
         matSelection.flatShadedToggle.Onchange.AddPersistentCall(objects, "changeShading");
         Hide(matSelection.customBtn, matSelection.matsMenu);
 
         // Brush alphas and the falloff curve.
-        brushes.container = UI("container", UI("alphas", Holder(brushes)).transform);
+        brushes.alphaMenu = UI("alphaMenu", Holder(brushes));
+        brushes.container = UI("container", UI("alphas", brushes.alphaMenu.transform).transform);
+        brushes.customBtn = UI("customBtn", brushes.container.transform);
         Filled(brushes);
         bezier.pointsCount = 20;
         bezier.thikness = 1;
@@ -249,15 +286,22 @@ public static class MainScene
         bezier.endBezier.anchoredPosition = new Vector2(100, -100);
         bezierPanel.SetActive(false);
 
-        // Sculpter: sliders, symmetry buttons (none, x, y, z), quick tools, the brush and falloff toggles.
+        // Sculpter: sliders, symmetry buttons (none, x, y, z) in their panel, quick tools, the brush and falloff
+        // toggles; the paint colour button is the paint colour picker.
         Transform sculptUI = Holder(sculpter);
-        sculpter.symmetryBtns = Controls<Button>(sculptUI, "symmetryNone", "symmetryX", "symmetryY", "symmetryZ");
+        sculpter.symmetryPanel = UI("symmetryPanel", sculptUI);
+        sculpter.symmetryBtns = Controls<Button>(sculpter.symmetryPanel.transform, "symmetryNone", "symmetryX", "symmetryY", "symmetryZ");
+        for (int i = 0; i < 4; i++) sculpter.symmetryBtns[i].onClick.AddPersistentCall(sculpter, "setSymmetry", i - 1);
+        sculpter.paintColorBtn = sculpter.paintColor.GetComponent<Button>();
         sculpter.quickInvertSprites = new[] { BlankSprite, BlankSprite };
         sculpter.mainCam = mainCam;
         sculpter.sculptMask = 1 << 10;
         sculpter.ac = new AnimationCurve(new Keyframe(0, 0), new Keyframe(1, 1));
         sculpter.curve = new AnimationCurve(new Keyframe(0, 1), new Keyframe(1, 0));
         Filled(sculpter);
+        sculpter.SymmetryBtn.onClick.AddPersistentCall(sculpter, "Symmetry");
+        sculpter.smoothingBtn.onClick.AddPersistentCall(sculpter, "smoothingClick");
+        sculpter.sculptToolsBtn.onClick.AddPersistentCall(manager, "ShowsculpttoolsMenu", false);
         sculpter.stg.value = 0.5f;
         sculpter.rad.value = 0.5f;
         sculpter.stg.onValueChanged.AddPersistentCall(sculpter, "setStrength");
@@ -298,16 +342,22 @@ public static class MainScene
         }
         gizmos.uiGizmos = Add<uiGizmos>("uiGizmos", Holder(gizmos));
         gizmos.uiGizmos.button = (Button)Control(typeof(Button), "button", gizmos.uiGizmos.transform);
-        gizmos.toolButtons = Controls<Button>(Holder(gizmos), "move", "scale", "rotate");
+        gizmos.gizmosTools = UI("gizmosTools", Holder(gizmos)); // the tool buttons, shown with the gizmos
+        gizmos.toolButtons = Controls<Button>(gizmos.gizmosTools.transform, "move", "scale", "rotate");
+        for (int i = 0; i < 3; i++) gizmos.toolButtons[i].onClick.AddPersistentCall(gizmos, "setCurrentTool", i);
         gizmos.mainCam = mainCam;
         Filled(gizmos);
+        Into(gizmos.settingsPanel, gizmos.snapPos, gizmos.snapScale, gizmos.snapRot);
+        gizmos.gizmosBtn.onClick.AddPersistentCall(gizmos, "setGizmosOn");
         gizmos.snapPos.text = gizmos.snapScale.text = gizmos.snapRot.text = "0";
 
         mirror.mirrorButtons = Controls<Button>(Holder(mirror), "mirrorX", "mirrorY", "mirrorZ");
         Filled(mirror);
 
-        // Primitives: sphere, plane, cube, torus, then the base meshes; the button template.
-        Transform primUI = Holder(primitives);
+        // Primitives: the panel holds the list (sphere, plane, cube, torus, then the base meshes; the button
+        // template), its switches, the mirror buttons and the drag-create toggles.
+        primitives.primsPanel = UI("primsPanel", Holder(primitives));
+        Transform primUI = primitives.primsPanel.transform;
         primitives.primsContainer = UI("container", UI("primsList", primUI).transform);
         GameObject primButton = UI("prim", primitives.primsContainer.transform);
         UI("image", primButton.transform, typeof(Image), typeof(Button));
@@ -324,10 +374,14 @@ public static class MainScene
         primitives.mirrorButtons = Controls<Button>(primUI, "primMirrorX", "primMirrorY", "primMirrorZ");
         primitives.sculptMask = (1 << 10) | (1 << 11);
         Filled(primitives);
+        Into(primitives.primsPanel, primitives.primsBtn, primitives.baseBtn, primitives.dragCreate, primitives.continuousTog, primitives.mergeTog);
         primitives.dragCreate.Onchange.AddPersistentCall(primitives, "setDarg");
+        primitives.primsBtn.onClick.AddPersistentCall(primitives, "loadPrims", 0);
+        primitives.baseBtn.onClick.AddPersistentCall(primitives, "loadPrims", 1);
 
-        // Mesh menu: fold sections and transform fields.
-        Transform meshUI = Holder(meshManager);
+        // Mesh menu: fold sections, transform fields and the object's picture.
+        meshManager.meshMenu = UI("meshMenu", Holder(meshManager));
+        Transform meshUI = meshManager.meshMenu.transform;
         meshManager.contentHolder = UI("content", meshUI);
         Subs(meshManager.contentHolder.transform, "Transform", "Mesh", "Mask");
         meshManager.subFoldedSize = new Vector2(600, 60);
@@ -338,6 +392,8 @@ public static class MainScene
         Material sculptMat = new Material(Shader.Find("Matcap"));
         meshManager.sculptMat = objects.sculptMat = saveLoad.sculptMat = sculptMat;
         Filled(meshManager);
+        Into(meshManager.meshMenu, meshManager.render);
+        meshManager.waitingScreen.SetActive(false);
 
         // Objects list: the button template (0 name, 1 show/hide button, 2 highlight).
         Transform objectsUI = Holder(objects);
@@ -355,7 +411,12 @@ public static class MainScene
         objects.flatShader = Shader.Find("Flat");
         objects.recursionLevel = 3;
         objects.radius = 1;
+        objects.flatShadedToggle = matSelection.flatShadedToggle;
         Filled(objects, "currentSculpter");
+        objects.undoBtn.onClick.AddPersistentCall(objects, "undoRedo", -1);
+        objects.redoBtn.onClick.AddPersistentCall(objects, "undoRedo", 1);
+        objects.showHidebtn.onClick.AddPersistentCall(objects, "showHide");
+        cam.sculptBtns = new[] { objects.undoBtn, objects.redoBtn }; // the buttons of sculpt mode, hidden while rendering
         Hide(objects.popUp, objects.renamePanel, objects.optionsPanel);
 
         // Mode picker: entries in the order of Mode.modes, each with a label (0) and an icon (1).
@@ -368,45 +429,68 @@ public static class MainScene
             UI("Text", entry.transform, typeof(Text)).GetComponent<Text>().text = name;
             UI("Image", entry.transform, typeof(Image));
         }
+        mode.sculptToolsBtn = sculpter.sculptToolsBtn.gameObject;
+        mode.paintColorBtn = sculpter.paintColor.gameObject;
+        mode.smoothBrush = sculpter.smoothingBtn.gameObject;
         Filled(mode);
         mode.colorsTog.Onchange.AddPersistentCall(cam, "colorsInSculptMode");
         Filled(colorPicker);
 
-        // Projects: the recent and load list rows, the recent-projects submenu, the save menu's name field.
+        // Projects: the welcome with the recent rows, the load menu with its rows, the recent-projects list (moved
+        // under the menu's Open below), the save menu's name field, the export menu, the progress panel.
         Transform saveUI = Holder(saveLoad);
-        saveLoad.recentProjectsHolder = UI("recentProjects", saveUI);
+        saveLoad.welcome = UI("welcome", saveUI);
+        saveLoad.recentProjectsHolder = UI("recentProjects", saveLoad.welcome.transform);
         Row("project", saveLoad.recentProjectsHolder.transform, Of(typeof(Text)));
-        saveLoad.loadProjectsHolder = UI("loadProjects", saveUI);
+        saveLoad.LoadProjectMenu = UI("LoadProjectMenu", saveUI);
+        saveLoad.loadProjectsHolder = UI("loadProjects", saveLoad.LoadProjectMenu.transform);
         Row("project", saveLoad.loadProjectsHolder.transform, Of(typeof(Text)), Of(typeof(Image), typeof(Button)));
+        Button openProject = (Button)Control(typeof(Button), "openProjectBtn", saveLoad.LoadProjectMenu.transform);
+        openProject.onClick.AddPersistentCall(saveLoad, "openProject");
+        saveLoad.openProjectBtn = openProject.gameObject;
         saveLoad.subRecentProjectsMenu = UI("subRecentProjects", saveUI);
         Row("project", saveLoad.subRecentProjectsMenu.transform, Of(typeof(Text)));
         saveLoad.SaveProjectMenu = UI("SaveProjectMenu", saveUI);
         Control(typeof(InputField), "InputField", UI("Menu", saveLoad.SaveProjectMenu.transform).transform);
         saveLoad.renameProjectObj = UI("renameProject", saveUI);
         Control(typeof(InputField), "InputField", saveLoad.renameProjectObj.transform);
-        InputField exportName = (InputField)Control(typeof(InputField), "exportName", saveUI);
+        saveLoad.exportMenu = UI("exportMenu", saveUI);
+        InputField exportName = (InputField)Control(typeof(InputField), "exportName", saveLoad.exportMenu.transform);
         saveLoad.exportNameText = exportName.textComponent;
         saveLoad.mainCam = mainCam;
         Filled(saveLoad);
+        Into(saveLoad.welcome, saveLoad.noRecent.transform);
+        Into(saveLoad.LoadProjectMenu, saveLoad.orderDrop);
+        Into(saveLoad.exportMenu, saveLoad.exportPath, saveLoad.extentionText);
+        Into(saveLoad.slp_panel, saveLoad.State, saveLoad.Progress);
         Options(saveLoad.orderDrop, "Date", "Name");
         Hide(saveLoad.LoadProjectMenu, saveLoad.SaveProjectMenu, saveLoad.slp_panel, saveLoad.welcome, saveLoad.projectPopUpMenu, saveLoad.renameProjectObj, saveLoad.exportMenu);
 
         // File manager: the row template (0 name, 1 folder icon) and the favourites row.
         files.container = UI("container", UI("list", files.transform).transform);
         Row("file", files.container.transform, Of(typeof(Text)), Of(typeof(Image)));
-        files.favsContainer = UI("favsContainer", files.transform);
+        files.favsMenu = UI("favsMenu", files.transform);
+        files.favsContainer = UI("favsContainer", files.favsMenu.transform);
         Row("favourite", files.favsContainer.transform, Of(typeof(Text)));
         files.warningText = UI("warningText", files.transform);
         UI("Text", files.warningText.transform, typeof(Text));
         files.selectBtn = ((Button)Control(typeof(Button), "selectBtn", files.transform)).gameObject;
         files.selectBtn.GetComponent<Button>().onClick.AddPersistentCall(files, "selectFile");
-        files.backButton = ((Button)Control(typeof(Button), "backButton", files.transform)).gameObject;
+        Button back = (Button)Control(typeof(Button), "backButton", files.transform);
+        back.onClick.AddPersistentCall(files, "Back");
+        files.backButton = back.gameObject;
         files.imageDisplay = UI("imageDisplay", files.transform);
         UI("image", files.imageDisplay.transform, typeof(RawImage));
+        files.savingFilePanel = UI("savingFilePanel", files.transform);
         Filled(files);
+        Into(files.savingFilePanel, files.savingFileInput, files.savingFileExtText);
+        files.favButtons.onClick.AddPersistentCall(files, "addToFavs");
+        files.gameObject.AddComponent<events>().hideOnBackspace = true; // the phone's back key closes it
         files.gameObject.SetActive(false);
 
         Filled(version);
+        Into(version.updatePanel, version.versTextCurrent, version.versTextLast);
+        Into(version.noupdatePanel, version.versTextCurrent2);
         Hide(version.waitingScreen, version.noupdatePanel);
 
         // Community renders: the panel template (0 image frame, 2 author, 3 score).
@@ -427,14 +511,15 @@ public static class MainScene
         Filled(community);
         community.gameObject.SetActive(false);
 
-        // Uploads: the panel template (0 image frame, Title, Buttons with delete first).
-        Transform uploadsUI = Holder(uploads);
+        // Uploads: the list in its panel, the panel template (0 image frame, Title, Buttons with delete first).
+        uploads.rendersPanel = UI("rendersPanel", Holder(uploads));
+        Transform uploadsUI = uploads.rendersPanel.transform;
         uploads.rendersContainerUploads = UI("uploads", UI("list", uploadsUI).transform);
         GameObject upload = UI("upload", uploads.rendersContainerUploads.transform);
         UI("image", UI("frame", upload.transform).transform, typeof(RawImage), typeof(ViewThis));
         UI("Text", UI("Title", upload.transform).transform, typeof(Text));
         Controls<Button>(UI("Buttons", upload.transform).transform, "delete");
-        Filled(uploads);
+        Fill(uploads, uploadsUI);
         uploads.rendersPanel.SetActive(false);
 
         gif.Cam = cam;
@@ -449,20 +534,28 @@ public static class MainScene
         renderEditing.contentHolder = UI("content", renderEditing.transform);
         Subs(renderEditing.contentHolder.transform, "Effects", "Background", "Watermark");
         renderEditing.subFoldedSize = new Vector2(600, 60);
+        Into(cam.editingPanel, renderEditing);
         Filled(debugger);
 
-        // Manager: the menu buttons, some with a "sub" panel of buttons.
+        // Manager: the menu buttons, Open and Export with a "sub" panel of buttons. Open fills the recent projects
+        // list, which its Recent button holds.
         Transform managerUI = Holder(manager);
         manager.menu = UI("menu", managerUI);
-        foreach (string name in new[] { "New", "Open", "Save", "Export", "Preferences", "About" })
-        {
-            Button b = (Button)Control(typeof(Button), name, manager.menu.transform);
-            if (name == "Open" || name == "Export")
-            {
-                GameObject sub = UI("sub", b.transform);
-                Controls<Button>(sub.transform, name + "1", name + "2");
-            }
-        }
+        Button[] menu = Controls<Button>(manager.menu.transform, "New", "Open", "Save", "Export", "Preferences", "About");
+        menu[0].onClick.AddPersistentCall(manager, "newSession");
+        menu[1].onClick.AddPersistentCall(saveLoad, "recentProjectDropDown");
+        menu[2].onClick.AddPersistentCall(saveLoad, "SaveProject", string.Empty);
+        menu[4].onClick.AddPersistentCall(preferences, "showPrefs");
+        menu[5].onClick.AddPersistentCall(manager, "showAbout");
+        Button[] open = Controls<Button>(UI("sub", menu[1].transform).transform, "Projects", "Recent", "OpenFile", "ImportProject", "ImportOBJ");
+        open[0].onClick.AddPersistentCall(saveLoad, "showLoadProjectMenu", true);
+        open[1].onClick.AddPersistentCall(saveLoad, "recentProjectDropDown");
+        open[2].onClick.AddPersistentCall(saveLoad, "openFile");
+        open[3].onClick.AddPersistentCall(saveLoad, "importFile");
+        open[4].onClick.AddPersistentCall(saveLoad, "importMesh", 0);
+        Into(open[1].gameObject, saveLoad.subRecentProjectsMenu.transform);
+        Button[] export = Controls<Button>(UI("sub", menu[3].transform).transform, "OBJ", "STL");
+        for (int i = 0; i < 2; i++) export[i].onClick.AddPersistentCall(saveLoad, "showExportMenu", i);
         manager.grid = grid;
         manager.MainCam = mainObject;
         manager.objectsToRefrech = new GameObject[0];
@@ -476,12 +569,18 @@ public static class MainScene
         OutEvent aboutOutside = manager.about.GetComponent<OutEvent>();
         aboutOutside.hideOnClickOutside = true;
         aboutOutside.containerRect = UI("page", manager.about.transform).GetComponent<RectTransform>();
+        manager.sculpttoolsMenu = mode.sculptToolsPanel;
         Filled(manager);
+        Into(manager.loading, manager.loadingText, manager.loadingSlider);
+        Into(aboutOutside.containerRect.gameObject, manager.aboutText);
+        Into(saveLoad.welcome, manager.welcomeVersion);
+        manager.gridBtn.onClick.AddPersistentCall(manager, "showHideGrid");
         aboutOutside.myEvent.AddPersistentCall(manager, "showAbout");
         Hide(manager.quickGuide, manager.about, manager.donationMenu, manager.sculpttoolsMenu);
 
         iap.donateMenu = manager.donationMenu; // one donation panel: Manager shows it, a processed donation hides it
-        iap.iapsHolder = UI("iaps", Holder(iap));
+        iap.iapPanel = UI("iapPanel", Holder(iap));
+        iap.iapsHolder = UI("iaps", iap.iapPanel.transform);
         GameObject iapRow = UI("addon", iap.iapsHolder.transform, typeof(Image));
         UI("icon", iapRow.transform, typeof(Image));
         UI("title", iapRow.transform, typeof(Text));
