@@ -618,7 +618,7 @@ public static class MeshMethodes
             {
                 // One number fills the vertex, texture and normal slots, because vertices and
                 // normals share indices. With 100 earlier vertices, local index 0 becomes 101.
-                sb.Append(string.Format("f {0}/{0}/{0} {1}/{1}/{1} {2}/{2}/{2}\n", triangles[t] + 1 + prevVertsCount, triangles[t + 1] + 1 + prevVertsCount, triangles[t + 2] + 1 + prevVertsCount));
+                sb.Append(string.Format("f {0}/{0}/{0} {1}/{1}/{1} {2}/{2}/{2}\n", triangles[t] + 1 + prevVertsCount, triangles[t + (mirrored ? 2 : 1)] + 1 + prevVertsCount, triangles[t + (mirrored ? 1 : 2)] + 1 + prevVertsCount));
             }
 
             prevVertsCount += m.vertexCount;
@@ -645,7 +645,7 @@ public static class MeshMethodes
                 meshString.Append(meshToStl(objects[i].go.GetComponent<MeshFilter>()));
                 if (exportMirrored && objects[i].mirror != null)
                 {
-                    meshString.Append(meshToStl(objects[i].mirror.GetComponent<MeshFilter>(), objects[i].go.name));
+                    meshString.Append(meshToStl(objects[i].mirror.GetComponent<MeshFilter>(), objects[i].go.name, true));
                 }
             }
 
@@ -660,7 +660,7 @@ public static class MeshMethodes
         /// Writes one world-space facet per triangle. The facet normal is the first corner's vertex
         /// normal, so the mesh needs normals for every index used.
         /// </summary>
-        static string meshToStl(MeshFilter meshFilter,string mirror = "")
+        static string meshToStl(MeshFilter meshFilter,string mirror = "", bool mirrored = false)
         {
             StringBuilder stringBuilder = new StringBuilder();
             Mesh mesh = meshFilter.mesh;
@@ -677,8 +677,8 @@ public static class MeshMethodes
             for (int i = 0; i < triangles.Length; i += 3)
             {
                 int idx1 = triangles[i + 0];
-                int idx2 = triangles[i + 1];
-                int idx3 = triangles[i + 2];
+                int idx2 = triangles[i + (mirrored ? 2 : 1)];
+                int idx3 = triangles[i + (mirrored ? 1 : 2)];
 
                 Vector3 vert1 = fixMeshDir * meshFilter.transform.TransformPoint(vertices[idx1]);
                 Vector3 vert2 = fixMeshDir * meshFilter.transform.TransformPoint(vertices[idx2]);
