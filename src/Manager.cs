@@ -759,7 +759,7 @@ public static class MeshMethodes
                 {
 
                     // The object name is the second space-separated token.
-                    names.Add( lines[i].Split(' ')[1]);
+                    names.Add( lines[i].Split(' ')[1].TrimEnd('\r'));
                     index++;
                     counter.Add(new MeshMethodes.objImport.counted(vertices.Count, triangles.Count));
                 }

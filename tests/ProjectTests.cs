@@ -167,8 +167,8 @@ public class ProjectTests
     public void ImportedObjBecomesAnObjectScaledAndRotated()
     {
         using App app = new App();
-        File.WriteAllText(app.Folder + "/pyramid.obj", "o Pyramid\nv 1 0 0\nv 0 0 1\nv -1 0 0\nv 0 0 -1\nv 0 1 0\nvn 0 1 0\nvn 0 -1 0\n"
-            + "f 1/1/2 4/4/2 3/3/2 2/2/2\nf 1 5 4\nf 4 5 3\nf 3 5 2\nf 2 5 1\n");
+        File.WriteAllText(app.Folder + "/pyramid.obj", ("o Pyramid\nv 1 0 0\nv 0 0 1\nv -1 0 0\nv 0 0 -1\nv 0 1 0\nvn 0 1 0\nvn 0 -1 0\n"
+            + "f 1/1/2 4/4/2 3/3/2 2/2/2\nf 1 5 4\nf 4 5 3\nf 3 5 2\nf 2 5 1\n").Replace("\n", "\r\n")); // Windows line ends
         Save_Load saveLoad = App.Get<Save_Load>();
         saveLoad.importScale = 2;
         saveLoad.importRot = new Vector3(0, 90, 0);
