@@ -966,9 +966,8 @@ public class Save_Load : MonoBehaviour
             popMessage.show("\"" + projects[index] + "\" has been deleted.", popMessage.type.normal);
 
             updateRecentProjects(string.Empty, projects[index], true);
-            Destroy(projectButtons[index].gameObject);
-            projectButtons.RemoveAt(index);
-            projects.RemoveAt(index);
+            setProject(-1);
+            loadRecentProjects(true);
         }
     }
 

@@ -114,15 +114,21 @@ public class ProjectTests
         using App app = new App();
         string gamma = app.Folder + "/Projects/gamma.sculpt+";
         app.Run("type Canvas/MeshManager/posX 2", "call Save_Load.showSaveProjectMenu on", SaveName + "gamma", "call Save_Load.saveNewProject",
-            "call Manager.newSession", "call Save_Load.importFile");
+            "call Save_Load.showSaveProjectMenu on", SaveName + "delta", "call Save_Load.saveNewProject", "call Manager.newSession", "call Save_Load.importFile");
         Tap(app, Files, "Projects");
         Tap(app, Files, "gamma.sculpt+");
         app.Run("call FileManager.selectFile");
         Assert.Equal(new[] { 0f, 2f }, App.Get<ObjectsManager>().objects.Select(o => o.go.transform.position.x));
         Assert.Equal("", App.Get<Save_Load>().currentProject);
-        app.Run("call Save_Load.showLoadProjectMenu on", "click " + Loads + "/project(Clone)/child1");
-        Assert.Equal("Delete Project", Text(Dialog + "/title"));
-        app.Run("click " + Dialog + "/buttons/no");
+        app.Run("call Save_Load.showLoadProjectMenu on");
+        Tap(app, Loads, "gamma");
+        // The first row's delete button twice, the last row selected: after a delete the rows are those of the list again.
+        foreach (string name in Rows(Loads))
+        {
+            app.Run("click " + Loads + "/project(Clone)#0/child1");
+            Assert.Equal(("Delete Project", "Are you sure you want to delete \"" + app.Folder + "/Projects/" + name + ".sculpt+\" ?"), (Text(Dialog + "/title"), Text(Dialog + "/message")));
+            app.Run("click " + Dialog + "/buttons/no");
+        }
         Assert.False(File.Exists(gamma));
         Assert.Empty(Rows(Loads));
         Assert.DoesNotContain(gamma, PlayerPrefs.GetString("recentProjects"));
