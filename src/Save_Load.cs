@@ -506,6 +506,7 @@ public class Save_Load : MonoBehaviour
     {
         if (ObjectsManager.objects.Count == 0)
         {
+            showSLPpanel();
             yield break;
         }
         StringBuilder data = new StringBuilder();

@@ -167,6 +167,10 @@ public class ProjectTests
         Assert.Empty(App.Get<ObjectsManager>().objects);
         Assert.DoesNotContain(Resources.FindObjectsOfTypeAll<MeshFilter>(), f => f.name == "Whole");
         Assert.False(App.Get<Save_Load>().slp_panel.activeSelf);
+        // Saving the empty scene writes nothing and closes its progress panel.
+        app.Run("call Save_Load.showSaveProjectMenu on", SaveName + "none", "call Save_Load.saveNewProject");
+        Assert.False(File.Exists(app.Folder + "/Projects/none.sculpt+"));
+        Assert.False(App.Get<Save_Load>().slp_panel.activeSelf);
     }
 
     [Fact]
