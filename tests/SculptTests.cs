@@ -246,6 +246,11 @@ public class SculptTests
             Vector3 flip = Vector3.one;
             flip[axis] = -1;
             Assert.Equal(before.Select(v => Vector3.Scale(v, flip)), Verts());
+            // It still faces outward, and its collider holds it: the triangle a ray hits lies where the ray hits.
+            Vector3[] now = Verts();
+            Assert.All(objects.objects[0].mesh.normals.Zip(now), p => Assert.True(Vector3.Dot(p.First, p.Second) > 0));
+            Assert.True(Physics.Raycast(Camera.main.ScreenPointToRay(new Vector3(420, 640)), out RaycastHit hit));
+            Assert.True(Vector3.Distance(now[objects.objects[0].mesh.triangles[3 * hit.triangleIndex]], hit.point) < 0.3f);
         }
 
         // Subdivision runs on a worker thread while frames go on; the waiting screen goes when it is done.
