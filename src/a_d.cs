@@ -125,7 +125,7 @@ public class a_d : MonoBehaviour
             AdsState = Preferences.AdsState;
             time = 0;
             adsShown++;
-            dAdsOffset += 0.7f + (AdsState / 2);
+            dAdsOffset += 0.7f + (AdsState / 2f);
             StartCoroutine(showCore());
         }
     }

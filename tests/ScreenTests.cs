@@ -348,10 +348,13 @@ public class ScreenTests
         using App app = new App();
         Assert.DoesNotContain("Ad: interstitial shown", app.Run("call Manager.newSession", "wait 1"));
         // The loader asks for an ad three minutes after start.
-        app.Run("wait 200");
+        app.Run("choose Canvas/Preferences/adsDrop 1", "wait 200");
         Assert.Contains("Ad: interstitial shown", app.Run("call ObjectsManager.undoRedo -1", "wait 1"));
         Assert.False(App.Get<a_d>().waitAdScreen.activeSelf);
         Assert.DoesNotContain("Ad: interstitial shown", app.Run("call ObjectsManager.undoRedo 1", "wait 1"));
+        // With "Reduce ads" the next one loads four minutes after the last, not three.
+        Assert.DoesNotContain("Ad: interstitial shown", app.Run("wait 200", "call ObjectsManager.undoRedo -1", "wait 1"));
+        Assert.Contains("Ad: interstitial shown", app.Run("wait 60", "call ObjectsManager.undoRedo 1", "wait 1"));
     }
 
     [Fact]
