@@ -506,6 +506,7 @@ public class Save_Load : MonoBehaviour
     {
         if (ObjectsManager.objects.Count == 0)
         {
+            showSLPpanel();
             yield break;
         }
         StringBuilder data = new StringBuilder();
@@ -966,9 +967,8 @@ public class Save_Load : MonoBehaviour
             popMessage.show("\"" + projects[index] + "\" has been deleted.", popMessage.type.normal);
 
             updateRecentProjects(string.Empty, projects[index], true);
-            Destroy(projectButtons[index].gameObject);
-            projectButtons.RemoveAt(index);
-            projects.RemoveAt(index);
+            setProject(-1);
+            loadRecentProjects(true);
         }
     }
 

@@ -119,16 +119,22 @@ public class ProjectTests
     {
         using App app = new App();
         string gamma = app.Project("gamma");
-        app.Run("call MeshManager.showMeshMenu", Mesh + "posX 2", "call Save_Load.showSaveProjectMenu on", SaveName + "gamma",
-            "call Save_Load.saveNewProject", Menu, "click Canvas/Manager/menu/New", Menu, Open, Open + "/sub/ImportProject");
+        app.Run("call MeshManager.showMeshMenu", Mesh + "posX 2", "call Save_Load.showSaveProjectMenu on", SaveName + "gamma", "call Save_Load.saveNewProject",
+            "call Save_Load.showSaveProjectMenu on", SaveName + "delta", "call Save_Load.saveNewProject", Menu, "click Canvas/Manager/menu/New", Menu, Open, Open + "/sub/ImportProject");
         Tap(app, Files, "Projects");
         Tap(app, Files, Path.GetFileName(gamma));
         app.Run("call FileManager.selectFile");
         Assert.Equal(new[] { 0f, 2f }, App.Get<ObjectsManager>().objects.Select(o => o.go.transform.position.x));
         Assert.Equal("", App.Get<Save_Load>().currentProject);
-        app.Run(Menu, Open, Open + "/sub/Projects", "click " + Loads + "/project(Clone)/child1");
-        Assert.Equal("Delete Project", Text(Dialog + "/title"));
-        app.Run("click " + Dialog + "/buttons/no");
+        app.Run(Menu, Open, Open + "/sub/Projects");
+        Tap(app, Loads, "gamma");
+        // The first row's delete button twice, the last row selected: after a delete the rows are those of the list again.
+        foreach (string name in Rows(Loads))
+        {
+            app.Run("click " + Loads + "/project(Clone)#0/child1");
+            Assert.Equal(("Delete Project", "Are you sure you want to delete \"" + app.Project(name) + "\" ?"), (Text(Dialog + "/title"), Text(Dialog + "/message")));
+            app.Run("click " + Dialog + "/buttons/no");
+        }
         Assert.False(File.Exists(gamma));
         Assert.Empty(Rows(Loads));
         Assert.DoesNotContain(gamma, PlayerPrefs.GetString("recentProjects"));
@@ -167,14 +173,18 @@ public class ProjectTests
         Assert.Empty(App.Get<ObjectsManager>().objects);
         Assert.DoesNotContain(Resources.FindObjectsOfTypeAll<MeshFilter>(), f => f.name == "Whole");
         Assert.False(App.Get<Save_Load>().slp_panel.activeSelf);
+        // Saving the empty scene writes nothing and closes its progress panel.
+        app.Run("call Save_Load.showSaveProjectMenu on", SaveName + "none", "call Save_Load.saveNewProject");
+        Assert.False(File.Exists(app.Project("none")));
+        Assert.False(App.Get<Save_Load>().slp_panel.activeSelf);
     }
 
     [Fact]
     public void ImportedObjBecomesAnObjectScaledAndRotated()
     {
         using App app = new App();
-        File.WriteAllText(app.Folder + "/pyramid.obj", "o Pyramid\nv 1 0 0\nv 0 0 1\nv -1 0 0\nv 0 0 -1\nv 0 1 0\nvn 0 1 0\nvn 0 -1 0\n"
-            + "f 1/1/2 4/4/2 3/3/2 2/2/2\nf 1 5 4\nf 4 5 3\nf 3 5 2\nf 2 5 1\n");
+        File.WriteAllText(app.Folder + "/pyramid.obj", ("o Pyramid\nv 1 0 0\nv 0 0 1\nv -1 0 0\nv 0 0 -1\nv 0 1 0\nvn 0 1 0\nvn 0 -1 0\n"
+            + "f 1/1/2 4/4/2 3/3/2 2/2/2\nf 1 5 4\nf 4 5 3\nf 3 5 2\nf 2 5 1\n").Replace("\n", "\r\n")); // Windows line ends
         Save_Load saveLoad = App.Get<Save_Load>();
         saveLoad.importScale = 2;
         saveLoad.importRot = new Vector3(0, 90, 0);
