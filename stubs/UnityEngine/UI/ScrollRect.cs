@@ -50,30 +50,20 @@ namespace UnityEngine.UI
         }
     }
 
-    public class VerticalLayoutGroup : UIBehaviour
-    {
-        [SerializeField] float m_Spacing;
-
-        public float spacing { get { return m_Spacing; } set { m_Spacing = value; } }
-    }
+    public class VerticalLayoutGroup : UIBehaviour { }
 
     /// <summary>Vertical fit "preferred size": each frame, where Unity rebuilds the layout, the height
-    /// becomes that of the layout group's active rows and the spacing between them.</summary>
+    /// becomes that of the layout group's active rows (no spacing).</summary>
     public class ContentSizeFitter : UIBehaviour
     {
         void LateUpdate()
         {
-            VerticalLayoutGroup group = GetComponent<VerticalLayoutGroup>();
             RectTransform rt = (RectTransform)transform;
             float height = 0;
-            int rows = 0;
             for (int i = 0; i < transform.childCount; i++)
             {
-                if (!transform.GetChild(i).gameObject.activeSelf || !(transform.GetChild(i) is RectTransform row)) continue;
-                height += row.rect.height;
-                rows++;
+                if (transform.GetChild(i).gameObject.activeSelf && transform.GetChild(i) is RectTransform row) height += row.rect.height;
             }
-            if (group != null && rows > 1) height += group.spacing * (rows - 1);
             rt.sizeDelta = new Vector2(rt.sizeDelta.x, height);
         }
     }
