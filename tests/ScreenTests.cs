@@ -139,11 +139,14 @@ public class ScreenTests
         Assert.True(cam.autoRotate);
         Assert.InRange(Mathf.DeltaAngle(turned, cam.transform.parent.eulerAngles.y), 10, 30);
         app.Run("toggle Canvas/Cam/autoRotateToggle off");
-        app.Run("call Cam.QuickNav 1");
+        // Quick rotate held with one finger, a second finger turns the view.
+        turned = cam.transform.parent.eulerAngles.y;
+        app.Run("press Canvas/Cam/quickRotate 600 100", "touch down 300 640 1");
         Image display = App.Get<Sculpter>().quickToolDisplay;
         Assert.True(display.gameObject.activeSelf);
         Assert.Same(cam.quickNavButtons[1].image.sprite, display.sprite);
-        app.Run("call Cam.QuickNavOff");
+        app.Run("touch move 400 640 1", "touch up 400 640 1 600 100 0");
+        Assert.NotEqual(turned, cam.transform.parent.eulerAngles.y);
         Assert.False(display.gameObject.activeSelf);
     }
 

@@ -238,6 +238,11 @@ public static class MainScene
         for (int i = 0; i < 4; i++) cam.RenderBtns[i].onClick.AddPersistentCall(cam, renderCalls[i]);
         cam.saveRenderBtn = cam.RenderBtns[0];
         cam.quickNavButtons = Controls<Button>(camUI, "quickMove", "quickRotate", "quickZoom");
+        for (int i = 0; i < 3; i++) // held down, a second finger moves, rotates or zooms the view
+        {
+            Bind(cam.quickNavButtons[i].gameObject, EventTriggerType.PointerDown, cam, "QuickNav", i);
+            Bind(cam.quickNavButtons[i].gameObject, EventTriggerType.PointerUp, cam, "QuickNavOff");
+        }
         cam.RenderImage = UI("RenderImage", cam.RenderObj.transform, typeof(RawImage), typeof(ViewThis)).GetComponent<RawImage>();
         Filled(cam);
         Into(cam.editingPanel, cam.hueSlider, cam.satSlider, cam.valueSlider, cam.ContrastSlider, cam.transparentTog);
