@@ -39,11 +39,6 @@ public class ObjectsTests
         app.Run("touch up 40 40", "call ObjectsManager.popSelectedItem " + item);
     }
 
-    static Vector3 Vec(string[] p, int from)
-    {
-        return new Vector3(float.Parse(p[from]), float.Parse(p[from + 1]), float.Parse(p[from + 2]));
-    }
-
     static void AssertNear(Vector3 expected, Vector3 actual)
     {
         Assert.True(Vector3.Distance(expected, actual) < 0.01f, expected + " != " + actual);
@@ -225,14 +220,15 @@ public class ObjectsTests
         Assert.Equal(2 * 1280, obj.Count(l => l.StartsWith("f ")));
         Assert.Contains(obj.Skip(obj.ToList().IndexOf("o Sphere.002")), l => l.StartsWith("v 2 1 -4 "));
         // Every face of both spheres (at z 3 and -3) faces outward; in the STL each facet agrees with its normal.
-        Vector3[] v = obj.Where(l => l.StartsWith("v ")).Select(l => Vec(l.Split(' '), 1)).ToArray();
+        Vector3[] v = obj.Where(l => l.StartsWith("v ")).Select(l => l.Substring(2).StringToVector3(' ')).ToArray();
         Assert.All(obj.Where(l => l.StartsWith("f ")).Select(l => l.Split(' ').Skip(1).Select(c => v[int.Parse(c.Split('/')[0]) - 1]).ToArray()),
             f => Assert.True(Vector3.Dot(Vector3.Cross(f[1] - f[0], f[2] - f[0]), f[0] - new Vector3(2, 1, Mathf.Sign(f[0].z) * 3)) > 0));
         app.Run("click " + Dialog + "yes", "call Save_Load.showExportMenu 1", "call Save_Load.ExportMesh");
-        string[][][] facets = File.ReadAllText(Path.Combine(app.Folder, "Exports", "both.stl")).Split("facet normal").Skip(1)
-            .Select(f => f.Split('\n').Select(l => l.Trim().Split(' ')).ToArray()).ToArray();
+        // Each facet: its normal, then its three corners ("normal x y z", "vertex x y z" lines).
+        Vector3[][] facets = File.ReadAllText(Path.Combine(app.Folder, "Exports", "both.stl")).Split("facet ").Where(f => f.StartsWith("normal"))
+            .Select(f => f.Split('\n').Select(l => l.Trim()).Where(l => l.StartsWith("normal") || l.StartsWith("vertex")).Select(l => l.Substring(7).StringToVector3(' ')).ToArray()).ToArray();
         Assert.Equal(2 * 1280, facets.Length);
-        Assert.All(facets, f => Assert.True(Vector3.Dot(Vector3.Cross(Vec(f[3], 1) - Vec(f[2], 1), Vec(f[4], 1) - Vec(f[2], 1)), Vec(f[0], 0)) > 0));
+        Assert.All(facets, f => Assert.True(Vector3.Dot(Vector3.Cross(f[2] - f[1], f[3] - f[1]), f[0]) > 0));
 
         GameObject mirror = o.mirror;
         app.Run("call Mirror.mirrorObject 2");

@@ -111,8 +111,6 @@ namespace UnityEngine.EventSystems
             }
         }
 
-        public bool IsPointerOverGameObject() { return false; }
-
         /// <summary>True while the finger pressed on a UI object is down.</summary>
         public bool IsPointerOverGameObject(int pointerId) { return pressed.ContainsKey(pointerId); }
     }
