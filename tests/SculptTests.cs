@@ -241,6 +241,10 @@ public class SculptTests
         Near(Vector3.one, t.localScale);
         Near(Vector3.zero, t.eulerAngles);
         Assert.Equal(Vector3.one, sphere.Scale);
+        MeshManager meshManager = App.Get<MeshManager>();
+        Assert.Equal(new[] { "0", "1", "0" }, new[] { meshManager.positionInput[0].text, meshManager.scaleInput[1].text, meshManager.rotationInput[2].text });
+        app.Run(Mesh + "posY 1");
+        Near(new Vector3(0, 1, 0), t.position);
     }
 
     [Fact]
