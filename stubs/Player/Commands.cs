@@ -217,7 +217,7 @@ public class Commands
 
     static void Show(Transform t, int depth, StringBuilder sb)
     {
-        if (!t.gameObject.activeSelf) return;
+        if (!t.gameObject.activeInHierarchy) return;
         sb.Append(' ', depth * 2).Append(t.gameObject.name);
         foreach (Component c in t.GetComponents<Component>())
         {
