@@ -66,7 +66,7 @@ public class webData : MonoBehaviour
 
 		textResult = www.text;
 
-		if (user.currentUser.rand_key == "null")
+		if (user.currentUser.rand_key == "null" || user.currentUser.rand_key == string.Empty)
 		{
 			gotRandKey = false;
 			yield break;

@@ -128,7 +128,11 @@ public class OnlineTests
 
         app.Run("call user.logout");
         LogIn(app, "ann", old);
-        Assert.Contains("Username or Password is wrong.", Notes());
+        Assert.Contains(Notes(), n => n.Equals("Username or Password is wrong.", StringComparison.OrdinalIgnoreCase));
+        Assert.False(App.Get<user>().currentUser.connected);
+        // An unknown name gets no random key: the login stops there instead of going on with an empty key.
+        LogIn(app, "nobody", "clay2024new");
+        Assert.Contains("Username or Password is Wrong.", Notes());
         LogIn(app, "ann", "clay2024new");
         Assert.Equal("Logged in as: ann", App.Get<user>().logState.text);
     }
