@@ -166,7 +166,7 @@ public class user : MonoBehaviour
 		currentUser.username = username;
 		currentUser.password = password;
 
-		PlayerPrefs.SetInt("stayLoggedIn", stayLoggedIn ? 1 : 0);
+		PlayerPrefs.SetInt("stayLoggedIn", stayLoggedIn.isOn ? 1 : 0);
 
 		if (showWaitScreen) waitingScreen(true);
 		Login_(username, password, showWaitScreen);

@@ -121,6 +121,7 @@ public class OnlineTests
         using WebSiteProcess site = new WebSiteProcess();
         using App app = new App();
         string old = SignUpAndLogIn(app, site, "ann");
+        Assert.Equal(0, PlayerPrefs.GetInt("stayLoggedIn"));
         const string Fields = "type Canvas/user/editPasswordPanel/";
         app.Run(Account, "call user.editPassword on", Fields + "password_ep " + old, Fields + "newpassword_ep clay2024new", Fields + "repassword_ep clay2024new",
             "call user.saveAccountPassword");
