@@ -51,7 +51,7 @@ public class VersionCheck : MonoBehaviour
 		string thisv = Application.version;
 		if (lastversion != string.Empty && lastversion != "null")
 		{
-			newVersion = lastversion.CompareTo(thisv) > 0;
+			newVersion = Version.TryParse(lastversion, out Version last) && Version.TryParse(thisv, out Version current) ? last > current : lastversion.CompareTo(thisv) > 0;
 		}
 		else
 		{

@@ -188,6 +188,13 @@ public class OnlineTests
         Assert.True(check.updatePanel.activeSelf);
         Assert.Matches(@"OpenURL: https://play\.google\.com/store/apps/details\?id=\S+", app.Run("call VersionCheck.UpdateApp"));
         Assert.False(check.updatePanel.activeSelf);
+
+        // Parts compare as numbers: 1.10 is newer than the app's 1.4.
+        site.Dispose();
+        using WebSiteProcess tenth = new WebSiteProcess("1.10");
+        app.Run("call VersionCheck.checkForUpdate");
+        Assert.True(check.updatePanel.activeSelf);
+        Assert.Equal("1.10", check.versTextLast.text);
     }
 
     [Fact]
