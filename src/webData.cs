@@ -41,7 +41,7 @@ public class webData : MonoBehaviour
 			yield return null;
 		}
 
-		if (GET(wwwCheck.text, "connected") == string.Empty || !string.IsNullOrEmpty(wwwCheck.error))
+		if (GET(wwwCheck.text, "connected") == string.Empty || GET(wwwCheck.text, "connected") == "null" || !string.IsNullOrEmpty(wwwCheck.error))
 		{
 			conn = false;
 			popMessage.show("There is no internet connection.", popMessage.type.alert);
