@@ -57,7 +57,7 @@ public class webData : MonoBehaviour
 	{
 		gotRandKey = false;
 
-		string actionUrl = website + "/auth.php?auth=getrandkey&username=" + user.currentUser.username;
+		string actionUrl = website + "/auth.php?auth=getrandkey&username=" + Uri.EscapeDataString(user.currentUser.username);
 		WWW www = new WWW(actionUrl);
 		while (!www.isDone && string.IsNullOrEmpty(www.error))
 			yield return null;
@@ -82,7 +82,7 @@ public class webData : MonoBehaviour
 		string enckey = enc.EncryptString(Url[1], user.currentUser.rand_key);
 		enckey = enc.EncryptString(enckey, user.currentUser.password);
 
-		string data_ = Url[0] + "?data=" + enckey + "&username=" + user.currentUser.username;
+		string data_ = Url[0] + "?data=" + enckey + "&username=" + Uri.EscapeDataString(user.currentUser.username);
 
 		return data_;
 
