@@ -48,6 +48,7 @@ public class VersionCheck : MonoBehaviour
 			yield return null;
 
 		string lastversion = webData.GET(www.text, "version");
+		www.Dispose();
 		string thisv = Application.version;
 		if (lastversion != string.Empty && lastversion != "null")
 		{

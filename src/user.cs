@@ -453,6 +453,7 @@ public class user : MonoBehaviour
 
 			waitingScreen(false);
 		}
+		www.Dispose();
 	}
 
 	void setCUrrentUserInPrefs(bool isin, bool s = true)

@@ -36,6 +36,7 @@ public class webData : MonoBehaviour
 			if (timeout > 6f)
 			{
 				timeOut = true;
+				wwwCheck.Dispose();
 				yield break;
 			}
 			yield return null;
@@ -49,6 +50,7 @@ public class webData : MonoBehaviour
 			user.waitingScreen(false);
 		}
 		else conn = true;
+		wwwCheck.Dispose();
 
 		yield return 0;
 	}
@@ -65,6 +67,7 @@ public class webData : MonoBehaviour
 		user.currentUser.rand_key = enc.DecryptString(GET(www.text, "rand_key"), user.currentUser.password).Replace("\u0005", string.Empty);
 
 		textResult = www.text;
+		www.Dispose();
 
 		if (user.currentUser.rand_key == "null" || user.currentUser.rand_key == string.Empty)
 		{

@@ -171,10 +171,11 @@ namespace UnityEngine
         }
     }
 
-    public class WWW : CustomYieldInstruction
+    public class WWW : CustomYieldInstruction, IDisposable
     {
         readonly Fetch fetch;
         Texture2D decoded;
+        bool disposed;
 
         public WWW(string url) { fetch = new Fetch(url, null, null); }
 
@@ -187,7 +188,17 @@ namespace UnityEngine
 
         public string error { get { return fetch.isDone ? fetch.error : null; } }
 
-        public byte[] bytes { get { return fetch.isDone && fetch.error == null ? fetch.body : new byte[0]; } }
+        public byte[] bytes
+        {
+            get
+            {
+                if (disposed) throw new ObjectDisposedException("WWW", "WWW class has already been disposed.");
+                return fetch.isDone && fetch.error == null ? fetch.body : new byte[0];
+            }
+        }
+
+        /// <summary>Releases the request as Unity's does; its data cannot be read after.</summary>
+        public void Dispose() { disposed = true; }
 
         public string text { get { return Encoding.UTF8.GetString(bytes); } }
 
