@@ -48,10 +48,11 @@ public class VersionCheck : MonoBehaviour
 			yield return null;
 
 		string lastversion = webData.GET(www.text, "version");
+		www.Dispose();
 		string thisv = Application.version;
 		if (lastversion != string.Empty && lastversion != "null")
 		{
-			newVersion = lastversion.CompareTo(thisv) > 0;
+			newVersion = Version.TryParse(lastversion, out Version last) && Version.TryParse(thisv, out Version current) ? last > current : lastversion.CompareTo(thisv) > 0;
 		}
 		else
 		{

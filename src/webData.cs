@@ -36,12 +36,13 @@ public class webData : MonoBehaviour
 			if (timeout > 6f)
 			{
 				timeOut = true;
+				wwwCheck.Dispose();
 				yield break;
 			}
 			yield return null;
 		}
 
-		if (GET(wwwCheck.text, "connected") == string.Empty || !string.IsNullOrEmpty(wwwCheck.error))
+		if (GET(wwwCheck.text, "connected") == string.Empty || GET(wwwCheck.text, "connected") == "null" || !string.IsNullOrEmpty(wwwCheck.error))
 		{
 			conn = false;
 			popMessage.show("There is no internet connection.", popMessage.type.alert);
@@ -49,6 +50,7 @@ public class webData : MonoBehaviour
 			user.waitingScreen(false);
 		}
 		else conn = true;
+		wwwCheck.Dispose();
 
 		yield return 0;
 	}
@@ -57,7 +59,7 @@ public class webData : MonoBehaviour
 	{
 		gotRandKey = false;
 
-		string actionUrl = website + "/auth.php?auth=getrandkey&username=" + user.currentUser.username;
+		string actionUrl = website + "/auth.php?auth=getrandkey&username=" + Uri.EscapeDataString(user.currentUser.username);
 		WWW www = new WWW(actionUrl);
 		while (!www.isDone && string.IsNullOrEmpty(www.error))
 			yield return null;
@@ -65,8 +67,9 @@ public class webData : MonoBehaviour
 		user.currentUser.rand_key = enc.DecryptString(GET(www.text, "rand_key"), user.currentUser.password).Replace("\u0005", string.Empty);
 
 		textResult = www.text;
+		www.Dispose();
 
-		if (user.currentUser.rand_key == "null")
+		if (user.currentUser.rand_key == "null" || user.currentUser.rand_key == string.Empty)
 		{
 			gotRandKey = false;
 			yield break;
@@ -82,7 +85,7 @@ public class webData : MonoBehaviour
 		string enckey = enc.EncryptString(Url[1], user.currentUser.rand_key);
 		enckey = enc.EncryptString(enckey, user.currentUser.password);
 
-		string data_ = Url[0] + "?data=" + enckey + "&username=" + user.currentUser.username;
+		string data_ = Url[0] + "?data=" + enckey + "&username=" + Uri.EscapeDataString(user.currentUser.username);
 
 		return data_;
 

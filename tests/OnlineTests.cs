@@ -121,6 +121,7 @@ public class OnlineTests
         using WebSiteProcess site = new WebSiteProcess();
         using App app = new App();
         string old = SignUpAndLogIn(app, site, "ann");
+        Assert.Equal(0, PlayerPrefs.GetInt("stayLoggedIn"));
         const string Fields = "type Canvas/user/editPasswordPanel/";
         app.Run(Account, "call user.editPassword on", Fields + "password_ep " + old, Fields + "newpassword_ep clay2024new", Fields + "repassword_ep clay2024new",
             "call user.saveAccountPassword");
@@ -128,7 +129,11 @@ public class OnlineTests
 
         app.Run("call user.logout");
         LogIn(app, "ann", old);
-        Assert.Contains("Username or Password is wrong.", Notes());
+        Assert.Contains(Notes(), n => n.Equals("Username or Password is wrong.", StringComparison.OrdinalIgnoreCase));
+        Assert.False(App.Get<user>().currentUser.connected);
+        // An unknown name gets no random key: the login stops there instead of going on with an empty key.
+        LogIn(app, "nobody", "clay2024new");
+        Assert.Contains("Username or Password is Wrong.", Notes());
         LogIn(app, "ann", "clay2024new");
         Assert.Equal("Logged in as: ann", App.Get<user>().logState.text);
     }
@@ -183,6 +188,13 @@ public class OnlineTests
         Assert.True(check.updatePanel.activeSelf);
         Assert.Matches(@"OpenURL: https://play\.google\.com/store/apps/details\?id=\S+", app.Run("call VersionCheck.UpdateApp"));
         Assert.False(check.updatePanel.activeSelf);
+
+        // Parts compare as numbers: 1.10 is newer than the app's 1.4.
+        site.Dispose();
+        using WebSiteProcess tenth = new WebSiteProcess("1.10");
+        app.Run("call VersionCheck.checkForUpdate");
+        Assert.True(check.updatePanel.activeSelf);
+        Assert.Equal("1.10", check.versTextLast.text);
     }
 
     [Fact]
