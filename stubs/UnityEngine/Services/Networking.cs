@@ -2,7 +2,8 @@
 // asynchronously on the thread pool through one HttpClient (10 s timeout) and the coroutines poll
 // isDone. `file://` URLs read the local file. When the environment variable SCULPT_WEB_BASE is set
 // (e.g. http://127.0.0.1:5123), a request for scheme://host/path?query goes to <base>/path?query with
-// path and query kept as written (not re-escaped); when unset, to the address itself.
+// path and query kept as written (not re-escaped); when unset, to the address itself. Dispose releases
+// a request: reading its results after it throws.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -112,7 +113,7 @@ namespace UnityEngine.Networking
 
         public bool isDone { get { return owner.isDone; } }
 
-        public byte[] data { get { return owner.fetch != null && owner.isDone ? owner.fetch.body : new byte[0]; } }
+        public byte[] data { get { ObjectDisposedException.ThrowIf(owner.disposed, owner); return owner.fetch != null && owner.isDone ? owner.fetch.body : new byte[0]; } }
 
         public string text { get { return Encoding.UTF8.GetString(data); } }
     }
@@ -123,9 +124,10 @@ namespace UnityEngine.Networking
 
     }
 
-    public class UnityWebRequest
+    public class UnityWebRequest : IDisposable
     {
         readonly string url;
+        internal bool disposed;
         readonly Dictionary<string, string> headers = new Dictionary<string, string>();
         internal Fetch fetch;
         public readonly DownloadHandler downloadHandler;
@@ -154,6 +156,8 @@ namespace UnityEngine.Networking
         public bool isHttpError { get { return isDone && fetch.responseCode >= 400; } }
 
         public string error { get { return isDone ? fetch.error : null; } }
+
+        public void Dispose() { disposed = true; }
     }
 }
 
@@ -171,10 +175,11 @@ namespace UnityEngine
         }
     }
 
-    public class WWW : CustomYieldInstruction
+    public class WWW : CustomYieldInstruction, IDisposable
     {
         readonly Fetch fetch;
         Texture2D decoded;
+        bool disposed;
 
         public WWW(string url) { fetch = new Fetch(url, null, null); }
 
@@ -187,7 +192,7 @@ namespace UnityEngine
 
         public string error { get { return fetch.isDone ? fetch.error : null; } }
 
-        public byte[] bytes { get { return fetch.isDone && fetch.error == null ? fetch.body : new byte[0]; } }
+        public byte[] bytes { get { ObjectDisposedException.ThrowIf(disposed, this); return fetch.isDone && fetch.error == null ? fetch.body : new byte[0]; } }
 
         public string text { get { return Encoding.UTF8.GetString(bytes); } }
 
@@ -205,5 +210,8 @@ namespace UnityEngine
                 return decoded;
             }
         }
+
+        /// <summary>Releases the request; a texture taken from it before stays.</summary>
+        public void Dispose() { disposed = true; decoded = null; }
     }
 }
