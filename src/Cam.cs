@@ -762,7 +762,7 @@ public class Cam : MonoBehaviour
         string path = string.Empty;
         if (temp_)
         {
-            path = Application.persistentDataPath;
+            path = Application.persistentDataPath + "/";
         }
         else
         {

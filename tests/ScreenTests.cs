@@ -67,6 +67,7 @@ public class ScreenTests
 
         string log = app.Run("click Canvas/Cam/shareRenderBtn", "wait 1");
         Assert.True(File.Exists(Cam.currentTempRenderPath));
+        Assert.Equal(Application.persistentDataPath, Path.GetDirectoryName(Cam.currentTempRenderPath));
         Assert.Contains("Main.filePath(\"" + Cam.currentTempRenderPath + "\")", log);
         Assert.Contains("Main.initialize(com.unity3d.player.UnityPlayerActivity, 0)", log);
     }
