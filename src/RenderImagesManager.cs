@@ -55,7 +55,7 @@ public class RenderImagesManager : MonoBehaviour
         IEnumerator conn = webData.checkConnection();
         while(conn.MoveNext()){yield return 0;}
         
-        if(!webData.conn){ yield break; }
+        if(webData.timeOut || !webData.conn){ user.waitingScreen(false, true); yield break; }
 
         //getting uploads
         user.info cu = user.currentUser;
@@ -124,7 +124,7 @@ public class RenderImagesManager : MonoBehaviour
                 renderImagesList[index].tex = wwws[i].texture;
 
                 Texture tex = renderImagesList[index].tex;
-                if(tex == null) continue;
+                if(tex == null){ index++; continue; }
                 
                 GameObject newpanel = Instantiate(panel);
                 newpanel.SetActive(true);

@@ -166,6 +166,46 @@ public class OnlineTests
         Assert.Equal(1, Commands.Find("Canvas/RenderImagesManager/rendersPanel/list/uploads").transform.childCount);
         app.Run("call RenderImagesManager.showMyUploads");
         Assert.Contains("You have no uploads.", Notes());
+
+        // Two new uploads listed through a proxy that fails the first image download: the second keeps its own title.
+        app.Run("click Canvas/Cam/uploadRenderBtn", "click Canvas/Message(Clone)/buttons/yes", "call Save_Load.showSaveProjectMenu on",
+            "type Canvas/Save_Load/SaveProjectMenu/Menu/InputField head", "call Save_Load.saveNewProject", "click Canvas/Cam/uploadRenderBtn",
+            "click Canvas/Message(Clone)/buttons/yes");
+        string web = Environment.GetEnvironmentVariable("SCULPT_WEB_BASE");
+        TcpListener free = new TcpListener(IPAddress.Loopback, 0);
+        free.Start();
+        string proxyBase = "http://127.0.0.1:" + ((IPEndPoint)free.LocalEndpoint).Port;
+        free.Stop();
+        HttpListener proxy = new HttpListener();
+        proxy.Prefixes.Add(proxyBase + "/");
+        proxy.Start();
+        int images = 0;
+        System.Threading.Tasks.Task.Run(async () =>
+        {
+            using System.Net.Http.HttpClient client = new System.Net.Http.HttpClient();
+            while (proxy.IsListening)
+            {
+                HttpListenerContext c = await proxy.GetContextAsync();
+                bool drop = c.Request.RawUrl.StartsWith("/gallery/uploads/") && images++ == 0;
+                c.Response.StatusCode = drop ? 404 : 200;
+                c.Response.Close(drop ? new byte[0] : await client.GetByteArrayAsync(web + c.Request.RawUrl), false);
+            }
+        });
+        Environment.SetEnvironmentVariable("SCULPT_WEB_BASE", proxyBase);
+        app.Run("call RenderImagesManager.showMyUploads");
+        proxy.Close();
+        Assert.Equal(2, Commands.Find("Canvas/RenderImagesManager/rendersPanel/list/uploads").transform.childCount);
+        Assert.EndsWith(app.Project("head"), Text(upload + "Title/Text"));
+
+        // A connection check that gets no answer in time hides the waiting screen.
+        TcpListener silent = new TcpListener(IPAddress.Loopback, 0);
+        silent.Start();
+        Environment.SetEnvironmentVariable("SCULPT_WEB_BASE", "http://127.0.0.1:" + ((IPEndPoint)silent.LocalEndpoint).Port);
+        App.Get<RenderImagesManager>().showMyUploads();
+        for (int i = 0; i < 200; i++) EngineHost.Frame();
+        Assert.False(App.Get<user>().waitingscrren.activeSelf);
+        silent.Stop();
+        app.Run("wait 0.1");
     }
 
     [Fact]
