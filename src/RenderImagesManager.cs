@@ -79,6 +79,7 @@ public class RenderImagesManager : MonoBehaviour
         }else{
             popMessage.show("Failed to load, please try again later.", popMessage.type.error);
         }
+        www.Dispose();
         yield return 0;
 
         if(renderImagesData.Length > 0){
@@ -122,6 +123,7 @@ public class RenderImagesManager : MonoBehaviour
                 if(i == 1) {user.waitingScreen(true, false);}
                 yield return wwws[i];
                 renderImagesList[index].tex = wwws[i].texture;
+                wwws[i].Dispose();
 
                 Texture tex = renderImagesList[index].tex;
                 if(tex == null){ index++; continue; }
@@ -211,6 +213,7 @@ public class RenderImagesManager : MonoBehaviour
         }else{
             popMessage.show("Failed to delete \"" + renderImagesList[x].name + "\", please try again later.", popMessage.type.error);
         }
+        www.Dispose();
 
         user.waitingScreen(false, true);
     }
