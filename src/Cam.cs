@@ -352,8 +352,10 @@ public class Cam : MonoBehaviour
             }
         }
 
-        if (rt == null || res.x != rtWidth && res.y != rtHeight)
+        if (rt == null || res.x != rtWidth || res.y != rtHeight)
         {
+            Destroy(rt);
+            Destroy(tex_render);
             rt = new RenderTexture((int)res.x, (int)res.y, 24, RenderTextureFormat.ARGB32);
             if (antiAliasing > 0)
             {
@@ -699,6 +701,7 @@ public class Cam : MonoBehaviour
         else
         {
             Debug.Log("Open file error");
+            localFile.Dispose();
             user.waitingScreen(false);
             deleteTempRend();
             new Message("Upload failed", "Failed to uploaded Current Render to the gallery. please try again later.", Message.type.ok, "Ok", string.Empty, Message.icon.error, null, null);
@@ -707,6 +710,7 @@ public class Cam : MonoBehaviour
 
         WWWForm postForm = new WWWForm();
         postForm.AddBinaryData("uploaded_file", localFile.bytes, filePath, "text/plain");
+        localFile.Dispose();
         WWW upload = new WWW(data, postForm);
         yield return upload;
         if (upload.error == null)
@@ -724,6 +728,7 @@ public class Cam : MonoBehaviour
         deleteTempRend();
         user.waitingScreen(false);
         Debug.Log(upload.text);
+        upload.Dispose();
     }
 
     public void deleteTempRend()
