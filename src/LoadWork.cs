@@ -38,7 +38,8 @@ public class LoadWork : MonoBehaviour
 	public void show()
 	{
 		gameObject.SetActive(!gameObject.activeInHierarchy);
-		loadWork();
+		if(gameObject.activeInHierarchy)
+			StartCoroutine(loadNow(loading)); //a load cut short by hiding starts over
 	}
 
 
@@ -169,7 +170,7 @@ public class LoadWork : MonoBehaviour
 		www.SetRequestHeader("User-Agent", agent);
 		www.SendWebRequest();
 
-		while(www.downloadHandler.isDone == false)
+		while(www.isDone == false)
 		{
 			yield return 0;
 		}
@@ -262,29 +263,31 @@ public class LoadWork : MonoBehaviour
 					yield return null;
 				}
 
-				if(wwwT.texture != null)
+				Texture2D tex = wwwT.texture;
+				wwwT.Dispose();
+				if(tex != null)
 				{
-					panels[x].transform.GetChild(0).transform.GetChild(0).GetComponent<RawImage>().texture = wwwT.texture;
-					Textures.Add(wwwT.texture);
+					panels[x].transform.GetChild(0).transform.GetChild(0).GetComponent<RawImage>().texture = tex;
+					Textures.Add(tex);
 
 
 					//true frame size
 					float width;
 					float height; 
-					if(wwwT.texture.height == wwwT.texture.width)
+					if(tex.height == tex.width)
 					{
 						width = 350;
 						height = 350;
 					}
-					if(wwwT.texture.height > wwwT.texture.width)
+					if(tex.height > tex.width)
 					{
 						width = 350;
-						height = 350 * ((float)wwwT.texture.height / (float)wwwT.texture.width);
+						height = 350 * ((float)tex.height / (float)tex.width);
 					}
 					else
 					{
 						height = 350;
-						width = 350 * ((float)wwwT.texture.width / (float)wwwT.texture.height);
+						width = 350 * ((float)tex.width / (float)tex.height);
 					}
 
 					panels[x].transform.GetChild(0).transform.GetChild(0).GetComponent<RectTransform>().sizeDelta = new Vector2(width,height);
@@ -307,24 +310,26 @@ public class LoadWork : MonoBehaviour
 					yield return null;
 				}
 
-				if(wwwT.texture != null)
+				Texture2D tex = wwwT.texture;
+				wwwT.Dispose();
+				if(tex != null)
 				{
-					panels[x].transform.GetChild(0).transform.GetChild(0).GetComponent<RawImage>().texture = wwwT.texture;
-					Textures.Add(wwwT.texture);
+					panels[x].transform.GetChild(0).transform.GetChild(0).GetComponent<RawImage>().texture = tex;
+					Textures.Add(tex);
 
 
 					//true frame size
 					float width;
 					float height; 
-					if(wwwT.texture.height > wwwT.texture.width)
+					if(tex.height > tex.width)
 					{
 						width = 350;
-						height = 350 * ((float)wwwT.texture.height / (float)wwwT.texture.width);
+						height = 350 * ((float)tex.height / (float)tex.width);
 					}
 					else
 					{
 						height = 350;
-						width = 350 * ((float)wwwT.texture.width / (float)wwwT.texture.height);
+						width = 350 * ((float)tex.width / (float)tex.height);
 					}
 
 					panels[x].transform.GetChild(0).transform.GetChild(0).GetComponent<RectTransform>().sizeDelta = new Vector2(width,height);
@@ -335,6 +340,7 @@ public class LoadWork : MonoBehaviour
 			CountIndex += newOnes;
 		}
 
+		www.Dispose();
 		loading = false;
 		yield return 0;
 	}
