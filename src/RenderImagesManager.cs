@@ -55,7 +55,7 @@ public class RenderImagesManager : MonoBehaviour
         IEnumerator conn = webData.checkConnection();
         while(conn.MoveNext()){yield return 0;}
         
-        if(!webData.conn){ yield break; }
+        if(webData.timeOut || !webData.conn){ user.waitingScreen(false, true); yield break; }
 
         //getting uploads
         user.info cu = user.currentUser;
@@ -79,6 +79,7 @@ public class RenderImagesManager : MonoBehaviour
         }else{
             popMessage.show("Failed to load, please try again later.", popMessage.type.error);
         }
+        www.Dispose();
         yield return 0;
 
         if(renderImagesData.Length > 0){
@@ -122,9 +123,10 @@ public class RenderImagesManager : MonoBehaviour
                 if(i == 1) {user.waitingScreen(true, false);}
                 yield return wwws[i];
                 renderImagesList[index].tex = wwws[i].texture;
+                wwws[i].Dispose();
 
                 Texture tex = renderImagesList[index].tex;
-                if(tex == null) continue;
+                if(tex == null){ index++; continue; }
                 
                 GameObject newpanel = Instantiate(panel);
                 newpanel.SetActive(true);
@@ -211,6 +213,7 @@ public class RenderImagesManager : MonoBehaviour
         }else{
             popMessage.show("Failed to delete \"" + renderImagesList[x].name + "\", please try again later.", popMessage.type.error);
         }
+        www.Dispose();
 
         user.waitingScreen(false, true);
     }
