@@ -18,6 +18,7 @@ using System.IO;
 using System.Text;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using SimpleJSON;
 
 public class Manager : MonoBehaviour {
@@ -489,7 +490,7 @@ public static class ObjectsMethodes
     public static Vector3 StringToVector3(this string s, char separator)
     {
         string[] p = s.Split(separator);
-        return new Vector3(float.Parse(p[0]), float.Parse(p[1]), float.Parse(p[2]));
+        return new Vector3(float.Parse(p[0], CultureInfo.InvariantCulture), float.Parse(p[1], CultureInfo.InvariantCulture), float.Parse(p[2], CultureInfo.InvariantCulture));
     }
     /// <summary>
     /// Reads "r,g,b,a" as Save_Load writes colours.
@@ -497,7 +498,7 @@ public static class ObjectsMethodes
     public static Color StringToColor(this string s, char separator)
     {
         string[] p = s.Split(separator);
-        return new Color(float.Parse(p[0]), float.Parse(p[1]), float.Parse(p[2]), float.Parse(p[3]));
+        return new Color(float.Parse(p[0], CultureInfo.InvariantCulture), float.Parse(p[1], CultureInfo.InvariantCulture), float.Parse(p[2], CultureInfo.InvariantCulture), float.Parse(p[3], CultureInfo.InvariantCulture));
     }
     /// <summary>
     /// Moves the transform's local position by v.
@@ -598,7 +599,7 @@ public static class MeshMethodes
             {
                 Vector3 _vert = mf.transform.TransformPoint(v);
 				Color c = colors [i];
-                sb.Append(string.Format("v {0} {1} {2} {3} {4} {5}\n", _vert.x, _vert.y, _vert.z,c.r,c.g,c.b ));
+                sb.Append(string.Format(CultureInfo.InvariantCulture, "v {0} {1} {2} {3} {4} {5}\n", _vert.x, _vert.y, _vert.z,c.r,c.g,c.b ));
 				i++;
             }
 
@@ -608,7 +609,7 @@ public static class MeshMethodes
                 // transform changes the length of the normals.
                 Vector3 _normal = mf.transform.TransformVector(v);
                 
-                sb.Append(string.Format("vn {0} {1} {2}\n", _normal.x, _normal.y, _normal.z));
+                sb.Append(string.Format(CultureInfo.InvariantCulture, "vn {0} {1} {2}\n", _normal.x, _normal.y, _normal.z));
             }
 
             sb.Append("usemtl None\ns off\n");
@@ -686,7 +687,7 @@ public static class MeshMethodes
 
                 Vector3 normal = fixMeshDir * meshFilter.transform.TransformVector(normals[idx1]);
 
-                stringBuilder.Append(string.Format("facet normal {0} {1} {2} \r\n\touter loop \r\n\t\tvertex {3} {4} {5} \r\n\t\tvertex {6} {7} {8} \r\n\t\tvertex {9} {10} {11} \r\n\tendloop \r\nendfacet", normal.x, normal.y, normal.z, vert1.x, vert1.y, vert1.z, vert2.x, vert2.y, vert2.z, vert3.x, vert3.y, vert3.z) + "\n");
+                stringBuilder.Append(string.Format(CultureInfo.InvariantCulture, "facet normal {0} {1} {2} \r\n\touter loop \r\n\t\tvertex {3} {4} {5} \r\n\t\tvertex {6} {7} {8} \r\n\t\tvertex {9} {10} {11} \r\n\tendloop \r\nendfacet", normal.x, normal.y, normal.z, vert1.x, vert1.y, vert1.z, vert2.x, vert2.y, vert2.z, vert3.x, vert3.y, vert3.z) + "\n");
             }
             stringBuilder.Append("endsolid  " + name + "\n");
 
@@ -850,9 +851,9 @@ public static class MeshMethodes
         string[] spl = s.Split(' ');
         if (spl.Length >= 4)
         {
-            float.TryParse(spl[1], out o.x);
-            float.TryParse(spl[2], out o.y);
-            float.TryParse(spl[3], out o.z);
+            float.TryParse(spl[1], NumberStyles.Float, CultureInfo.InvariantCulture, out o.x);
+            float.TryParse(spl[2], NumberStyles.Float, CultureInfo.InvariantCulture, out o.y);
+            float.TryParse(spl[3], NumberStyles.Float, CultureInfo.InvariantCulture, out o.z);
         }
         o *= scale;
         return o;

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Text;
 using System.Linq;
+using System.Globalization;
 using System.Diagnostics;
 using UnityEngine;
 using UnityEngine.UI;
@@ -529,12 +530,12 @@ public class Save_Load : MonoBehaviour
             Vector3 pos = obj.go.transform.position;
             Vector3 rot = obj.go.transform.eulerAngles;
             Vector3 scale = obj.go.transform.localScale;
-            data.Append(string.Format("{0},{1},{2} ", pos.x, pos.y, pos.z));
-            data.Append(string.Format("{0},{1},{2} ", rot.x, rot.y, rot.z));
-            data.Append(string.Format("{0},{1},{2} ", scale.x, scale.y, scale.z));
+            data.Append(string.Format(CultureInfo.InvariantCulture, "{0},{1},{2} ", pos.x, pos.y, pos.z));
+            data.Append(string.Format(CultureInfo.InvariantCulture, "{0},{1},{2} ", rot.x, rot.y, rot.z));
+            data.Append(string.Format(CultureInfo.InvariantCulture, "{0},{1},{2} ", scale.x, scale.y, scale.z));
             data.Append(obj.matIndex + " ");
             Color col = obj.color;
-            data.Append(string.Format("{0},{1},{2},{3}", col.r, col.g, col.b, col.a) + " ");
+            data.Append(string.Format(CultureInfo.InvariantCulture, "{0},{1},{2},{3}", col.r, col.g, col.b, col.a) + " ");
             data.Append(obj.active ? 1 : 0);
             data.Append("\n");
             if (obj.mirror != null)
@@ -543,8 +544,8 @@ public class Save_Load : MonoBehaviour
             }
             for (int j = 0; j < vertexCount; j++)
             {
-                data.Append(string.Format("v {0} {1} {2} {3} {4} {5}\n", v[j].x, v[j].y, v[j].z, c[j].r, c[j].g, c[j].b));
-                data.Append(string.Format("n {0} {1} {2}\n", n[j].x, n[j].y, n[j].z));
+                data.Append(string.Format(CultureInfo.InvariantCulture, "v {0} {1} {2} {3} {4} {5}\n", v[j].x, v[j].y, v[j].z, c[j].r, c[j].g, c[j].b));
+                data.Append(string.Format(CultureInfo.InvariantCulture, "n {0} {1} {2}\n", n[j].x, n[j].y, n[j].z));
             }
             for (int i = 0; i < tCount; i += 3)
             {
@@ -561,7 +562,7 @@ public class Save_Load : MonoBehaviour
             string imagePath = string.Format("Ref" + i + " {0}|{1}", "\"" + References.refs[i].path + "\"", "\"" + References.refs[i].path2 + "\"");
             string refActive = References.refs[i].active ? "1" : "0";
             string refActive2 = References.refs[i].active2 ? "1" : "0";
-            data.Append(imagePath + " " + References.refs[i].offset.x + " " + References.refs[i].offset.y + " " + References.refs[i].width + " " + References.refs[i].height + " " + refActive + " " + refActive2 + "\n");
+            data.Append(imagePath + " " + References.refs[i].offset.x.ToString(CultureInfo.InvariantCulture) + " " + References.refs[i].offset.y.ToString(CultureInfo.InvariantCulture) + " " + References.refs[i].width.ToString(CultureInfo.InvariantCulture) + " " + References.refs[i].height.ToString(CultureInfo.InvariantCulture) + " " + refActive + " " + refActive2 + "\n");
         }
         string savePath = currentProject;
         File.Create(savePath).Dispose();
@@ -773,9 +774,9 @@ public class Save_Load : MonoBehaviour
                             else
                             {
                                 vertices[vIndex] = (vertInfo[0] + " " + vertInfo[1] + " " + vertInfo[2]).StringToVector3(' ');
-                                float r; float.TryParse(vertInfo[3], out r);
-                                float g; float.TryParse(vertInfo[4], out g);
-                                float b; float.TryParse(vertInfo[5], out b);
+                                float r; float.TryParse(vertInfo[3], NumberStyles.Float, CultureInfo.InvariantCulture, out r);
+                                float g; float.TryParse(vertInfo[4], NumberStyles.Float, CultureInfo.InvariantCulture, out g);
+                                float b; float.TryParse(vertInfo[5], NumberStyles.Float, CultureInfo.InvariantCulture, out b);
                                 colors[vIndex] = new Color(r, g, b);
                             }
                             vIndex++;
@@ -811,10 +812,10 @@ public class Save_Load : MonoBehaviour
                             References.currentRefIndex = currentRefIndex;
                             string[] refInfo = nextLine.Split(' ');
                             string[] imagesPath = refInfo[1].Split('|');
-                            float x; float.TryParse(refInfo[2], out x);
-                            float y; float.TryParse(refInfo[3], out y);
-                            float w; float.TryParse(refInfo[4], out w);
-                            float h; float.TryParse(refInfo[5], out h);
+                            float x; float.TryParse(refInfo[2], NumberStyles.Float, CultureInfo.InvariantCulture, out x);
+                            float y; float.TryParse(refInfo[3], NumberStyles.Float, CultureInfo.InvariantCulture, out y);
+                            float w; float.TryParse(refInfo[4], NumberStyles.Float, CultureInfo.InvariantCulture, out w);
+                            float h; float.TryParse(refInfo[5], NumberStyles.Float, CultureInfo.InvariantCulture, out h);
                             References.refs[currentRefIndex].offset = new Vector2(x, y);
                             References.refs[currentRefIndex].width = w;
                             References.refs[currentRefIndex].height = h;

@@ -1,4 +1,5 @@
 // Jobs 12, 13, 14, 26, 27: projects, OBJ import, OBJ and STL export, the file manager, messages.
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using UnityEngine;
@@ -66,7 +67,10 @@ public class ProjectTests
         colour.setColor(new Color(1, 0.5f, 0.5f));
         colour.changeColor();
         string saved = Scene();
+        // Saved and opened on a phone whose numbers have decimal commas.
+        CultureInfo.CurrentCulture = CultureInfo.GetCultureInfo("de-DE");
         app.Run("call Save_Load.showSaveProjectMenu on", SaveName + "alpha", "call Save_Load.saveNewProject");
+        CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
         app.Run("call Save_Load.showSaveProjectMenu on", SaveName + "zeta", "call Save_Load.saveNewProject", Mesh + "posX 5",
             Menu, Open, Open + "/sub/Projects");
         Assert.Equal(new[] { "zeta", "alpha" }, Rows(Loads));
@@ -78,7 +82,9 @@ public class ProjectTests
         Assert.Equal("Unsaved changes", Text(Dialog + "/title"));
         app.Run("click " + Dialog + "/buttons/no");
         Assert.Equal(5, App.Get<ObjectsManager>().currentSculpter.transform.position.x);
+        CultureInfo.CurrentCulture = CultureInfo.GetCultureInfo("de-DE");
         app.Run(OpenSelected, "click " + Dialog + "/buttons/yes");
+        CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
         Assert.Equal(saved, Scene());
         Assert.Equal("alpha", Text("Canvas/Manager/projectName"));
         Assert.StartsWith(app.Project("alpha") + "|" + app.Project("zeta") + "|", PlayerPrefs.GetString("recentProjects"));
@@ -183,20 +189,22 @@ public class ProjectTests
     public void ImportedObjBecomesAnObjectScaledAndRotated()
     {
         using App app = new App();
-        File.WriteAllText(app.Folder + "/pyramid.obj", ("o Pyramid\nv 1 0 0\nv 0 0 1\nv -1 0 0\nv 0 0 -1\nv 0 1 0\nvn 0 1 0\nvn 0 -1 0\n"
+        File.WriteAllText(app.Folder + "/pyramid.obj", ("o Pyramid\nv 1 0 0\nv 0 0 1\nv -1 0 0\nv 0 0 -1\nv 0 1.5 0\nvn 0 1 0\nvn 0 -1 0\n"
             + "f 1/1/2 4/4/2 3/3/2 2/2/2\nf 1 5 4\nf 4 5 3\nf 3 5 2\nf 2 5 1\n").Replace("\n", "\r\n")); // Windows line ends
         Save_Load saveLoad = App.Get<Save_Load>();
         saveLoad.importScale = 2;
         saveLoad.importRot = new Vector3(0, 90, 0);
         app.Run(Menu, Open, Open + "/sub/ImportOBJ");
         Tap(app, Files, "pyramid.obj");
+        CultureInfo.CurrentCulture = CultureInfo.GetCultureInfo("de-DE"); // a phone with decimal commas reads the file's points
         app.Run("call FileManager.selectFile");
+        CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
         ObjectsManager.Objects imported = App.Get<ObjectsManager>().objects.Last();
         Assert.Equal("Pyramid", imported.go.name);
         Assert.Equal(5, imported.mesh.vertexCount);
         Assert.Equal(18, imported.mesh.triangles.Length);
         Assert.True(Vector3.Distance(new Vector3(0, 0, -2), imported.mesh.vertices[0]) < 1e-4f);
-        Assert.Equal(new Vector3(0, 2, 0), imported.mesh.vertices[4]);
+        Assert.Equal(new Vector3(0, 3, 0), imported.mesh.vertices[4]);
         Assert.Equal(2, App.Get<ObjectsManager>().objects.Count);
     }
 
@@ -205,6 +213,7 @@ public class ProjectTests
     {
         using App app = new App();
         Directory.CreateDirectory(app.Folder + "/Out");
+        CultureInfo.CurrentCulture = CultureInfo.GetCultureInfo("de-DE"); // a phone with decimal commas still writes points
         app.Run("call MeshManager.showMeshMenu", Mesh + "posX 3", Menu, Export, Export + "/sub/OBJ", "call Save_Load.setExportPath");
         Tap(app, Files, "Out");
         app.Run("call FileManager.selectFile", "type Canvas/Save_Load/exportMenu/exportName ball", "call Save_Load.ExportMesh");
@@ -215,12 +224,13 @@ public class ProjectTests
         string[] v = obj.Where(l => l.StartsWith("v ")).ToArray();
         Assert.Equal(642, v.Length);
         Assert.Equal(1280, obj.Count(l => l.StartsWith("f ")));
-        Assert.All(v, l => Assert.InRange(float.Parse(l.Split(' ')[1]), 1.999f, 4.001f));
+        Assert.All(v, l => Assert.InRange(float.Parse(l.Split(' ')[1], CultureInfo.InvariantCulture), 1.999f, 4.001f));
         Assert.Contains(v, l => l.StartsWith("v 4 "));
         app.Run("click " + Dialog + "/buttons/yes", Menu, Export, Export + "/sub/STL", "call Save_Load.ExportMesh");
         string stl = File.ReadAllText(app.Folder + "/Out/ball.stl");
         Assert.Equal(1280, stl.Split("facet normal").Length - 1);
-        Assert.All(stl.Split("vertex ").Skip(1), l => Assert.InRange(float.Parse(l.Split(' ')[0]), 1.999f, 4.001f));
+        Assert.All(stl.Split("vertex ").Skip(1), l => Assert.InRange(float.Parse(l.Split(' ')[0], CultureInfo.InvariantCulture), 1.999f, 4.001f));
+        CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
     }
 
     [Fact]

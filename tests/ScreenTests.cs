@@ -211,25 +211,28 @@ public class ScreenTests
         Assert.Equal(1, refs.refs[0].mat.GetFloat("_hasRef"));
         Assert.True(refs.removeBtn.interactable);
 
-        app.Run("type " + Refs + "widthField 2", "type " + Refs + "offsetXField 1", "click " + Refs + "enableTog",
+        app.Run("type " + Refs + "widthField 2", "type " + Refs + "offsetXField 1.5", "click " + Refs + "enableTog",
             "slide " + Refs + "opacity 0.5", "choose " + Refs + "renderMode 1", "toggle " + Refs + "refsOn on");
         Assert.Equal(new Vector3(-2, 1, -1), refs.referencePlanes[0].transform.localScale);
-        Assert.Equal(new Vector3(1, 0, 20), refs.referencePlanes[0].transform.position);
+        Assert.Equal(new Vector3(1.5f, 0, 20), refs.referencePlanes[0].transform.position);
         Assert.False(refs.referencePlanes[0].activeSelf);
         Assert.Equal(0.5f, refs.refs[0].mat.GetFloat("_opacityValue"));
         Assert.Same(refs.frontShader, refs.refs[0].mat.shader);
         Assert.Equal(3005, refs.refs[0].mat2.renderQueue);
         Assert.True(refs.ReferencesHolder.activeSelf);
 
+        // Saved on a phone whose numbers have decimal commas, opened on one with points.
+        System.Globalization.CultureInfo.CurrentCulture = System.Globalization.CultureInfo.GetCultureInfo("de-DE");
         app.Run("call Save_Load.showSaveProjectMenu on", "type Canvas/Save_Load/SaveProjectMenu/Menu/InputField withRef", "call Save_Load.saveNewProject", "wait 1",
             Menu, "click Canvas/Manager/menu/New", "wait 1");
+        System.Globalization.CultureInfo.CurrentCulture = System.Globalization.CultureInfo.InvariantCulture;
         Assert.Equal(string.Empty, refs.refs[0].path);
         app.Run(Menu, "click Canvas/Manager/menu/Open", "click Canvas/Manager/menu/Open/sub/Projects", "click Canvas/Save_Load/LoadProjectMenu/loadProjects/project(Clone)",
             "click Canvas/Save_Load/LoadProjectMenu/openProjectBtn", "wait 2");
         Assert.Equal(png, refs.refs[0].path);
         Assert.Equal(4, refs.refDisplay.GetComponent<RawImage>().texture.width);
         Assert.Equal(2, refs.refs[0].width);
-        Assert.Equal(1, refs.refs[0].offset.x);
+        Assert.Equal(1.5f, refs.refs[0].offset.x);
         Assert.False(refs.refs[0].active);
 
         app.Run("click " + Refs + "removeBtn");
