@@ -60,6 +60,8 @@ public class References : MonoBehaviour
         byte[] bytes = System.IO.File.ReadAllBytes(path);
         Texture2D newTexture = new Texture2D(2, 2);
         newTexture.LoadImage(bytes);
+        if (references[currentRefIndex * 2+index_] != null)
+            Destroy(references[currentRefIndex * 2+index_]);
         references[currentRefIndex * 2+index_] = newTexture;
         if (index_ == 0)
         {
@@ -80,13 +82,14 @@ public class References : MonoBehaviour
             if (item != null)
                 Destroy(item);
         }
+        System.Array.Clear(references, 0, references.Length);
         foreach (Ref item in refs)
         {
             item.path = string.Empty;
             item.path2 = string.Empty;
-            if (item.image != null)
+            if (item.image != null && item.image != noRef)
                 Destroy(item.image);
-            if (item.image2 != null)
+            if (item.image2 != null && item.image2 != noRef)
                 Destroy(item.image2);
             item.width = 1;
             item.height = 1;
@@ -330,8 +333,8 @@ public class References : MonoBehaviour
     public void updateSize()
     {
         int index = currentRefIndex;
-        refs[index].width = float.Parse(widthField.text);
-        refs[index].height = float.Parse(heightField.text);
+        refs[index].width = float.TryParse(widthField.text, out float w) ? w : refs[index].width;
+        refs[index].height = float.TryParse(heightField.text, out float h) ? h : refs[index].height;
 
         int[] flipArr = new int[6] { -1, 1, -1, 1, -1, 1 };
         referencePlanes[index * 2].transform.localScale = new Vector3(refs[index].width * flipArr[index * 2], 1, -refs[index].height);
@@ -340,8 +343,8 @@ public class References : MonoBehaviour
     public void updateOffset()
     {
         int index = currentRefIndex;
-        refs[index].offset.x = float.Parse(offsetXField.text);
-        refs[index].offset.y = float.Parse(offsetYField.text);
+        refs[index].offset.x = float.TryParse(offsetXField.text, out float x) ? x : refs[index].offset.x;
+        refs[index].offset.y = float.TryParse(offsetYField.text, out float y) ? y : refs[index].offset.y;
         if (currentRefIndex == 0)
         {
             referencePlanes[index * 2].transform.position = new Vector3(refs[index].offset.x, refs[index].offset.y, 0) + refsPoses[index * 2];
