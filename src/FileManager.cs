@@ -348,6 +348,8 @@ public class FileManager : MonoBehaviour
         {
             if (imageExt.Contains(grabImageType[grabImageType.Length - 1].ToLower()) && System.IO.File.Exists(currentPath + selectedFile)) {
                 byte[] file_u = System.IO.File.ReadAllBytes(currentPath + selectedFile);
+                if (imageTex != null)
+                    Destroy(imageTex);
                 imageTex = new Texture2D(2, 2);
                 if (imageTex.LoadImage(file_u)) {
                     imageDisplay.transform.GetChild(0).GetComponent<RawImage>().texture = imageTex;

@@ -270,6 +270,10 @@ public class ProjectTests
         Assert.True(Commands.Find("Canvas/FileManager/imageDisplay").activeSelf);
         Texture shown = Commands.Find("Canvas/FileManager/imageDisplay/image").GetComponent<RawImage>().texture;
         Assert.Equal((4, 2), (shown.width, shown.height));
+        // Tapped again: the new preview replaces the old one, which is destroyed.
+        Tap(app, Files, "shot.png");
+        Assert.True(shown == null);
+        Assert.NotNull(Commands.Find("Canvas/FileManager/imageDisplay/image").GetComponent<RawImage>().texture);
         app.Run("click Canvas/FileManager/selectBtn");
         Assert.Equal(app.Folder + "/Pics/shot.png", Preferences.backgroundPath);
         Assert.False(Commands.Find("Canvas/FileManager").activeSelf);
