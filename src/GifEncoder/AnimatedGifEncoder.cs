@@ -31,7 +31,7 @@ namespace GifEncoder {
         protected NeuQuant nq = null;
 
         public AnimatedGifEncoder(string filePath) {
-            fs = new FileStream(filePath, FileMode.OpenOrCreate, FileAccess.Write, FileShare.None);
+            fs = new FileStream(filePath, FileMode.Create, FileAccess.Write, FileShare.None);
             WriteString("GIF89a");
         }
 
