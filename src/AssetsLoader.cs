@@ -71,9 +71,9 @@ public class AssetsLoader : MonoBehaviour
             List<string> files = new List<string>();
             for (int a = 0; a < files_.Length; a++)
             {
-                if (files_[a].EndsWith(".png") ||
-                    files_[a].EndsWith(".jpg") ||
-                    files_[a].EndsWith(".jpeg"))
+                if (files_[a].ToLower().EndsWith(".png") ||
+                    files_[a].ToLower().EndsWith(".jpg") ||
+                    files_[a].ToLower().EndsWith(".jpeg"))
                 {
                     files.Add(files_[a]);
                 }
@@ -117,9 +117,9 @@ public class AssetsLoader : MonoBehaviour
             List<string> files = new List<string>();
             for (int a = 0; a < files_.Length; a++)
             {
-                if (files_[a].EndsWith(".png") ||
-                    files_[a].EndsWith(".jpg") ||
-                    files_[a].EndsWith(".jpeg"))
+                if (files_[a].ToLower().EndsWith(".png") ||
+                    files_[a].ToLower().EndsWith(".jpg") ||
+                    files_[a].ToLower().EndsWith(".jpeg"))
                 {
                     files.Add(files_[a]);
                 }
