@@ -676,6 +676,7 @@ public class Save_Load : MonoBehaviour
     {
         bool done = false;
         int addedObject = 0;
+        StreamReader reader = null;
         try
         {
             showLoadProjectMenu(false);
@@ -696,7 +697,7 @@ public class Save_Load : MonoBehaviour
             //if objects are imported on top of an existing project, keep the current project
             if (clearExisting)
                 currentProject = savePath;
-            StreamReader reader = new StreamReader(savePath);
+            reader = new StreamReader(savePath);
             string nextLine = reader.ReadLine();
             string[] projectInfo = nextLine.Split(' ');
             int objectCount = int.Parse(projectInfo[0]);
@@ -896,6 +897,8 @@ public class Save_Load : MonoBehaviour
         {
             if (!done)
             {
+                if (reader != null)
+                    reader.Dispose();
                 new Message("failed to load project", "the selected project file may be corrupted.",
                             Message.type.ok,
                             "ok",
