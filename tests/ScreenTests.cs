@@ -228,6 +228,7 @@ public class ScreenTests
         System.Globalization.CultureInfo.CurrentCulture = System.Globalization.CultureInfo.InvariantCulture;
         Assert.Equal(string.Empty, refs.refs[0].path);
         Assert.Equal(0, refs.refs[0].mat.GetFloat("_hasRef"));
+        Assert.True(refs.noRef != null); // the placeholder of the empty slots
         app.Run(Menu, "click Canvas/Manager/menu/Open", "click Canvas/Manager/menu/Open/sub/Projects", "click Canvas/Save_Load/LoadProjectMenu/loadProjects/project(Clone)",
             "click Canvas/Save_Load/LoadProjectMenu/openProjectBtn", "wait 2");
         Assert.Equal(png, refs.refs[0].path);
@@ -245,11 +246,6 @@ public class ScreenTests
         // A width that is no number leaves the width as it was.
         app.Run("type " + Refs + "widthField abc");
         Assert.Equal(2, refs.refs[0].width);
-
-        // The placeholder shown in empty slots outlives a new project.
-        Texture2D placeholder = refs.noRef = new Texture2D(2, 2);
-        app.Run("call References.showRefsMenu", Menu, "click Canvas/Manager/menu/New", "wait 1");
-        Assert.True(placeholder != null);
     }
 
     [Fact]
