@@ -175,6 +175,7 @@ public class ObjectsManager : MonoBehaviour
             newMeshData();
             for (int i = dataTrack.Count - 2; i >= 0; i--)
                 dataTrack.RemoveAt(i);
+            dataTrackIndex = 0;
 
             canUndo();
         }
@@ -789,6 +790,7 @@ public class ObjectsManager : MonoBehaviour
         currentSculpter = null;
         currentSculpterIndex = -1;
         colorPicker.setColor(colorPicker.startingColor);
+        setCurrentObject(objects.Count - 1); // the last object left, if only the last few were cleared
         if (!Preferences.startWithEmptyScene && createObj)
             CreateNewObject(0);
 

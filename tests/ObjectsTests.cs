@@ -149,6 +149,23 @@ public class ObjectsTests
         app.Run("press " + Row + "/showHide 40 40", "wait 0.5", "touch up 40 40");
         Assert.True(Objects.objects[0].go.activeSelf);
         Assert.False(Objects.popUp.activeSelf);
+
+        // A project imported on top that fails after its first object takes only that one back; the cube left stays selected.
+        app.AllowExceptions = true;
+        string whole = "Whole 3 3 0,0,0 0,0,0 1,1,1 0 1,1,1,1 1\nv 0 0 0\nv 1 0 0\nv 0 1 0\nn 0 0 1\nn 0 0 1\nn 0 0 1\nt 0 1 2\n";
+        File.WriteAllText(app.Project("broken"), "2 0\n" + whole + whole.Replace("t 0 1 2", "t 0 x 2"));
+        app.Run("call Cam.ShowBoundsPlane on", "call Manager.ShowMenu", "click Canvas/Manager/menu/Open", "click Canvas/Manager/menu/Open/sub/ImportProject");
+        foreach (string name in new[] { "Projects", "broken" })
+        {
+            Transform files = Commands.Find("Canvas/FileManager/list/container").transform;
+            PointerInput.Click(Enumerable.Range(0, files.childCount).Select(files.GetChild).First(f => f.gameObject.activeSelf && f.GetComponentInChildren<UnityEngine.UI.Text>().text.StartsWith(name)).gameObject);
+            app.Player.Settle();
+        }
+        Assert.Contains("System.FormatException", app.Run("call FileManager.selectFile", "click " + Dialog + "yes"));
+        Assert.Equal(new[] { "Sphere", "Cube" }, Objects.objects.Select(o => o.go.name));
+        Assert.Equal(1, Objects.currentSculpterIndex);
+        Assert.DoesNotContain("Exception", app.Run("click " + Row + "/showHide"));
+        Assert.False(Objects.objects[0].go.activeSelf);
     }
 
     [Fact]
@@ -260,5 +277,11 @@ public class ObjectsTests
         AssertNear(new Vector3(2, 0, 0), o.go.transform.position);
         Assert.Equal(stroke, o.mesh.vertices);
         Assert.Equal(0.2f, Objects.redoBtn.colors.normalColor.a, 3);
+
+        // Cleared history keeps only the present state: nothing to undo or redo.
+        o.clearePreviousMeshData();
+        Assert.False(o.canUndo() || o.canRedo());
+        app.Run("click Canvas/ObjectsManager/undoBtn");
+        Assert.Equal(stroke, o.mesh.vertices);
     }
 }
