@@ -29,7 +29,7 @@ public class PlaneMesh
 		int t = 0;
 		for (int face = 0; face < faces; face++)
 		{
-			int i = face % (resX - 1) + face / (resZ - 1) * resX;
+			int i = face % (resX - 1) + face / (resX - 1) * resX;
 
 			triangles[t++] = i + resX;
 			triangles[t++] = i + 1;

@@ -49,6 +49,10 @@ public class GeometryTests
         Assert.Equal((66, 300), (plane.vertexCount, plane.triangles.Length));
         Assert.Equal(30, OpenEdges(plane.triangles));
         Assert.Equal(new Vector3(2, 0, 3), plane.bounds.extents);
+        // The plain grid plane, with more columns than rows: each cell its two triangles.
+        Mesh grid = PlaneMesh.Create(2, 3, 4, 3);
+        Assert.Equal(12, grid.triangles.Length / 3);
+        Assert.Equal(10, OpenEdges(grid.triangles));
 
         Mesh copy = MeshOf(Prims.baseMesh.Create(sphere, mat, Color.blue));
         Assert.NotSame(sphere, copy);
