@@ -116,7 +116,8 @@ public class PrimitiveManager : MonoBehaviour
         primIndex = index;
         for (int i = 1; i < primsContainer.transform.childCount; i++)
         {
-            primsContainer.transform.GetChild(i).transform.GetChild(2).gameObject.SetActive(i - 1 == index);
+            //the page's buttons are the last children (old ones go at the end of the frame), the last one its last prim
+            primsContainer.transform.GetChild(i).transform.GetChild(2).gameObject.SetActive((isPrims ? primsEndIndex : prims.Length) - (primsContainer.transform.childCount - i) == index);
         }
     }
 

@@ -88,6 +88,11 @@ public class ObjectsTests
             Assert.Equal(names[i], Commands.Find(Row).transform.parent.GetChild(i + 2).GetChild(0).GetComponent<UnityEngine.UI.Text>().text);
         }
         Assert.False(Objects.PrimitiveManager.primsPanel.activeSelf);
+        // The chosen button is the highlighted one, on either page.
+        Transform list = Commands.Find(Prims + "primsList/container").transform;
+        Assert.True(list.GetChild(1).GetChild(2).gameObject.activeSelf);
+        app.Run(ShowPrims, "click " + Prims + "primsBtn");
+        Assert.Equal(new[] { true, false, false, false }, Enumerable.Range(1, 4).Select(i => list.GetChild(i).GetChild(2).gameObject.activeSelf));
     }
 
     [Fact]
