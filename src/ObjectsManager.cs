@@ -421,9 +421,9 @@ public class ObjectsManager : MonoBehaviour
                 MeshRenderer meshRend = objects[i].go.GetComponent<MeshRenderer>();
                 Bounds meshBounds = meshRend.bounds;
 
-                if (i == 0)
+                if (objectsBound.size == Vector3.zero)
                     objectsBound = meshBounds;
-                else
+                //the first shown object starts the box; each shown object and its mirror are added
                 {
                     objectsBound.Encapsulate(meshBounds);
                     if (objects[i].mirror != null)
@@ -492,7 +492,7 @@ public class ObjectsManager : MonoBehaviour
             newObjBtn.GetComponent<objBtn>().objectsManager = GetComponent<ObjectsManager>();
 
             objListBtn.Add(newObjBtn);
-            clickedObjBtn(idx);
+            if (i == currentSculpterIndex) clickedObjBtn(idx);
         }
         objectsListContainer.transform.parent.gameObject.refrech();
     }
@@ -786,6 +786,7 @@ public class ObjectsManager : MonoBehaviour
             objects.RemoveAt(i);
         }
 
+        if (currentSculpterIndex > objects.Count - 1) currentSculpterIndex = objects.Count - 1;
         setUplist();
         currentSculpter = null;
         currentSculpterIndex = -1;
