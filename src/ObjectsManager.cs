@@ -175,6 +175,7 @@ public class ObjectsManager : MonoBehaviour
             newMeshData();
             for (int i = dataTrack.Count - 2; i >= 0; i--)
                 dataTrack.RemoveAt(i);
+            dataTrackIndex = 0;
 
             canUndo();
         }
@@ -420,9 +421,9 @@ public class ObjectsManager : MonoBehaviour
                 MeshRenderer meshRend = objects[i].go.GetComponent<MeshRenderer>();
                 Bounds meshBounds = meshRend.bounds;
 
-                if (i == 0)
+                if (objectsBound.size == Vector3.zero)
                     objectsBound = meshBounds;
-                else
+                //the first shown object starts the box; each shown object and its mirror are added
                 {
                     objectsBound.Encapsulate(meshBounds);
                     if (objects[i].mirror != null)
@@ -491,7 +492,7 @@ public class ObjectsManager : MonoBehaviour
             newObjBtn.GetComponent<objBtn>().objectsManager = GetComponent<ObjectsManager>();
 
             objListBtn.Add(newObjBtn);
-            clickedObjBtn(idx);
+            if (i == currentSculpterIndex) clickedObjBtn(idx);
         }
         objectsListContainer.transform.parent.gameObject.refrech();
     }
@@ -785,10 +786,12 @@ public class ObjectsManager : MonoBehaviour
             objects.RemoveAt(i);
         }
 
+        if (currentSculpterIndex > objects.Count - 1) currentSculpterIndex = objects.Count - 1;
         setUplist();
         currentSculpter = null;
         currentSculpterIndex = -1;
         colorPicker.setColor(colorPicker.startingColor);
+        setCurrentObject(objects.Count - 1); // the last object left, if only the last few were cleared
         if (!Preferences.startWithEmptyScene && createObj)
             CreateNewObject(0);
 
