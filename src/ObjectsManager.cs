@@ -421,9 +421,9 @@ public class ObjectsManager : MonoBehaviour
                 MeshRenderer meshRend = objects[i].go.GetComponent<MeshRenderer>();
                 Bounds meshBounds = meshRend.bounds;
 
+                //the first shown object starts the box; each shown object and its mirror are added to it
                 if (objectsBound.size == Vector3.zero)
                     objectsBound = meshBounds;
-                //the first shown object starts the box; each shown object and its mirror are added
                 {
                     objectsBound.Encapsulate(meshBounds);
                     if (objects[i].mirror != null)
@@ -786,7 +786,7 @@ public class ObjectsManager : MonoBehaviour
             objects.RemoveAt(i);
         }
 
-        if (currentSculpterIndex > objects.Count - 1) currentSculpterIndex = objects.Count - 1;
+        currentSculpterIndex = objects.Count - 1;
         setUplist();
         currentSculpter = null;
         currentSculpterIndex = -1;
