@@ -904,7 +904,8 @@ public class Save_Load : MonoBehaviour
                             "ok",
                             string.Empty,
                             Message.icon.error);
-                ObjectsManager.clearALl(false, addedObject);
+                if (clearExisting || addedObject > 0) //an import takes back only what it added
+                    ObjectsManager.clearALl(false, addedObject);
                 showSLPpanel();
             }
         }

@@ -132,6 +132,14 @@ public class ProjectTests
         app.Run("call FileManager.selectFile");
         Assert.Equal(new[] { 0f, 2f }, App.Get<ObjectsManager>().objects.Select(o => o.go.transform.position.x));
         Assert.Equal("", App.Get<Save_Load>().currentProject);
+        // An import that fails at its first object leaves the current objects as they were.
+        app.AllowExceptions = true;
+        File.WriteAllText(app.Project("torn"), "1 0\nTorn 3 3 0,0,0 0,0,0 1,1,1 0 1,1,1,1 1\nv 0 0 0\nv 1 0 0\nv 0 1 0\nn 0 0 1\nn 0 0 1\nn 0 0 1\nt 0 x 2\n");
+        app.Run(Menu, Open, Open + "/sub/ImportProject");
+        Tap(app, Files, "Projects");
+        Tap(app, Files, Path.GetFileName(app.Project("torn")));
+        app.Run("call FileManager.selectFile", "click " + Dialog + "/buttons/yes");
+        Assert.Equal(new[] { 0f, 2f }, App.Get<ObjectsManager>().objects.Select(o => o.go.transform.position.x));
         app.Run(Menu, Open, Open + "/sub/Projects");
         Tap(app, Loads, "gamma");
         // The first row's delete button twice, the last row selected: after a delete the rows are those of the list again.
