@@ -2,8 +2,8 @@
  * Builds pop-up dialogs from a prefab at runtime and fills in their title, text, buttons and icon.
  * The constructor loads and places the prefab, sets the labels, wires the callbacks, and starts
  * fadeIn on the new dialog's own Message component. Button callbacks are parameterless Delegate
- * values run through callVoid. close destroys the dialog, and nothing in this class calls it after
- * a button press.
+ * values run through callVoid. close destroys the dialog (also when called on the object the
+ * constructor returned), and nothing in this class calls it after a button press.
  */
 using System.Collections;
 using System.Collections.Generic;
@@ -23,6 +23,7 @@ public class Message : MonoBehaviour
     public Message.icon myicon;
     public Text title;
     public Text message;
+    GameObject dialog;
 
     public Message(string title, string message,
         Message.type type, string yes = "yes", string no = "no", Message.icon icon = Message.icon.none,
@@ -33,6 +34,7 @@ public class Message : MonoBehaviour
         // world position.
         var prefab = Resources.Load("Prefabs/UI/Message", typeof(GameObject)) as GameObject;
         var obj = Instantiate(prefab);
+        dialog = obj;
         obj.transform.SetParent(GameObject.Find("Canvas").transform, false);
 
         Message m = obj.GetComponent<Message>();
@@ -80,12 +82,12 @@ public class Message : MonoBehaviour
             cBtn.GetComponentInChildren<Text>().text = cancel;
         }
 
-        if (hasLink)
+        if (m.hasLink)
         {
             obj.transform.Find("Link").gameObject.SetActive(true);
-            obj.transform.Find("Link").GetComponentInChildren<Text>().text = link;
+            obj.transform.Find("Link").GetComponentInChildren<Text>().text = m.linkText;
             // The link is copied into a local so the lambda keeps the value it had at this point.
-            string l = link;
+            string l = m.link;
             obj.transform.Find("Link").GetComponent<Button>().onClick.AddListener(() => { clickLink(l); });
         }
 
@@ -174,6 +176,8 @@ public class Message : MonoBehaviour
 
     public void close()
     {
-        Destroy(gameObject);
+        // The object the constructor returned has no game object: it destroys the dialog it made
+        // (?? keeps a dialog a button already closed, which Destroy then skips).
+        Destroy(dialog ?? gameObject);
     }
 }

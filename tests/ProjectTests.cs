@@ -298,5 +298,18 @@ public class ProjectTests
             Assert.DoesNotContain(Shown("Canvas"), t => t.name == "Message(Clone)");
         }
         Assert.Equal("ync", pressed);
+
+        // The object the constructor returns closes its dialog.
+        Message kept = new Message("Title", "Text", Message.type.ok);
+        app.Run("wait 0.5");
+        kept.close();
+        app.Run("wait 0.1");
+        Assert.DoesNotContain(Shown("Canvas"), t => t.name == "Message(Clone)");
+
+        // A link configured on the prefab shows in the dialog and opens.
+        Message prefab = Resources.Load<GameObject>("Prefabs/UI/Message").GetComponent<Message>();
+        (prefab.hasLink, prefab.link, prefab.linkText) = (true, "https://example.com/gallery", "Gallery");
+        new Message("Title", "Text", Message.type.ok);
+        Assert.Contains("OpenURL: https://example.com/gallery", app.Run("click " + Dialog + "/Link"));
     }
 }
