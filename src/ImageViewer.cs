@@ -48,7 +48,7 @@ public class ImageViewer : MonoBehaviour {
 			iHeight = h;
 			iWidth = iHeight * ((float)tex.width / (float)tex.height);
 		}
-		dis.imageDisplayRect.sizeDelta = new Vector2(w,h);
+		dis.imageDisplayRect.sizeDelta = new Vector2(iWidth,iHeight);
 		dis.size = dis.imageDisplayRect.sizeDelta;
 		dis.gameObject.SetActive(true);
 	}

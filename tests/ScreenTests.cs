@@ -403,6 +403,11 @@ public class ScreenTests
         app.Run("call ImageViewer.close");
         Assert.False(viewer.gameObject.activeSelf);
         Assert.Null(viewer.imageDisplay.texture);
+
+        // A square community render keeps its shape: as high as the screen's render, as wide as high.
+        using WebSiteProcess site = new WebSiteProcess();
+        app.Run("call LoadWork.show", "click Canvas/Community/content/work(Clone)#0/frame/image");
+        Assert.Equal(new Vector2(size.y, size.y), viewer.imageDisplayRect.sizeDelta);
     }
 
     [Fact]
