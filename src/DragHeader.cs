@@ -106,7 +106,7 @@ public class DragHeader : MonoBehaviour, IPointerUpHandler, IDragHandler, IPoint
             disClose.SetActive(false);
 
             disReset = new GameObject("resetBtn", typeof(Image));
-            if (closeSprite != null)
+            if (resetSprite != null)
                 disReset.GetComponent<Image>().sprite = resetSprite;
             disReset.GetComponent<RectTransform>().sizeDelta = new Vector2(myRect.rect.height, myRect.rect.height);
             disReset.transform.parent = transform.parent.transform;
@@ -145,7 +145,7 @@ public class DragHeader : MonoBehaviour, IPointerUpHandler, IDragHandler, IPoint
 
         toSize.y = Mathf.Max(toSize.y, 0);
         Container.sizeDelta = toSize;
-        if (toSize.y < 65)
+        if (toSize.y < 65 && disClose != null)
         {
             disClose.SetActive(false);
             disReset.SetActive(false);
@@ -175,7 +175,7 @@ public class DragHeader : MonoBehaviour, IPointerUpHandler, IDragHandler, IPoint
             ClampPos();
         }
 
-        if (transform.parent.GetComponent<RectTransform>().anchoredPosition != parentInitPos && (!disClose.activeInHierarchy))
+        if (disClose != null && transform.parent.GetComponent<RectTransform>().anchoredPosition != parentInitPos && (!disClose.activeInHierarchy))
         {
             disClose.SetActive(true);
             disReset.SetActive(true);
@@ -189,7 +189,7 @@ public class DragHeader : MonoBehaviour, IPointerUpHandler, IDragHandler, IPoint
         if (autoTime < 10)
             autoTime += Time.deltaTime;
         if (autoTime >= 3)
-            if (!hidden)
+            if (!hidden && disClose != null)
             {
             disReset.SetActive(false);
                 disClose.SetActive(false);
