@@ -36,7 +36,7 @@ public class MySlider : MonoBehaviour
 			float v = Mathf.Clamp(   parsed, min, max   );
 			InputField.text = v.ToString();
 			value = v;
-			Slider.value = value;
+			Slider.SetValueWithoutNotify(value);
 			Onchange.Invoke(value);
 		});
 	}

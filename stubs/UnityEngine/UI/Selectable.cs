@@ -180,6 +180,9 @@ namespace UnityEngine.UI
                 m_OnValueChanged.Invoke(v);
             }
         }
+
+        /// <summary>Sets the clamped value without sending onValueChanged, as Unity's Slider does.</summary>
+        public void SetValueWithoutNotify(float input) { m_Value = Mathf.Clamp(input, m_MinValue, m_MaxValue); }
     }
 
     public class InputField : Selectable, IPointerClickHandler
