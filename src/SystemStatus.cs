@@ -31,8 +31,9 @@ public class SystemStatus : MonoBehaviour
 			var time = System.DateTime.Now.TimeOfDay;
 			timeText.text = time.Hours.ToString("00") + ":" + time.Minutes.ToString("00");
 				
-			// batteryLevel runs from 0 to 1 and scales only x, so 0.4 gives a bar 40% as wide.
-			bv.x = SystemInfo.batteryLevel;
+			// batteryLevel runs from 0 to 1 and scales only x, so 0.4 gives a bar 40% as wide; a device
+			// with no battery information reports -1, which gives an empty bar.
+			bv.x = Mathf.Max(SystemInfo.batteryLevel, 0);
 			batterieRect.transform.localScale = bv;
 				
 			// The icon is visible only while the device reports Charging and is otherwise fully
