@@ -75,12 +75,12 @@ public class myToggle : MonoBehaviour
     {
         float size = thisRect.sizeDelta.x / 4;
         // The slide starts at the opposite end; turning on with size 50 moves through -50, -40, …
-        // up to 40.
+        // up to 50.
         float xPos = isOn ? -size : size;
         handle.anchoredPosition = new Vector2(xPos, handle.anchoredPosition.y);
         if (isOn)
         {
-            for (int x = 0; x < 10; x++)
+            for (int x = 0; x <= 10; x++)
             {
                 handle.anchoredPosition = new Vector2(xPos + ((size * 2) * (x / 10f)), handle.anchoredPosition.y);
                 yield return new WaitForSeconds(0.005f);
@@ -88,7 +88,7 @@ public class myToggle : MonoBehaviour
         }
         else
         {
-            for (int x = 0; x < 10; x++)
+            for (int x = 0; x <= 10; x++)
             {
                 handle.anchoredPosition = new Vector2(xPos - ((size * 2) * (x / 10f)), handle.anchoredPosition.y);
                 yield return new WaitForSeconds(0.005f);
