@@ -263,7 +263,7 @@ public class Sculpter : MonoBehaviour
         mesh.normals = dataOut.normals_;
         mesh.colors = dataOut.colors_;
         mesh.uv = dataOut.uv_;
-        mesh.uv = dataOut.uv1_;
+        mesh.uv2 = dataOut.uv1_;
         mesh.uv2 = dataOut.uv2_;
         mesh.triangles = dataOut.triangles_;
         mesh.MarkDynamic();

@@ -75,6 +75,15 @@ public class GeometryTests
         Assert.Equal(9, d.normals_.Length);
         Assert.All(d.normals_, p => Assert.Equal(Vector3.up, p));
         Assert.Empty(d.uv_);
+
+        // The app's subdivision keeps the sphere's texture mapping, a uv for each old vertex and midpoint.
+        using App app = new App();
+        Mesh sphere = App.Get<ObjectsManager>().objects[0].mesh;
+        Vector2[] uv = sphere.uv;
+        app.Run("call MeshManager.subdevideMesh");
+        app.Until(() => !App.Get<Sculpter>().waitingScreen.activeSelf);
+        Assert.Equal(sphere.vertexCount, sphere.uv.Length);
+        Assert.Equal(uv, sphere.uv.Take(uv.Length));
     }
 
     [Fact]
