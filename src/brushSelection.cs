@@ -57,8 +57,8 @@ public class brushSelection :MonoBehaviour
             int arrayLenth = cols.Length;
 
             int i2 = 0;
-            // Pixels are read in their array order: wi arrays, each filled with he consecutive
-            // entries.
+            // The pixel array is row by row (index y * wi + x): values[x] is column x, read from
+            // every row.
             for (int i = 0; i < wi; i++)
             {
                 values[i] = new floatarray();
@@ -68,7 +68,7 @@ public class brushSelection :MonoBehaviour
                 {
                     float h1, s1, v1;
                     
-                        Color.RGBToHSV(cols[i2], out h1, out s1, out v1);
+                        Color.RGBToHSV(cols[t * wi + i], out h1, out s1, out v1);
                     
                     values[i].values[t] = v1;
                     i2++;

@@ -192,6 +192,11 @@ public class SculptTests
         Assert.True(App.Get<Sculpter>().falloffToggle.isOn);
         Assert.Equal(100, App.Get<Bezier>().PreviewImage.texture.width);
         Assert.Equal(1, Direction(before, moves));
+
+        // An alpha white in its lower rows only: the brush reads x as its column and y as its row.
+        brushes.brushes[2].SetPixels32(Enumerable.Range(0, 16).Select(i => i < 8 ? new Color32(255, 255, 255, 255) : new Color32(0, 0, 0, 255)).ToArray());
+        app.Run("call brushSelection.ShowAlphaMenu on", "click Canvas/brushSelection/alphaMenu/alphas/container/brusheButton#2");
+        Assert.Equal((1f, 0f), (brushes.brushesAlphas[2].getValue(0.9f, 0.1f), brushes.brushesAlphas[2].getValue(0.1f, 0.9f)));
     }
 
     [Fact]
