@@ -86,8 +86,9 @@ public class Bezier : MonoBehaviour
         for (int i = 2; i < points.Length - 2; i++)
         {
            
-            // With pointsCount 3, i runs from 2 to 4, giving t = 2/7, 3/7 and 4/7.
-            float time = (float)i / (pointsCount+4);
+            // The anchors at 1 and pointsCount + 2 are t = 0 and 1: with pointsCount 3, i runs
+            // from 2 to 4, giving t = 1/4, 2/4 and 3/4.
+            float time = (float)(i - 1) / (pointsCount+1);
 
             // The anchors are the curve ends (p0, p3) and the handles are the control points (p1,
             // p2).

@@ -192,6 +192,9 @@ public class SculptTests
         Assert.True(App.Get<Sculpter>().falloffToggle.isOn);
         Assert.Equal(100, App.Get<Bezier>().PreviewImage.texture.width);
         Assert.Equal(1, Direction(before, moves));
+        // The samples run evenly from anchor to anchor, so those of the scene's S curve mirror each other through its centre.
+        Vector2[] samples = App.Get<Bezier>().curve.points;
+        Assert.All(Enumerable.Range(0, samples.Length), k => Near(-samples[k], samples[samples.Length - 1 - k]));
 
         // An alpha white in its lower rows only: the brush reads x as its column and y as its row.
         brushes.brushes[2].SetPixels32(Enumerable.Range(0, 16).Select(i => i < 8 ? new Color32(255, 255, 255, 255) : new Color32(0, 0, 0, 255)).ToArray());
