@@ -57,6 +57,9 @@ public class Inputs : MonoBehaviour
 		}
 
 		Touches = new Touch[20];
+		//entries exist without the pen plugin too, whose instance may be null
+		for(int j=0;j<Touches.Length;j++)
+			Touches[j] = new Touch();
 
 		for(int j=0;j<mytoggles.Count;j++)
 		{
