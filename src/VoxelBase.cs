@@ -64,7 +64,8 @@ public class VoxelBase : MonoBehaviour
 									continue;
 							}
 
-							cubesPoses.Add(p);
+							if (!cubesPoses.Add(p))
+								continue;
 
 							GameObject c = (GameObject)Instantiate(cube);
 							c.transform.SetParent(transform, false);
