@@ -49,11 +49,11 @@ public class VoxelBase : MonoBehaviour
 				working = true;
 				int s = 2;
 				Vector3 cp = hit.collider.gameObject.transform.position;
-				for (int x = -s; x < s; x++)
+				for (int x = -s; x <= s; x++)
 				{
-					for (int y = -s; y < s; y++)
+					for (int y = -s; y <= s; y++)
 					{
-						for (int z = -s; z < s; z++)
+						for (int z = -s; z <= s; z++)
 						{
 							Vector3 left = new Vector3(x, y, z);
 							Vector3 p = cp + left;
