@@ -945,7 +945,7 @@ public class Sculpter : MonoBehaviour
                     if (Mode.CurrentMode == Mode.modes.vertexpaint || (sculptToolsSelection.selectedToolIndex != 5 && sculptToolsSelection.selectedToolIndex != 6)) brushTracks[0].transform.rotation = Quaternion.Euler(0, 0, 0);
                     else
                     {
-                        if (firstHit.Length > 1) brushTracks[0].transform.forward = cam.transform.InverseTransformDirection(firstHit[0].normal);
+                        if (firstHit.Length > 0) brushTracks[0].transform.forward = cam.transform.InverseTransformDirection(firstHit[0].normal);
                     }
                 }
                 else brushTracks[i].SetActive(false);
@@ -996,7 +996,7 @@ public class Sculpter : MonoBehaviour
         }
         if (sculptToolsSelection.selectedToolIndex == 5 || sculptToolsSelection.selectedToolIndex == 6)
         {
-            if (firstHit.Length > 1 && Mode.CurrentMode != Mode.modes.vertexpaint) brushTracks[0].transform.forward = cam.transform.InverseTransformDirection(firstHit[0].normal);
+            if (firstHit.Length > 0 && Mode.CurrentMode != Mode.modes.vertexpaint) brushTracks[0].transform.forward = cam.transform.InverseTransformDirection(firstHit[0].normal);
         }
         #region If a Brush preview return
         if (previewBrush && !smoothing) return;
