@@ -130,7 +130,7 @@ public class CustomColorPicker : MonoBehaviour
         this.colPos /= this.Circle.GetComponent<RectTransform>().sizeDelta.x;
         this.boxPos = (Vector2)this.PointerBox.transform.localPosition;
         this.boxPos += this.Box.GetComponent<RectTransform>().sizeDelta / 2f;
-        this.boxPos /= this.Box.GetComponent<RectTransform>().sizeDelta.x;
+        this.boxPos /= this.Box.GetComponent<RectTransform>().sizeDelta;
         this.col = this.colorCircle.GetPixel(Mathf.FloorToInt(this.colPos.x * (float)this.colorCircle.width), Mathf.FloorToInt(this.colPos.y * (float)this.colorCircle.height));
         this.boxDisplay.color = this.col;
         float h, s, v;
