@@ -47,14 +47,16 @@ internal class Threaded : MonoBehaviour
 		public TValues values;
 
 		/// <summary>
-		/// x is the vertex being tested, while values.index is the next output slot.
+		/// x is the vertex being tested and values.index its output slot, set from x: batches run
+		/// on copies of this struct, so a running slot would not be shared between them.
 		/// </summary>
 		public void Execute (int x)
 		{
 			try {
+				values.index = x;
 				Vector3 point = values.m.MultiplyPoint3x4 (values.vertices [x]);
 				// The hit counter for this slot is reset before brushes are counted, because the
-				// slot can hold data from an earlier vertex that was not kept.
+				// slot can hold data from an earlier run.
 				values.intersects [values.index] = 0;
 
 				string hitIndex = string.Empty;
@@ -98,8 +100,8 @@ internal class Threaded : MonoBehaviour
 
 				if (values.intersects [values.index] != 0) {
 					values.hitIndexs [values.index] = hitIndex;
-					// Only vertices that are hit use up an output slot, so the outputs are packed
-					// with no gaps.
+					// Slots of vertices that are not hit keep intersects 0; the increment stays in
+					// this copy, as the next vertex sets values.index again.
 					values.index++;
 				}
 			} catch (Exception e) {
