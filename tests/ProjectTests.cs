@@ -1,4 +1,4 @@
-// Jobs 12, 13, 14, 26, 27: projects, OBJ import, OBJ and STL export, the file manager, messages.
+// Tests of projects, OBJ import, OBJ and STL export, the file manager, messages.
 using System.Globalization;
 using System.IO;
 using System.Linq;

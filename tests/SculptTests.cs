@@ -1,5 +1,5 @@
-// Jobs 5, 8, 9, 10 and 11: sculpt strokes and brush settings, the gizmos and transform fields, the mesh
-// menu, the modes and the shading. The sphere sits at the origin and the main camera looks at it from
+// Tests of sculpt strokes and brush settings, the gizmos and transform fields, the mesh menu, the
+// modes and the shading. The sphere sits at the origin and the main camera looks at it from
 // (0,0,-10), so a drag near the screen centre (360,640) runs over it.
 using System;
 using System.IO;
