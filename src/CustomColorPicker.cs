@@ -53,47 +53,42 @@ public class CustomColorPicker : MonoBehaviour
     private void OnEnable()
     {
         this.recentColors = new List<Color32>();
-        string[] _colors = PlayerPrefs.GetString("recentColors", string.Empty).Split(new char[1] { ' ' });
-        int num = 0;
+        string[] _colors = PlayerPrefs.GetString("recentColors", string.Empty).Split(' ');
         for (int index = 0; index < _colors.Length; ++index)
         {
-            string[] strArray = _colors[index].Split(new char[1]
+            string[] rgb = _colors[index].Split(',');
+            if (rgb.Length == 3)
             {
-                ','
-            });
-            if (strArray.Length == 3)
-            {
-                byte result1 = 0;
-                byte result2 = 0;
-                byte result3 = 0;
-                byte.TryParse(strArray[0], out result1);
-                byte.TryParse(strArray[1], out result2);
-                byte.TryParse(strArray[2], out result3);
-                this.recentColors.Add(new Color32(result1, result2, result3, 255));
-                ++num;
+                byte red = 0;
+                byte green = 0;
+                byte blue = 0;
+                byte.TryParse(rgb[0], out red);
+                byte.TryParse(rgb[1], out green);
+                byte.TryParse(rgb[2], out blue);
+                this.recentColors.Add(new Color32(red, green, blue, 255));
             }
         }
         this.recentColorsHolder.transform.GetChild(0).gameObject.SetActive(false);
         for (int childIndex = 1; childIndex < this.recentColorsHolder.transform.childCount - 1; ++childIndex)
             Destroy(this.recentColorsHolder.transform.GetChild(childIndex).gameObject);
         this.addColBtn.SetActive(this.recentColors.Count < 10);
-        GameObject gameObject = this.recentColorsHolder.transform.GetChild(0).gameObject;
+        GameObject colorBtnTemplate = this.recentColorsHolder.transform.GetChild(0).gameObject;
         for (int ind = 0; ind < this.recentColors.Count; ++ind)
         {
-            GameObject obj = Instantiate(gameObject);
-            obj.transform.SetParent(this.recentColorsHolder.transform);
-            obj.transform.localScale = Vector3.one;
-            obj.GetComponent<Image>().color = recentColors[ind];
-            obj.SetActive(true);
-            obj.transform.SetSiblingIndex(ind + 1);
-            Color col = (Color)this.recentColors[ind];
+            GameObject colorBtn = Instantiate(colorBtnTemplate);
+            colorBtn.transform.SetParent(this.recentColorsHolder.transform);
+            colorBtn.transform.localScale = Vector3.one;
+            colorBtn.GetComponent<Image>().color = recentColors[ind];
+            colorBtn.SetActive(true);
+            colorBtn.transform.SetSiblingIndex(ind + 1);
+            Color col = this.recentColors[ind];
             int idx = ind;
-            obj.GetComponent<Button>().onClick.AddListener((UnityAction)(() =>
+            colorBtn.GetComponent<Button>().onClick.AddListener(() =>
             {
                 if (!this.deletePanel.activeInHierarchy)
                     this.setColor(col);
                 this.lastBtnIndex = idx;
-            }));
+            });
         }
     }
 
@@ -111,13 +106,13 @@ public class CustomColorPicker : MonoBehaviour
             this.pointerBoxClicked = false;
         }
         if (this.pointerColClicked)
-            this.PointerCol.transform.localPosition = (Vector3)(((Vector2)Input.mousePosition - (Vector2)this.Circle.transform.position).normalized * 110f);
+            this.PointerCol.transform.localPosition = ((Vector2)Input.mousePosition - (Vector2)this.Circle.transform.position).normalized * 110f;
         if (this.pointerBoxClicked)
         {
-            this.PointerBox.transform.localPosition = (Vector3)((Vector2)Input.mousePosition - (Vector2)this.Box.transform.position);
-            Vector2 vector2 = (Vector2)this.PointerBox.transform.localPosition;
+            this.PointerBox.transform.localPosition = (Vector2)Input.mousePosition - (Vector2)this.Box.transform.position;
+            Vector2 pointerPos = this.PointerBox.transform.localPosition;
             Vector2 sizeDelta = this.Box.GetComponent<RectTransform>().sizeDelta;
-            this.PointerBox.transform.localPosition = (Vector3)new Vector2(Mathf.Clamp(vector2.x, -sizeDelta.x / 2f, sizeDelta.x / 2f), Mathf.Clamp(vector2.y, -sizeDelta.y / 2f, sizeDelta.y / 2f));
+            this.PointerBox.transform.localPosition = new Vector2(Mathf.Clamp(pointerPos.x, -sizeDelta.x / 2f, sizeDelta.x / 2f), Mathf.Clamp(pointerPos.y, -sizeDelta.y / 2f, sizeDelta.y / 2f));
         }
         if (this.pointerColClicked || this.pointerBoxClicked)
             this.updateColor();
@@ -125,20 +120,20 @@ public class CustomColorPicker : MonoBehaviour
 
     public void updateColor()
     {
-        this.colPos = (Vector2)this.PointerCol.transform.localPosition;
+        this.colPos = this.PointerCol.transform.localPosition;
         this.colPos += this.Circle.GetComponent<RectTransform>().sizeDelta / 2f;
         this.colPos /= this.Circle.GetComponent<RectTransform>().sizeDelta.x;
-        this.boxPos = (Vector2)this.PointerBox.transform.localPosition;
+        this.boxPos = this.PointerBox.transform.localPosition;
         this.boxPos += this.Box.GetComponent<RectTransform>().sizeDelta / 2f;
         this.boxPos /= this.Box.GetComponent<RectTransform>().sizeDelta;
-        this.col = this.colorCircle.GetPixel(Mathf.FloorToInt(this.colPos.x * (float)this.colorCircle.width), Mathf.FloorToInt(this.colPos.y * (float)this.colorCircle.height));
+        this.col = this.colorCircle.GetPixel(Mathf.FloorToInt(this.colPos.x * this.colorCircle.width), Mathf.FloorToInt(this.colPos.y * this.colorCircle.height));
         this.boxDisplay.color = this.col;
         float h, s, v;
         Color.RGBToHSV(col, out h, out s, out v);
         s = this.boxPos.x;
         v = this.boxPos.y;
         this.col = Color.HSVToRGB(h, s, v);
-        if ((bool)(UnityEngine.Object)this.colorDisplay)
+        if (this.colorDisplay)
             this.colorDisplay.color = this.col;
         this.myColorDisplay.color = this.col;
         if (this.delgate != null)
@@ -149,9 +144,9 @@ public class CustomColorPicker : MonoBehaviour
     {
         Color.RGBToHSV(col, out this.hue, out this.sat, out this.value);
         Vector2 sizeDelta = this.Box.GetComponent<RectTransform>().sizeDelta;
-        this.PointerBox.transform.localPosition = (Vector3)new Vector2(Mathf.Clamp((this.sat - 0.499f) * sizeDelta.x, -sizeDelta.x / 2f, sizeDelta.x / 2f), Mathf.Clamp((this.value - 0.499f) * sizeDelta.y, -sizeDelta.y / 2f, sizeDelta.y / 2f));
-        Vector2 normalized = (Quaternion.Euler(0.0f, 0.0f, this.hue * 360f) * (Vector3)Vector2.up).normalized;
-        this.PointerCol.transform.localPosition = (Vector3)(normalized * 110f);
+        this.PointerBox.transform.localPosition = new Vector2(Mathf.Clamp((this.sat - 0.499f) * sizeDelta.x, -sizeDelta.x / 2f, sizeDelta.x / 2f), Mathf.Clamp((this.value - 0.499f) * sizeDelta.y, -sizeDelta.y / 2f, sizeDelta.y / 2f));
+        Vector2 hueDirection = (Quaternion.Euler(0.0f, 0.0f, this.hue * 360f) * Vector2.up).normalized;
+        this.PointerCol.transform.localPosition = hueDirection * 110f;
         this.updateColor();
     }
     public void done()
@@ -160,11 +155,11 @@ public class CustomColorPicker : MonoBehaviour
     }
     public void addColor()
     {
-        string empty = string.Empty;
-        Color32 colorThemeEditor = (Color32)this.col;
+        string saved = string.Empty;
+        Color32 newColor = this.col;
         for (int index = 0; index < this.recentColors.Count; ++index)
-            empty = empty + (object)this.recentColors[index].r + "," + (object)this.recentColors[index].g + "," + (object)this.recentColors[index].b + " ";
-        string str = empty + (object)colorThemeEditor.r + "," + (object)colorThemeEditor.g + "," + (object)colorThemeEditor.b + " ";
+            saved = saved + this.recentColors[index].r + "," + this.recentColors[index].g + "," + this.recentColors[index].b + " ";
+        string str = saved + newColor.r + "," + newColor.g + "," + newColor.b + " ";
         PlayerPrefs.SetString("recentColors", str);
         PlayerPrefs.Save();
         this.OnEnable();
@@ -190,30 +185,29 @@ public class CustomColorPicker : MonoBehaviour
     }
     public void replace()
     {
-        string empty = string.Empty;
-        Color32 colorThemeEditor = (Color32)this.col;
+        string saved = string.Empty;
+        Color32 newColor = this.col;
         for (int index = 0; index < this.recentColors.Count; ++index)
         {
             if (this.lastBtnIndex != index)
-                empty = empty + (object)this.recentColors[index].r + "," + (object)this.recentColors[index].g + "," + (object)this.recentColors[index].b + " ";
+                saved = saved + this.recentColors[index].r + "," + this.recentColors[index].g + "," + this.recentColors[index].b + " ";
             else
-                empty = empty + (object)colorThemeEditor.r + "," + (object)colorThemeEditor.g + "," + (object)colorThemeEditor.b + " ";
+                saved = saved + newColor.r + "," + newColor.g + "," + newColor.b + " ";
         }
-        PlayerPrefs.SetString("recentColors", empty);
+        PlayerPrefs.SetString("recentColors", saved);
         PlayerPrefs.Save();
         deletePanel.SetActive(false);
         this.OnEnable();
     }
     public void delete()
     {
-        string empty = string.Empty;
-        Color32 colorThemeEditor = (Color32)this.col;
+        string saved = string.Empty;
         for (int index = 0; index < this.recentColors.Count; ++index)
         {
             if (this.lastBtnIndex != index)
-                empty = empty + (object)this.recentColors[index].r + "," + (object)this.recentColors[index].g + "," + (object)this.recentColors[index].b + " ";
+                saved = saved + this.recentColors[index].r + "," + this.recentColors[index].g + "," + this.recentColors[index].b + " ";
         }
-        PlayerPrefs.SetString("recentColors", empty);
+        PlayerPrefs.SetString("recentColors", saved);
         PlayerPrefs.Save();
         deletePanel.SetActive(false);
         this.OnEnable();
