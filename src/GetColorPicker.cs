@@ -29,14 +29,14 @@ public class GetColorPicker : MonoBehaviour
     // Start is called before the first frame update
     void Start()
     {
-        colorSource = this.GetComponent<Button>() as Button;
+        colorSource = this.GetComponent<Button>();
         colorSource.image.color = Color;
         colorSource.onClick.AddListener(delegate
         {
             showPicker();
         });
-        GameObject bu = Resources.Load("Prefabs/UI/ColorPicker", typeof(GameObject)) as GameObject;
-        myColorPicker = Instantiate(bu, MyPrefabs.dis.Canvas.transform);
+        GameObject prefab = Resources.Load("Prefabs/UI/ColorPicker", typeof(GameObject)) as GameObject;
+        myColorPicker = Instantiate(prefab, MyPrefabs.dis.Canvas.transform);
         myColorPicker.SetActive(false);
         ccp = myColorPicker.GetComponent<CustomColorPicker>();
         ccp.startingColor = Color;
@@ -67,11 +67,11 @@ public class GetColorPicker : MonoBehaviour
     void showPicker()
     {
         // position on top of colorSource;
-        Vector2 sizeDelta = myColorPicker.transform.GetChild(1).GetComponent<RectTransform>().sizeDelta / 2;
-        Vector2 sizeDelta2 = colorSource.GetComponent<RectTransform>().sizeDelta / 2;
-        Vector2 xx = sizeDelta + sizeDelta2;
-        xx.y -= sizeDelta2.y * 2;
-        Vector3 difference = new Vector3(xx.x,xx.y,0);
+        Vector2 pickerHalfSize = myColorPicker.transform.GetChild(1).GetComponent<RectTransform>().sizeDelta / 2;
+        Vector2 sourceHalfSize = colorSource.GetComponent<RectTransform>().sizeDelta / 2;
+        Vector2 offset = pickerHalfSize + sourceHalfSize;
+        offset.y -= sourceHalfSize.y * 2;
+        Vector3 difference = new Vector3(offset.x,offset.y,0);
 
         myColorPicker.transform.GetComponent<RectTransform>().offsetMin = Vector2.zero;
         myColorPicker.transform.GetComponent<RectTransform>().offsetMax = Vector2.zero;
