@@ -18,10 +18,10 @@ public class Debugger : MonoBehaviour
 	{
 		if (Debugger.logs == null)
 			Debugger.logs = new Hashtable();
-		if (Debugger.logs.ContainsKey((object) key))
-			Debugger.logs[(object) key] = (object) message;
+		if (Debugger.logs.ContainsKey(key))
+			Debugger.logs[key] = message;
 		else
-			Debugger.logs.Add((object) key, (object) message);
+			Debugger.logs.Add(key, message);
 	}
 
 	private void LateUpdate()
