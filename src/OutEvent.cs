@@ -32,7 +32,7 @@ public class OutEvent : MonoBehaviour
     void OnDisable()
     {
         disableTime = Time.realtimeSinceStartup;
-        if((bool)enableWhenDisable)
+        if(enableWhenDisable)
         {
             enableWhenDisable.SetActive(true);
         }
