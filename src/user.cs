@@ -273,7 +273,6 @@ public class user : MonoBehaviour
 
 	bool passwordCheck(string str)
 	{
-		bool b = false;
 		string str_ = str.Replace(" ", string.Empty);
 		if (str_ != str) return false;
 
