@@ -27,13 +27,13 @@ public class webData : MonoBehaviour
 
 	public IEnumerator checkConnection()
 	{
-		float timeout = 0f;
+		float waited = 0f;
 		timeOut = false;
 		WWW wwwCheck = new WWW(website + "/actions.php?action=connected");
 		while (!wwwCheck.isDone && string.IsNullOrEmpty(wwwCheck.error))
 		{
-			timeout += Time.deltaTime;
-			if (timeout > 6f)
+			waited += Time.deltaTime;
+			if (waited > 6f)
 			{
 				timeOut = true;
 				wwwCheck.Dispose();
@@ -93,10 +93,10 @@ public class webData : MonoBehaviour
 
 	public static string GET(string text, string var)
 	{
-		string[] lines = text.Split(new char[] { '\n' });
+		string[] lines = text.Split('\n');
 		foreach (string line in lines)
 		{
-			string[] vars = line.Split(new char[] { ':' });
+			string[] vars = line.Split(':');
 
 			if (vars.Length < 2) continue;
 
