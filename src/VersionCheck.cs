@@ -98,8 +98,8 @@ public class VersionCheck : MonoBehaviour
 
 	bool checkTime()
 	{
-		string _n = PlayerPrefs.GetString("versionNextCheck", DateTime.Now.ToString());
-		DateTime next = System.DateTime.Parse(_n);
+		string storedNext = PlayerPrefs.GetString("versionNextCheck", DateTime.Now.ToString());
+		DateTime next = System.DateTime.Parse(storedNext);
 		if (!PlayerPrefs.HasKey("versionNextCheck") || DateTime.Now > next)
 		{
 			if (!PlayerPrefs.HasKey("versionNextCheck"))
