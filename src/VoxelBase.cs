@@ -55,8 +55,8 @@ public class VoxelBase : MonoBehaviour
 					{
 						for (int z = -s; z <= s; z++)
 						{
-							Vector3 left = new Vector3(x, y, z);
-							Vector3 p = cp + left;
+							Vector3 offset = new Vector3(x, y, z);
+							Vector3 p = cp + offset;
 
 							if (Vector3.Distance(p, cp) > s)
 							{
@@ -67,7 +67,7 @@ public class VoxelBase : MonoBehaviour
 							if (!cubesPoses.Add(p))
 								continue;
 
-							GameObject c = (GameObject)Instantiate(cube);
+							GameObject c = Instantiate(cube);
 							c.transform.SetParent(transform, false);
 							c.transform.position = p;
 
