@@ -90,9 +90,9 @@ using UnityEngine.UI;
                int amount = segments + 1;
                // With 360 segments and fillRate 0.5 this gives floor(180.5) = 180 quads, covering
                // 0 to 179 degrees.
-               int fill = Mathf.FloorToInt(fillRate * amount);
+               int quadCount = Mathf.FloorToInt(fillRate * amount);
 
-               for (int i = 0; i < fill; i++)
+               for (int i = 0; i < quadCount; i++)
                {
                    float radian = sizePerSegment * i * Mathf.Deg2Rad;
                    float cos    = Mathf.Cos(radian);
