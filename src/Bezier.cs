@@ -126,8 +126,6 @@ public class Bezier : MonoBehaviour
 
         int arrayLenth = texs * texs;
 
-        bool[,] alreadyRepeted = new bool[texs, texs];
-
         for(int i = 0; i < arrayLenth; i++)
         {
             // Takes 10000 evenly spaced t values; (p + 100) / 2 maps a curve point in -100..100 to
