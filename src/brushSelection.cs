@@ -54,9 +54,7 @@ public class brushSelection :MonoBehaviour
             width = wi;
             height = he;
             values = new floatarray[wi];
-            int arrayLenth = cols.Length;
 
-            int i2 = 0;
             // The pixel array is row by row (index y * wi + x): values[x] is column x, read from
             // every row.
             for (int i = 0; i < wi; i++)
@@ -71,7 +69,6 @@ public class brushSelection :MonoBehaviour
                         Color.RGBToHSV(cols[t * wi + i], out h1, out s1, out v1);
                     
                     values[i].values[t] = v1;
-                    i2++;
                 }
             }
 
@@ -89,21 +86,21 @@ public class brushSelection :MonoBehaviour
 
 
         string[] Bdir = {"Basic","More" };
-        int num = 0;
+        int builtInCount = 0;
         for (int d = 0; d < Bdir.Length; d++)
         {
             // Only the last path segment is used; a name without '/' passes through whole.
             string[] name = Bdir[d].Split('/');
-            Object[] obj = Resources.LoadAll("Brushes/" + name[name.Length - 1]);
+            Object[] loaded = Resources.LoadAll("Brushes/" + name[name.Length - 1]);
 
-            for (int i = 0; i < obj.Length; i++)
+            for (int i = 0; i < loaded.Length; i++)
             {
-                Texture2D img = obj[i] as Texture2D;
+                Texture2D img = loaded[i] as Texture2D;
                 brushes.Add(img);
             }
-            // num counts the built-in textures, which marks where user alphas start among the
+            // builtInCount counts the built-in textures, which marks where user alphas start among the
             // container's children.
-            num += obj.Length;
+            builtInCount += loaded.Length;
         }
         
 
@@ -139,24 +136,24 @@ public class brushSelection :MonoBehaviour
 
 
         // Places the custom-alpha button right after the built-in buttons.
-        customBtn.transform.SetSiblingIndex(num);
+        customBtn.transform.SetSiblingIndex(builtInCount);
        
         if(AssetsLoader.alphasLoaded.Count > 0)
         {
             // With 10 built-ins, cnt = 2 spacers inserted at index 10 push the custom button to
             // 12. The three further spacers then go at 13, after it and ahead of the user alphas.
-            int cnt = num % 4;
+            int cnt = builtInCount % 4;
             for (int i = 0; i < cnt; i++)
             {
                 GameObject sap = new GameObject("sap", typeof(RectTransform));
                 sap.transform.SetParent(container.transform, false);
-                sap.transform.SetSiblingIndex(num );
+                sap.transform.SetSiblingIndex(builtInCount );
             }
             for (int i = 0; i < 3; i++)
             {
                 GameObject sap = new GameObject("sap", typeof(RectTransform));
                 sap.transform.SetParent(container.transform, false);
-                sap.transform.SetSiblingIndex(num + 1 + cnt);
+                sap.transform.SetSiblingIndex(builtInCount + 1 + cnt);
             }
         }
         container.transform.parent.gameObject.refrech();
