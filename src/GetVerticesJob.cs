@@ -95,7 +95,6 @@ public class GetVerticesJob : ThreadedJob
         avgDepth = 0;
         int index = startingIndex;
         done = false;
-        int count = vertices.Length;
         // Object-to-world matrix of the hit object, made from its position, rotation and scale.
         Matrix4x4 m = Matrix4x4.TRS(hitTransformPos, hitTransformRot, hitTransformScale);
             // Squared once, so each test can use sqrMagnitude without a square root: a radius of 2
