@@ -92,12 +92,10 @@ public class SetVerticesJob : ThreadedJob
         {
             stroke.brushForward[i] = invr * stroke.brushForward[i];
         }
-        for (int y = 0; y < foundVertsCount; y++)
+        for (int i = 0; i < foundVertsCount; i++)
         {
             // A stroke marked first moves nothing.
             if (stroke.first) break;
-
-            int i = y;
 
             // intersects[i] says how many brush digits to read from this slot's hit string.
             for (int hits = intersects[i], I = 0; I < hits; I++)
@@ -299,10 +297,10 @@ public class SetVerticesJob : ThreadedJob
                 else
                 {
                     Vector3 averagePos = vertices[ui];
-                    int num = 1;
+                    int pointCount = 1;
                     // Each triangle listed for the vertex adds its corners other than the vertex
                     // itself, so a neighbour shared by two triangles counts twice. Two triangles
-                    // give num = 1 + 4 = 5.
+                    // give pointCount = 1 + 4 = 5.
                     for (int e = 0; e < nears.count[ui]; e++)
                     {
                         for (int f = 0; f < 3; f++)
@@ -312,11 +310,11 @@ public class SetVerticesJob : ThreadedJob
                             if (t == ui) continue;
 
                             averagePos += vertices[t];
-                            num++;
+                            pointCount++;
                         }
                     }
 
-                    averagePos /= num;
+                    averagePos /= pointCount;
 
                     // The blend factor is strength times mask alpha: 1 and 1 move the vertex all
                     // the way to the average, and Lerp clamps larger values.
