@@ -92,10 +92,10 @@ public class Sculpter : MonoBehaviour
     {
         dragPanel.SetActive(true);
         stg_size = 1;
-        bool that = radPanel.activeInHierarchy;
-        radPanel.SetActive(!that);
-        if (!that) stgPanel.SetActive(false);
-        if (!that)
+        bool wasOpen = radPanel.activeInHierarchy;
+        radPanel.SetActive(!wasOpen);
+        if (!wasOpen) stgPanel.SetActive(false);
+        if (!wasOpen)
         {
             sizeStrengthText.text = "Drag anywhere to change the Size";
             previewBrushTrack.SetActive(true);
@@ -111,10 +111,10 @@ public class Sculpter : MonoBehaviour
     {
         dragPanel.SetActive(true);
         stg_size = 0;
-        bool that = stgPanel.activeInHierarchy;
-        stgPanel.SetActive(!that);
-        if (!that) radPanel.SetActive(false);
-        if (!that)
+        bool wasOpen = stgPanel.activeInHierarchy;
+        stgPanel.SetActive(!wasOpen);
+        if (!wasOpen) radPanel.SetActive(false);
+        if (!wasOpen)
         {
             sizeStrengthText.text = "Drag anywhere to change the Strength";
             previewBrushTrack.SetActive(true);
@@ -877,8 +877,8 @@ public class Sculpter : MonoBehaviour
         #region WAS OVER THE UI (to make sure not to continue if clicking on the ui)
 
         sculptPosition = Inputs.positon;
-        bool b = Input.touchCount > 0 && Input.GetTouch(0).phase == TouchPhase.Began && EventSystem.current.IsPointerOverGameObject(Input.GetTouch(0).fingerId);
-        if (b && !wasOverUI && !quickTool) wasOverUI = true;
+        bool touchBeganOverUI = Input.touchCount > 0 && Input.GetTouch(0).phase == TouchPhase.Began && EventSystem.current.IsPointerOverGameObject(Input.GetTouch(0).fingerId);
+        if (touchBeganOverUI && !wasOverUI && !quickTool) wasOverUI = true;
         if (wasOverUI && !Input.GetMouseButton(0)) wasOverUI = false;
         #endregion
         #region Update Mesh On Stop Sculpting
