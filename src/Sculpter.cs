@@ -322,13 +322,9 @@ public class Sculpter : MonoBehaviour
 
         int multiplayer = 4;
 
-        int nverosCount = indecisCount + (triLenth / 3) * multiplayer;
-
         int[] ntriangles = new int[triLenth * multiplayer];
         List<Vector3> nverts = new List<Vector3>();
         List<Vector3> nnornamls = new List<Vector3>();
-
-        HashSet<Vector3> nVerHasList = new HashSet<Vector3>();
 
 
         int trianlgeIndex = 0;
@@ -659,10 +655,9 @@ public class Sculpter : MonoBehaviour
         }
         if (Mode.CurrentMode == Mode.modes.vertexpaint || isMasking) mesh.colors = job.meshColors;
         vertices = job.vertices;
-        bool update = false;
         if (!current.first)
         {
-            updateMesh(mesh, meshCollider, vertices, update);
+            updateMesh(mesh, meshCollider, vertices, false);
             wasSculpting = true;
         }
         else
@@ -896,8 +891,6 @@ public class Sculpter : MonoBehaviour
         }
         #endregion
         #region if not updating and there is some sculpting positions and the frame delay is reached update the mesh
-        float dist = 5f;
-        Vector3 sculptPos = sculptPosition;
 
         if (strokes.Count > 0 && !jobOn && !UpdatingSculpting && frameCount == 0)
         {
@@ -930,7 +923,7 @@ public class Sculpter : MonoBehaviour
         {
             stylusOnlyOn = true;
         }
-        Ray ray = mainCam.ScreenPointToRay(sculptPos);
+        Ray ray = mainCam.ScreenPointToRay(sculptPosition);
         bool notSculpting = (Navigation.isRotating || Navigation.isMoving || wasOverUI || !Input.GetMouseButton(0) || (!Physics.Raycast(ray, out Hits[0], 100, sculptMask) && !moving) || stylusOnlyOn);
         if (Hits[0].collider != null) hitsCount++;
         if (notSculpting)
@@ -1002,7 +995,6 @@ public class Sculpter : MonoBehaviour
         if (previewBrush && !smoothing) return;
         #endregion
         #region if left click is down
-        bool brushDown = Input.GetMouseButton(0);
         HitsCount = (Hits[0].collider == null ? 0 : 1) + (Hits[1].collider == null ? 0 : 1);
         bool first = false;
         #region first hit
@@ -1092,7 +1084,7 @@ public class Sculpter : MonoBehaviour
         for (int i = 0; i < pos.Length; i++)
         {
 
-            first += v / (float)befinLerp;
+            first += v / befinLerp;
             pos[i] = first;
         }
         return pos;
