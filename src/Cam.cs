@@ -118,7 +118,7 @@ public class Cam : MonoBehaviour
         {
             zoomin = true;
             zoomSpeed_ = 4f;
-            StartCoroutine(zoomCor((float)dir));
+            StartCoroutine(zoomCor(dir));
         }
         else
         {
@@ -185,11 +185,11 @@ public class Cam : MonoBehaviour
 
     public void resetPosition()
     {
-        float dis = Vector3.Distance(this.transform.position, this.transform.parent.transform.position);
+        float distance = Vector3.Distance(this.transform.position, this.transform.parent.transform.position);
         Vector3 pos = this.transform.position;
         this.transform.parent.transform.position = Vector3.zero;
         this.transform.position = pos;
-        this.transform.localPosition = new Vector3(0, 0, -dis);
+        this.transform.localPosition = new Vector3(0, 0, -distance);
 
     }
 
@@ -323,7 +323,6 @@ public class Cam : MonoBehaviour
         RenderCam.orthographicSize = cam.orthographicSize;
         RenderCam.orthographic = cam.orthographic;
         Vector2 res = new Vector2(Screen.width, Screen.height);
-        Vector2 realRes = res;
         int rtWidth = (int)res.x;
         int rtHeight = (int)res.y;
         if (rt != null)
@@ -341,7 +340,7 @@ public class Cam : MonoBehaviour
             if (res.x > res.y)
             {
                 size = (int)res.y;
-                h = (int)size;
+                h = size;
                 w = Mathf.FloorToInt(size / res.y * res.x);
             }
             else
@@ -426,11 +425,11 @@ public class Cam : MonoBehaviour
             int u = i;
             colorEffectInputs[u].onEndEdit.AddListener(delegate (string inStr)
             {
-                float num = 0f;
-                float.TryParse(colorEffectInputs[u].text, out num);
-                num = Mathf.Clamp01(num);
-                colorEffectInputs[u].text = num.ToString();
-                sliders[u].value = num;
+                float value = 0f;
+                float.TryParse(colorEffectInputs[u].text, out value);
+                value = Mathf.Clamp01(value);
+                colorEffectInputs[u].text = value.ToString();
+                sliders[u].value = value;
             });
         }
     }
@@ -539,8 +538,7 @@ public class Cam : MonoBehaviour
 
     void setUpTransformInput()
     {
-        InputField[] array = positionInput;
-        foreach (InputField input in array)
+        foreach (InputField input in positionInput)
         {
             input.onEndEdit.AddListener(delegate (string val)
             {
@@ -548,10 +546,9 @@ public class Cam : MonoBehaviour
             });
         }
 
-        array = rotationInput;
-        foreach (InputField input2 in array)
+        foreach (InputField input in rotationInput)
         {
-            input2.onEndEdit.AddListener(delegate (string val)
+            input.onEndEdit.AddListener(delegate (string val)
             {
                 updateRotation();
             });
@@ -561,31 +558,31 @@ public class Cam : MonoBehaviour
     public void updateTransformInput()
     {
         Vector3 position = transform.parent.transform.position;
-        Vector3 vector = transform.parent.transform.eulerAngles;
+        Vector3 eulerAngles = transform.parent.transform.eulerAngles;
         positionInput[0].text = position.x.ToString();
         positionInput[1].text = position.y.ToString();
         positionInput[2].text = position.z.ToString();
-        rotationInput[0].text = vector.x.ToString();
-        rotationInput[1].text = vector.y.ToString();
-        rotationInput[2].text = vector.z.ToString();
+        rotationInput[0].text = eulerAngles.x.ToString();
+        rotationInput[1].text = eulerAngles.y.ToString();
+        rotationInput[2].text = eulerAngles.z.ToString();
     }
 
     public void updatePos()
     {
-        Vector3 zero = Vector3.zero;
-        float.TryParse(positionInput[0].text, out zero.x);
-        float.TryParse(positionInput[1].text, out zero.y);
-        float.TryParse(positionInput[2].text, out zero.z);
-        transform.parent.transform.position = zero;
+        Vector3 position = Vector3.zero;
+        float.TryParse(positionInput[0].text, out position.x);
+        float.TryParse(positionInput[1].text, out position.y);
+        float.TryParse(positionInput[2].text, out position.z);
+        transform.parent.transform.position = position;
     }
 
     public void updateRotation()
     {
-        Vector3 zero = Vector3.zero;
-        float.TryParse(rotationInput[0].text, out zero.x);
-        float.TryParse(rotationInput[1].text, out zero.y);
-        float.TryParse(rotationInput[2].text, out zero.z);
-        transform.parent.transform.eulerAngles = zero;
+        Vector3 eulerAngles = Vector3.zero;
+        float.TryParse(rotationInput[0].text, out eulerAngles.x);
+        float.TryParse(rotationInput[1].text, out eulerAngles.y);
+        float.TryParse(rotationInput[2].text, out eulerAngles.z);
+        transform.parent.transform.eulerAngles = eulerAngles;
     }
 
     public static void CamRender()
@@ -607,9 +604,9 @@ public class Cam : MonoBehaviour
     public void setCamMode()
     {
         int camMode = projectionDropDown.value;
-        bool flag = camMode == 1;
-        FieldOfViewSlider.gameObject.SetActive(!flag);
-        cam.orthographic = flag;
+        bool orthographic = camMode == 1;
+        FieldOfViewSlider.gameObject.SetActive(!orthographic);
+        cam.orthographic = orthographic;
         renderTime = 2;
     }
 
