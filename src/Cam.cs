@@ -846,14 +846,14 @@ public class Cam : MonoBehaviour
 
     public void AddLogo(Texture2D render, bool useratio = true)
     {
-        Vector2 logoSize = new Vector2((float)logo.width / 2.5f, (float)logo.height / 2.5f);
+        Vector2 logoSize = new Vector2(logo.width / 2.5f, logo.height / 2.5f);
         if (render.width < render.height)
         {
-            logoSize *= (float)render.width / 720f;
+            logoSize *= render.width / 720f;
         }
         else
         {
-            logoSize *= (float)render.height / 1280f;
+            logoSize *= render.height / 1280f;
         }
 
         float m = ((render.width < render.height) ? ((float)render.width) : ((float)render.height));
@@ -864,14 +864,14 @@ public class Cam : MonoBehaviour
         int xn = render.width - ws;
         int ys = 0;
         int ye = (int)logoSize.y + 0;
-        float lr = (float)logo.width / logoSize.x;
-        float l2r = (float)logo.height / logoSize.y;
+        float lr = logo.width / logoSize.x;
+        float l2r = logo.height / logoSize.y;
         for (int x = xe; x < xn; x++)
         {
             for (int y = ys; y < ye; y++)
             {
                 Color c = render.GetPixel(x, y);
-                Color lp = logo.GetPixel(Mathf.FloorToInt((float)(x - xe) * lr), Mathf.FloorToInt((float)y * l2r));
+                Color lp = logo.GetPixel(Mathf.FloorToInt((x - xe) * lr), Mathf.FloorToInt(y * l2r));
                 lp.a /= 2f;
                 Color result = new Color(1f, 1f, 1f, 1f);
                 result.r = lp.r * lp.a + c.r * (1f - lp.a);
