@@ -44,7 +44,6 @@ public class References : MonoBehaviour
         
         index_ = index;
 
-        int current = currentRefIndex;
         FileManager.instance.getPath("Select an image reference", setRefImage, string.Empty, false, ".jpg,.jpeg,.png");
     }
    public  int index_;
