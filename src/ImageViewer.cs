@@ -71,7 +71,6 @@ public class ImageViewer : MonoBehaviour {
 
 		//zoom
 		float delta = 0;
-		Quaternion rot = transform.rotation;
 		if(Input.touchCount == 2)
 		{
 			DetectTouchMovement.Calculate();
