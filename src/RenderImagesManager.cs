@@ -60,9 +60,8 @@ public class RenderImagesManager : MonoBehaviour
         //getting uploads
         user.info cu = user.currentUser;
         string uploadURL = webData.website + "/actions.php?action=getrenders&userid=" + cu.userId;
-        string data = uploadURL;
 
-        WWW www = new WWW(data);
+        WWW www = new WWW(uploadURL);
         while (!www.isDone && string.IsNullOrEmpty(www.error)){
             yield return null;
         }
@@ -192,7 +191,6 @@ public class RenderImagesManager : MonoBehaviour
         }
 
         //deleting the render
-        user.info i = user.currentUser;
         string id = renderImagesList[x].id;
         string uploadURL = webData.website + "/actions.php?action=deleterender&renderid=" + id + "&userid=" + user.currentUser.userId;
         string data = webData.encData(uploadURL, user.currentUser.key);
