@@ -34,8 +34,8 @@ public class Native : MonoBehaviour
 			}
 		}
 
-		float w = (float)Screen.width / (float)MyPrefabs.dis.CanvasScaler.referenceResolution.x; 
-		float h = (float)Screen.height / (float)MyPrefabs.dis.CanvasScaler.referenceResolution.y; 
+		float w = Screen.width / MyPrefabs.dis.CanvasScaler.referenceResolution.x; 
+		float h = Screen.height / MyPrefabs.dis.CanvasScaler.referenceResolution.y; 
 		canvasScale = new Vector2(w,h);
 	}
 
