@@ -59,7 +59,7 @@ public class MatSelection : MonoBehaviour
 			mats[i] = new mat();
 			mats[i].sprite = (i < count) ? matcapsResources[i] : LoadedMatcaps[i - count];
 
-			pan.transform.GetChild(0).gameObject.GetComponent<RawImage>().texture = (Texture)mats[i].sprite;
+			pan.transform.GetChild(0).gameObject.GetComponent<RawImage>().texture = mats[i].sprite;
 
 			pan.transform.GetChild(0).gameObject.GetComponent<Button>().onClick.AddListener(
 			delegate 
