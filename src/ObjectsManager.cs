@@ -359,7 +359,6 @@ public class ObjectsManager : MonoBehaviour
                 objects[i].go.layer = 11;
         }
         gm.setGismos();
-        Material cMat = objects[currentSculpterIndex].mat;
         sculpter.setCurrentObject();
         manager.updateInfo();
         MatSelection.SetCurrentMat(objects[currentSculpterIndex].matIndex);
@@ -404,7 +403,7 @@ public class ObjectsManager : MonoBehaviour
         objectsBound = new Bounds();
         objects[currentSculpterIndex].go.GetComponent<MeshFilter>().mesh.RecalculateBounds();
 
-        if ((bool)objects[currentSculpterIndex].mirror)
+        if (objects[currentSculpterIndex].mirror)
             objects[currentSculpterIndex].mirror.GetComponent<MeshFilter>().mesh.RecalculateBounds();
 
         for (int i = 0; i < objects.Count; i++)
@@ -412,7 +411,7 @@ public class ObjectsManager : MonoBehaviour
             if (all)
             {
                 objects[i].go.GetComponent<MeshFilter>().mesh.RecalculateBounds();
-                if ((bool)objects[i].mirror)
+                if (objects[i].mirror)
                     objects[i].mirror.GetComponent<MeshFilter>().mesh.RecalculateBounds();
             }
 
@@ -530,7 +529,6 @@ public class ObjectsManager : MonoBehaviour
     public void showPopUp(int index)
     {
         oldMousePos = Input.mousePosition;
-        bool u = (objects[index].go.activeInHierarchy && objects[index].go.GetComponent<MeshFilter>().sharedMesh.triangles.Length < 90000);
         StartCoroutine(spp(index));
     }
 
