@@ -227,8 +227,6 @@ public class GizmosManager : MonoBehaviour
         }
 
 
-        float distanceToScreen = 10f;
-        float percentageExtra = 1f;
 
         if (isGizmos == true)
         {
@@ -347,7 +345,6 @@ public class GizmosManager : MonoBehaviour
                     {
                         atan2 = RoundToNearest(atan2, snapValues[2]);
                     }
-                    float speedRot = 1f;
                     // When the handle's forward points toward the camera the sign flips, so the
                     // shape turns the same way the cursor circles on screen.
                     if (Vector3.Angle(gm.transform.forward, cam.transform.position - gizmosHolder.transform.position) < 90)
