@@ -164,7 +164,6 @@ public class PrimitiveManager : MonoBehaviour
     {
 
 
-        GameObject go = o1.go;
 
         Mesh m = o1.go.GetComponent<MeshFilter>().sharedMesh;
         Mesh m2 = o2.go.GetComponent<MeshFilter>().sharedMesh;
