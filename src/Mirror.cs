@@ -73,7 +73,6 @@ public class Mirror : MonoBehaviour
         int i = ObjectsManager.currentSculpterIndex;
         if (i < 0)
             return;
-        int array = ObjectsManager.objects[i].mirrorAxes;
         if (ObjectsManager.objects[i].mirror == null || ObjectsManager.objects[i].mirrorAxes == -1)
             return;
 
@@ -91,11 +90,11 @@ public class Mirror : MonoBehaviour
 
 
         Vector3 scale = g.transform.localScale;
-        if (array == 0)
+        if (axes == 0)
             scale.x *= -1;
-        else if (array == 1)
+        else if (axes == 1)
             scale.y *= -1;
-        else if (array == 2)
+        else if (axes == 2)
             scale.z *= -1;
 
         Quaternion rot = g.transform.localRotation;
@@ -105,12 +104,10 @@ public class Mirror : MonoBehaviour
 
 
 
-        mirror.transform.forward = Vector3.Reflect(g.transform.forward, symetryDirs[array]);
-        if (array == 2)
+        mirror.transform.forward = Vector3.Reflect(g.transform.forward, symetryDirs[axes]);
+        if (axes == 2)
             mirror.transform.forward = -mirror.transform.forward;
 
-        Vector3 mposs = mirror.transform.position;
-        Vector3 posss = g.transform.position;
     }
 
 }
