@@ -23,8 +23,8 @@ public class MirrorObject : MonoBehaviour
         
         Vector3[] axis = {Vector3.right, Vector3.up, Vector3.forward};
         // mirrorAxes indexes axis: 0 is x, 1 is y, 2 is z.
-        var dir = ObjectsManager.objects[ownerIndex].mirrorAxes;
-        var mdir = axis[dir];
+        var axisIndex = ObjectsManager.objects[ownerIndex].mirrorAxes;
+        var mdir = axis[axisIndex];
 
         // Reflect negates the component along the axis, across a plane through the world origin;
         // for example, (2,1,3) about x gives (-2,1,3).
