@@ -38,7 +38,7 @@ public class BoundBox : MonoBehaviour
 
             // Corners 0-3 lie on the +y face and 4-7 on the -y face; odd indices are at -x, and
             // indices 2, 3, 6 and 7 are at -z.
-            Vector2[] newMembre = new Vector2[]
+            Vector2[] corners = new Vector2[]
             {
             toScr(new Vector3( objBound.extents.x, objBound.extents.y, objBound.extents.z) + objBound.center),
             toScr(new Vector3(-objBound.extents.x, objBound.extents.y, objBound.extents.z) + objBound.center),
@@ -56,14 +56,14 @@ public class BoundBox : MonoBehaviour
 
             // One continuous path over all twelve edges, with edges 0-4, 1-5, 3-7 and 2-6 each
             // walked twice so the line never has to break.
-            Vector2[] finalBook = new Vector2[]
+            Vector2[] outline = new Vector2[]
             {
-            newMembre[4],newMembre[0],newMembre[1],newMembre[3],newMembre[2],newMembre[0],newMembre[4],newMembre[5],newMembre[1],newMembre[5],
-            newMembre[7],newMembre[3],newMembre[7],newMembre[6],newMembre[2],newMembre[6],newMembre[4]
+            corners[4],corners[0],corners[1],corners[3],corners[2],corners[0],corners[4],corners[5],corners[1],corners[5],
+            corners[7],corners[3],corners[7],corners[6],corners[2],corners[6],corners[4]
             };
 
 
-            lr0.Points = finalBook;
+            lr0.Points = outline;
             lr0.SetVerticesDirty();
 
 
