@@ -713,7 +713,6 @@ public class Save_Load : MonoBehaviour
             int vIndex = 0;
             int nIndex = 0;
             int tIndex = 0;
-            int breakdude = 0;
             bool newObject = true;
             string[] info = new string[0];
             int loaded = 0;
@@ -999,7 +998,6 @@ public class Save_Load : MonoBehaviour
     {
         yield return 0;
         string path = importPath;
-        string objName = path.Split('\\')[0].Split('.')[0];
         List<MeshMethodes.objImport.objStruct> objects = MeshMethodes.objImport.FileToMesh(path, importScale, importRot);
         for (int o = 0; o < objects.Count; o++)
         {
@@ -1085,7 +1083,6 @@ public class Save_Load : MonoBehaviour
     IEnumerator exportNow()
     {
         yield return 0;
-        string[] folders = Application.persistentDataPath.Split('/');
         string path = exportPath.text;
         if (!Directory.Exists(path))
         {
@@ -1113,7 +1110,6 @@ public class Save_Load : MonoBehaviour
     IEnumerator exportNowStl()
     {
         yield return 0;
-        string[] folders = Application.persistentDataPath.Split('/');
         string path = exportPath.text;
         if (!Directory.Exists(path))
         {
