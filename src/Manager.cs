@@ -823,13 +823,12 @@ public static class MeshMethodes
             Mesh m = new Mesh();
             m.setIndex();
             Vector3[] vert = vertices.ToArray();
-            Vector3[] norm = normals;
             int[] triArr = triangles.ToArray();
 
             // Vertices are assigned before triangles because Unity rejects indices beyond the
             // current vertex count.
             m.vertices = vert;
-            m.normals = norm;
+            m.normals = normals;
             m.triangles = triArr;
 
             o.mesh = m;
