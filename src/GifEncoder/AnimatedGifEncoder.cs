@@ -82,29 +82,29 @@ namespace GifEncoder {
             for (int i = 0; i < pixelNum; i++)
             {
                 int index = i * 3;
-                int r = index + 1;
-                int g = r + 1;
+                int gIndex = index + 1;
+                int bIndex = gIndex + 1;
 
-                bool visible = (firstFrame || Math.Abs((int)pixels[index] - (int)visiblePixels[index]) > 3
-                    || Math.Abs((int)pixels[r] - (int)visiblePixels[r]) > 3
-                    || Math.Abs((int)pixels[g] - (int)visiblePixels[g]) > 3);
+                bool visible = (firstFrame || Math.Abs(pixels[index] - visiblePixels[index]) > 3
+                    || Math.Abs(pixels[gIndex] - visiblePixels[gIndex]) > 3
+                    || Math.Abs(pixels[bIndex] - visiblePixels[bIndex]) > 3);
 
-                int index2;
+                int paletteIndex;
                 if (visible)
                 {
                     visiblePixels[index] = pixels[index];
-                    visiblePixels[r] = pixels[r];
-                    visiblePixels[g] = pixels[g];
+                    visiblePixels[gIndex] = pixels[gIndex];
+                    visiblePixels[bIndex] = pixels[bIndex];
 
-                    index2 = nq.Map(pixels[index], pixels[r], pixels[g]);
+                    paletteIndex = nq.Map(pixels[index], pixels[gIndex], pixels[bIndex]);
                 }
                 else
                 {
-                    index2 = NeuQuant.PaletteSize; // transparent
+                    paletteIndex = NeuQuant.PaletteSize; // transparent
                 }
 
-                usedEntry[index2] = true;
-                indexedPixels[i] = (byte)index2;
+                usedEntry[paletteIndex] = true;
+                indexedPixels[i] = (byte)paletteIndex;
             }
 
             colorDepth = (int)(Math.Log(NeuQuant.PaletteSize + 1) / Math.Log(2));
